@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Adds nothing; all timing behaviour comes from TimeEvent.
+/// </summary>
+public class AwardSevenday : TimeEvent
+{
+    public AwardSevenday()
+        : base()
+    {
+
+
+    }
+}

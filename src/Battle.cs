@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder type with no members.
+/// </summary>
+public class Battle 
+{
+	
+}

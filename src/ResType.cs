@@ -1,0 +1,5 @@
+public enum ResType
+{
+    Metal = 1,
+    Crystal,
+}
