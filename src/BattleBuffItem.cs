@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BattleBuffItem : EZData.Context
 {
-    public JALVIVO.Buff buff;
+    public Buff buff;
 
     private readonly EZData.Property<string> _privateTitleProperty = new EZData.Property<string>();
 
@@ -18,7 +18,7 @@ public class BattleBuffItem : EZData.Context
 
     private readonly EZData.Property<bool> _privateIsLockProperty = new EZData.Property<bool>();
 
-    public BattleBuffItem( JALVIVO.Buff buff)
+    public BattleBuffItem( Buff buff)
     {
         this.buff = buff;
         IsLock = false;

@@ -495,7 +495,7 @@ public class BattleSceneBehaviour : MonoBehaviour
     #region 触屏操作
     void OnPinch(PinchGesture gesture)
     {
-        if (BattleScene.sceneState == BattleScene.BattleState.BATTLE_NONE)
+        if (BattleScene.sceneState == BattleScene.BattleState.BATTLE_END)
             return;
 
         // View mode means the orbit is closer than JUMP_DISTANCE minus 0.1, which is 39.9 by
@@ -526,7 +526,7 @@ public class BattleSceneBehaviour : MonoBehaviour
 
     void OnTap(TapGesture gesture)
     {
-        if (BattleScene.sceneState == BattleScene.BattleState.BATTLE_NONE)
+        if (BattleScene.sceneState == BattleScene.BattleState.BATTLE_END)
             return;
         if (!TBOrbit.mainOrbit.gameObject.activeSelf)
             return;

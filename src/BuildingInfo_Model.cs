@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using JALVIVO;
 using TorleVan.UI;
 using EZData;
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JALVIVO;
 
 /// <summary>
 /// One stat row: its current and next-level values, an offset and a whole-number current value.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JALVIVO;
 using TorleVan.UI;
 /// <summary>
 /// Upgrade panel for the current building; back does nothing here.

@@ -204,7 +204,7 @@ public class Building_Model : TorleVan.UI.UIModel {
 		}
 	}
 	
-	private void sendUpgrade (Building bld)
+	private static void sendUpgrade (Building bld)
 	{
 		// Location 1 sends the building type alone. Location 2 sends the colony station uid before
 		// the type. Any other location sends nothing.

@@ -2,11 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TorleVan.Utils;
-using TorleVan.Attrib;
 using TorleVan.Net;
 using TorleVan.Camera;
-using TorleVan.Exploder;
-using TorleVan.GUI;
 using Exploder.Utils;
 
 

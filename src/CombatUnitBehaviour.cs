@@ -131,8 +131,8 @@ using System;public class CombatUnitBehaviour : UnityEngine.MonoBehaviour
         {
             UnityEngine.Object.Destroy(this.unitObject);
         }
-        this.modePath = Player.player.Ships[(int)this.unit.ShipSid].getPath();
-        UnityEngine.GameObject gameObject = ShipBehaviour.loadShipObject(Player.player.Ships[(int)this.unit.ShipSid]).gameObject;
+        this.modePath = Player.player.Ships[this.unit.ShipSid].getPath();
+        UnityEngine.GameObject gameObject = ShipBehaviour.loadShipObject(Player.player.Ships[this.unit.ShipSid]).gameObject;
         // Overlay adapters on the loaded ship are removed so the slot's own adapter is the only
         // one left.
         DUIAdapter[] components = gameObject.GetComponents<DUIAdapter>();

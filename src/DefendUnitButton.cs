@@ -9,6 +9,7 @@ public enum DefendUnitType
 {
 	building,
 	ship,
+	none,
 };
 
 /// <summary>

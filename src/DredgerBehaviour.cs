@@ -4,7 +4,6 @@ using UnityEngine;
 
 using TorleVan.Net;
 using TorleVan.Utils;
-using TorleVan.Data.Vo;
 
 public class DredgerBehaviour : MonoBehaviour
 {

@@ -2,8 +2,6 @@ using System;
 using EZData;
 using TorleVan.Net;
 using TorleVan.UI;
-using Assets.Scripts;
-using Assets.Scripts.UI.Form.Tech;
 
 
 /// <summary>

@@ -4,7 +4,6 @@ using TorleVan.Net;
 using TorleVan.UI;
 using UnityEngine;
 using EZData;
-using Assets.Scripts;
 
 
 

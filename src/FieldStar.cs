@@ -1,6 +1,5 @@
 using UnityEngine;
 using TorleVan.Net;
-using TorleVan.Map.Maker;
 using System.Xml.Serialization;
 using TorleVan.Utils;
 

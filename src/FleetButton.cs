@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FleetButton : EZData.Context
 {
-    public JALVIVO.Formation fleet;
+    public Formation fleet;
     private readonly EZData.Property<string> _privateNameProperty = new EZData.Property<string>();
 
     private readonly EZData.Property<string> _privateShipIconProperty = new EZData.Property<string>();
@@ -24,7 +24,7 @@ public class FleetButton : EZData.Context
     /// If the player has no ship entry for the formation's ship type, the error is logged and every
     /// bound value keeps its default.
     /// </summary>
-    public FleetButton( JALVIVO.Formation fleet)
+    public FleetButton( Formation fleet)
     {
         this.fleet = fleet;
         if (!Player.player.Ships.ContainsKey(fleet.useShipType))
@@ -33,7 +33,7 @@ public class FleetButton : EZData.Context
             return;
         }
 
-        JALVIVO.Ship Information = Player.player.Ships[fleet.useShipType];
+        Ship Information = Player.player.Ships[fleet.useShipType];
         ShipIcon = Information.buildIconPath;
         Name = Localization.Get(Information.name);
         FleetCount = fleet.getUnitCount();

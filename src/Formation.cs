@@ -63,7 +63,7 @@ public class Formation
                 {
                     if (this.units[i, j, k].ShipSid > 0)
                     {
-                        num += Player.player.Ships[(int)this.units[i, j, k].ShipSid].needPop;
+                        num += Player.player.Ships[this.units[i, j, k].ShipSid].needPop;
                     }
                 }
             }
@@ -81,7 +81,7 @@ public class Formation
             return true;
         }
         // Uses the current screen's bindBldType, not this formation's own.
-        PortalBuilding portalBuilding = (PortalBuilding)Player.player.Buildings[FormationBehaviour.current.bindBldType];
+        PortalBuilding portalBuilding = (PortalBuilding)Player.player.Buildings[(byte)FormationBehaviour.current.bindBldType];
         return this.getTotalUnitsPop() + addUnitPop > (int)portalBuilding.popNum;
     }
 

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using CalneVio;
 using IxtaLio;
 
 public class FormationBehaviour : MonoBehaviour, IComparable<FormationBehaviour>

@@ -8,7 +8,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using CalneVio;
 
 public class GroupBehaviour : MonoBehaviour
 {

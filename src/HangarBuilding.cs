@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TorleVan.Net;
 using System.Xml.Serialization;
-using TorleVan.Map.Maker;
 
 public class HangarBuilding:Building
 {

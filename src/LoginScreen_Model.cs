@@ -5,7 +5,6 @@ using EZData;
 using TorleVan.Effect;
 using TorleVan.Net;
 using TorleVan.UI;
-using TorleVan.Utils.TaskHelper;
 using TorleVan.Utils;
 
 /// <summary>

@@ -4,7 +4,6 @@ using TorleVan.Effect;
 using TorleVan.Net;
 using TorleVan.UI;
 using TorleVan.Utils;
-using TorleVan.Utils.GameTime;
 
 /// <summary>
 /// Model for the name screen. It listens to every packet from the server and handles 1095, 1108 and

@@ -6,7 +6,6 @@ using EZData;
 using TorleVan;
 using TorleVan.Net;
 using TorleVan.UI;
-using TorleVan.GameLogs;
 using TorleVan.Utils;
 using TorleVan.Effect;
 

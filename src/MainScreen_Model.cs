@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EZData;
-using TorleVan.Localization;
 using TorleVan.Net;
 using TorleVan.UI;
-using Protocol;
 using UnityEngine;
 
 /// <summary>
@@ -983,7 +981,7 @@ public class MainScreen_Model : UIModel
 		this.view.endRefreshAwardTime();
 	}
 
-	public static void addMessage(string icon, string msg, MessageData.OnTapCallBack callBack)
+	public static void addMessage(string icon, string msg, MessageData.OnTapCallBack callBack = null)
 	{
 		// New messages go to the front, so the newest shows first.
 		MainScreen_Model._privateMessages.Insert(0, new MessageData(icon, msg, callBack));

@@ -4,14 +4,9 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using TorleVan;
-using TorleVan.AR;
 using TorleVan.Net;
 using TorleVan.UI;
-using TorleVan.UI.Floating;
 using TorleVan.Utils;
-using TorleVan.RichLabel;
-using TorleVan.GameLogs;
-using TorleVan.Webcall.URL;
 using SimpleJSON;
 using EZData;
 

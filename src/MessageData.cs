@@ -1,7 +1,6 @@
 using EZData;
 using TorleVan.Net;
 using TorleVan.UI;
-using Protocol;
 using UnityEngine;
 
 /// <summary>

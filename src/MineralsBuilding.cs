@@ -1,7 +1,6 @@
 using UnityEngine;
 using TorleVan.Net;
 using System.Xml.Serialization;
-using TorleVan.Map.Maker;
 
 /// <summary>
 /// Mineral buildings use build location 2; the other buildings here use 1.

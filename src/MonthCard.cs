@@ -1,6 +1,5 @@
 using UnityEngine;
 using TorleVan.Utils;
-using TorleVan.Map.Maker;
 using TorleVan.Net;
 using System.Xml.Serialization;
 

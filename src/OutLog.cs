@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using TorleVan.Utils;
-using TorleVan.Map.Maker;
 using System;
 using System.IO;
 using System.Collections.Generic;

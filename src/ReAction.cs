@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityExtender;
 using TorleVan.Net;
 
 [System.Serializable]
@@ -15,6 +14,11 @@ public class ReAction
 {
 	public byte type;
 	public float timeOffset;
+	// Kinds of the destroy actions in AttackDestoryAction.cs, as their constructors set them.
+	public static class Type
+	{
+		public const byte ATTACK_DESTORY = 4, DEF_DESTORY = 5, DEF_SHIP_DESTORY = 6, DEF_BLD_DESTORY = 7, DEF_FORT_DESTORY = 8, DEF_STATION_DESTORY = 9;
+	}
 	
 	public static ReAction loadReAction(ByteBuffer data)
 	{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorleVan.Data;
 using TorleVan.UI;
 using TorleVan.Net;
 using EZData;
@@ -11,6 +10,7 @@ using EZData;
 public class RefineShipBox : EZData.Context
 {
 	public ViewPortCamera viewPort;
+	public GameObject itemObject;
     public RefineShip ship;
 	EZData.Property<int> _privateLevelProperty = new EZData.Property<int>();
 	EZData.Property<int> _privateResProNowProperty = new EZData.Property<int>();

@@ -209,6 +209,7 @@ public class Ship : Sample, IComparable<Ship>
     public static int KIND_COLONIAL = 4;
 
     public static short COLONIALSHIP = 101;
+    public static int TYPE_3_ASAULT = 3, TYPE_4_FIGHTER = 4, TYPE_5_COLLECTOR = 5, TYPE_6_DESTROYER = 6;
 
     public Ship()
     {

@@ -950,15 +950,15 @@ public class ShipBehaviour : MonoBehaviour
                 string weaponName = null;
                 // An attack type outside the three handled ones leaves the name null. No slot
                 // matches a null name, so that weapon is skipped.
-                if (weapon.attackType == Weapon.ATTACK_TYPE1_CANNON)
+                if (weapon.attackType == Weapon.CANNON)
                 {
                     weaponName = "cannon";
                 }
-                else if (weapon.attackType == Weapon.ATTACK_TYPE2_ENERGY)
+                else if (weapon.attackType == Weapon.LASER)
                 {
                     weaponName = "laser";
                 }
-                else if (weapon.attackType == Weapon.ATTACK_TYPE3_MISSILE)
+                else if (weapon.attackType == Weapon.MISSILE)
                 {
                     weaponName = "missile";
                 }
@@ -1660,14 +1660,14 @@ public class ShipBehaviour : MonoBehaviour
                 ship.CurrentEnergy -= wb.weapon.mpCost;
                 switch (wb.weapon.attackType)
                 {
-                    case Weapon.ATTACK_TYPE1_CANNON:
+                    case Weapon.CANNON:
                         wb.fire();
                         break;
-                    case Weapon.ATTACK_TYPE2_ENERGY:
+                    case Weapon.LASER:
                         wb.fire();
                         break;
 
-                    case Weapon.ATTACK_TYPE3_MISSILE:
+                    case Weapon.MISSILE:
                         // A missile is launched only at a live target, but its energy cost has
                         // already been deducted.
                         if (target != null && target.activeSelf)

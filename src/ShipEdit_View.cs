@@ -1,4 +1,3 @@
-using TorleVan.Data;
 using System.Collections.Generic;
 using TorleVan.UI;
 using UnityEngine;

@@ -1102,7 +1102,7 @@ public class Slg_Model : UIModel
         ByteBuffer buffer = new ByteBuffer();
         buffer.writeShort((short)NetTag.SLG);
         // Sub-command 11 on the SLG tag asks for the chat message list.
-        buffer.writeByte((byte)11);
+        buffer.writeByte_((byte)11);
         GameTcpClient.Send(buffer);
     }
 
@@ -1117,7 +1117,7 @@ public class Slg_Model : UIModel
             {
                 ByteBuffer buffer = new ByteBuffer();
                 buffer.writeShort((short)NetTag.CHAT);
-                buffer.writeByte((byte)3);
+                buffer.writeByte_((byte)3);
                 buffer.writeUTF(LastMsg);
                 GameTcpClient.Send(buffer);
             }
@@ -1424,7 +1424,7 @@ public class Slg_Model : UIModel
                 {
                     string user = data.readUTF(false);
                     string content = data.readUTF(false);
-                    byte chanel = data.readByte();
+                    byte chanel = data.readByte_();
                     int ttReal = data.readInt();
                     string colorType = data.readUTF(false);
                     int colorInt = data.readInt();
@@ -1449,7 +1449,7 @@ public class Slg_Model : UIModel
             string content = data.readUTF(false);
             // The fields are read in the same order as in a list item, minus the count. The sound
             // plays both before and after the message is added.
-            byte chanel = data.readByte();
+            byte chanel = data.readByte_();
             int ttReal = data.readInt();
             string colorType = data.readUTF(false);
             int colorInt = data.readInt();
@@ -1573,7 +1573,7 @@ public class Slg_Model : UIModel
             if (Slg_View.selectMapUnit.unit.corpsID.Equals(corpsID))
             {
                 UnderAttackList.Clear();
-                byte icount = data.readByte();
+                byte icount = data.readByte_();
                 for (int i = 0; i < icount; i++)
                 {
                     UnderAttackListButton button = new UnderAttackListButton();
@@ -1686,7 +1686,7 @@ public class Slg_Model : UIModel
         {//更新联盟列表
             WinPercent = data.readInt();
             AllianceList.Clear();
-            byte aCount = data.readByte();
+            byte aCount = data.readByte_();
             // For example, 2 alliances gives "2/3". The count comes from the server and is not
             // capped at MAX_ALLIACE_COUNT.
             MemberCount = aCount + "/" + MAX_ALLIACE_COUNT;
@@ -1699,7 +1699,7 @@ public class Slg_Model : UIModel
             // The invitation block follows the alliance members in the same payload, so
             // AllianceMember.BytesReadMember must consume exactly one member's bytes.
             InvitationList.Clear();
-            byte iCount = data.readByte();
+            byte iCount = data.readByte_();
             for (int i = 0; i < iCount; i++)
             {
                 InvitationBox box = InvitationBox.bytesReadInvitationBox(data);
@@ -1725,11 +1725,11 @@ public class Slg_Model : UIModel
             // The tag map is rebuilt from scratch. Dictionary.Add throws if the server sends the
             // same member ID twice.
             Slg_View.corpsTags.Clear();
-            byte itemCount = data.readByte();
+            byte itemCount = data.readByte_();
             for (byte i = 0; i < itemCount; i++)
             {
                 string memberID = data.readUTF(false);
-                byte tagID = data.readByte();
+                byte tagID = data.readByte_();
                 Slg_View.corpsTags.Add(memberID, tagID);
             }
             Slg_View.RefreshAllCorpsTags();
@@ -1744,7 +1744,7 @@ public class Slg_Model : UIModel
             else
             {
                 string memberID = data.readUTF(false);
-                byte tagID = data.readByte();
+                byte tagID = data.readByte_();
                 // This is an upsert, so the same member can be updated repeatedly without the
                 // duplicate-key exception Add would throw.
                 if (Slg_View.corpsTags.ContainsKey(memberID))
@@ -1761,7 +1761,7 @@ public class Slg_Model : UIModel
         else if (id == (short)NetTag.SLG_REFRESH_ALL_ICONS)
         {
             Slg_Model.CorpsTagList.Clear();
-            byte itemCount = data.readByte();
+            byte itemCount = data.readByte_();
             for (byte i = 0; i < itemCount; i++)
             {
                 CorpsTagsBox item = CorpsTagsBox.bytesReadCorpsTagsBox(data);

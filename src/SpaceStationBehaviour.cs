@@ -10,7 +10,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TorleVan.Ability;
 using TorleVan.Net;
 
 public class SpaceStationBehaviour : MonoBehaviour

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityExtension;
-using FastBuf;
 
 /// <summary>
 /// 名字 	x 	y 	z 	r

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityExtension;
-using ResDataModel;
 
 /// <summary>
 /// Star-map root. Static fields expose the single active map and its camera.

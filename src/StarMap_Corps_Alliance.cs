@@ -11,7 +11,6 @@ using System;
 
 using UnityEngine;
 
-using UnityExtender;
 
 
 using TorleVan.Net;

@@ -7,7 +7,6 @@
  * battle checks the fleet and the star before it requests a PvE battle.
  */
 using UnityEngine;
-using UnityExtender;
 using TorleVan.Net;
 using TorleVan.UI;
 

@@ -786,7 +786,7 @@ public class StatusBar_Model : TorleVan.UI.UIModel
 	/// </summary>
 	private void HandleHonorLevelChange(short honorSid)
 	{
-		MilitaryRank militaryRank = SampleFactory.miltaryRank.get(honorSid);
+		MilitaryRank militaryRank = (MilitaryRank)SampleFactory.miltaryRank.get(honorSid);
 		if (militaryRank != null)
 		{
 			HonorIcon = militaryRank.rankIcon;

@@ -8,9 +8,7 @@
  */
 using System.Collections;
 using EZData;
-using Data;
 using TorleVan.UI;
-using TorleVan.DB;
 using UnityEngine;
 
 public class StatusBar_View : UIInterface

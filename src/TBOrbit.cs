@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using System.IO;
 using TorleVan.UI;
-using TorleVan.Controller;
 using TorleVan.Camera;
 
 

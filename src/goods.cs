@@ -108,7 +108,7 @@ public class Goods: Sample
     {
         get
         {
-            if (string.IsNullOrEmpty(_productId) && GameComponent.LOAD_PLATFORM_TYPE != Tag.PLATFORM_NONE && productIds != null)
+            if (string.IsNullOrEmpty(_productId) && GameComponent.LOAD_PLATFORM_TYPE != LoadPlatformType.None && productIds != null)
             {
                 string s = string.Format("{0}_{1}", (int)GameComponent.LOAD_PLATFORM_TYPE, (int)GameComponent.PLATFORM_TYPE);
                 if (productIds.ContainsKey(s))

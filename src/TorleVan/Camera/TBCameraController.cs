@@ -1,5 +1,3 @@
-using TorleVan.Events;
-using TorleVan.Game;
 using TorleVan.Trigger;
 using TorleVan.Utils;
 using System;

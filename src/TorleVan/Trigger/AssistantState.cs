@@ -1,5 +1,3 @@
-using TorleVan.NetWork.HHLib;
-using TorleVan.NetWork;
 using UnityEngine;
 
 namespace TorleVan.Trigger

@@ -14,6 +14,7 @@ namespace TorleVan.Utils
         OBDENEX_ANDROID,
         AR_IOS,
         AR_ANDROID,
+        ZIFANG_IOS,
     }
 
     public enum AccountType : byte

@@ -1,0 +1,32 @@
+// Stand-in for the FingerGestures manager: the global gesture event and the fingers on the screen. The host's
+// `tap <object>` calls FingerGestures.Tap(go), which does what a finger lifted over that object does.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class FingerGestures
+{
+    public delegate void GestureEventHandler(Gesture gesture);
+    public static event GestureEventHandler OnGestureEvent;
+
+    // Screen positions of the fingers down; the stand-in screen only takes whole taps, so none stay down.
+    public static readonly List<Vector2> Touches = new List<Vector2>();
+
+    // Raises the tap on every enabled TapRecognizer (their OnGesture and the handlers on their objects), sends
+    // "OnTap" to the selection, and raises OnGestureEvent.
+    public static TapGesture Tap(GameObject selection)
+    {
+        TapGesture gesture = new TapGesture(selection);
+        bool toSelection = selection != null;
+        foreach (TapRecognizer r in Object.FindObjectsOfType<TapRecognizer>())
+        {
+            if (!r.enabled) continue;
+            r.Raise(gesture);
+            if (r.gameObject == selection) toSelection = false;
+        }
+        if (toSelection)
+            selection.SendMessage("OnTap", gesture, SendMessageOptions.DontRequireReceiver);
+        if (OnGestureEvent != null)
+            OnGestureEvent(gesture);
+        return gesture;
+    }
+}
