@@ -1,5 +1,6 @@
 // The scene table: what each scene of the build holds, as the scene files would. Scene 0 ("boot") holds
-// Load and what must exist before login; "login"/"loginC" the login screen; "universe"/"universeC" the game.
+// Load and what must exist before login; "login"/"loginC" the login screen and its language list;
+// "universe"/"universeC" the game.
 // Unset inspector fields are filled by the engine stand-in after a builder runs.
 using System;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ namespace Host
             { "boot", Boot },
             { "login", Login }, { "loginC", Login },
             { "universe", Universe }, { "universeC", Universe },
+            { "tests", TestScene.Build },
         };
 
         public static bool Build(string name)
@@ -41,13 +43,17 @@ namespace Host
         static void Login()
         {
             GameObject root = Make("UI Root", null, typeof(NguiRootContext));
-            Make("LoginScreen", root, typeof(LoginScreen_View));
+            LoginScreen_View view = Make("LoginScreen", root, typeof(LoginScreen_View)).GetComponent<LoginScreen_View>();
+            UIPopupList languages = Make("LanguageList", root, typeof(UIPopupList)).GetComponent<UIPopupList>();
+            for (int i = 1; i <= 12; i++) languages.items.Add("lan" + i);
+            languages.onChange.Add(new EventDelegate(view.selectLanguage));
             Make("GoogleServiceHandle", null, typeof(GoogleServiceHandle));
             Make("popWindow", root, typeof(Warning_View));
         }
 
         static void Universe()
         {
+            Host.Universe.Build();
         }
     }
 }

@@ -64,7 +64,10 @@ namespace Host
             foreach (NguiRootContext r in OnScreen())
             {
                 List<KeyValuePair<string, string>> props = r.Context.Show(path);
-                if (props == null) continue;
+                int dot = path.LastIndexOf('.');
+                if (props == null && path != "")
+                    props = r.Context.Show(dot < 0 ? "" : path.Substring(0, dot))?.Where(p => p.Key == path.Substring(dot + 1)).ToList();
+                if (props == null || props.Count == 0) continue;
                 lines.Add("[" + r.name + "]");
                 foreach (KeyValuePair<string, string> p in props) lines.Add("  " + p.Key + " = " + p.Value);
                 if (path != "") break;

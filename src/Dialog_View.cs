@@ -34,6 +34,8 @@ public class Dialog_View : UIInterface {
 		infoVisible = animator.GetBool("visible");	
 		// Takes the camera that renders layer 8.
 		_uicamera = NGUITools.FindCameraForLayer(8);
+		// Unity never calls a lower-case start; the depth is read here, before show raises it.
+		start();
 	}
 
 	void start()

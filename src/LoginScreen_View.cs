@@ -106,6 +106,12 @@ public class LoginScreen_View : MonoBehaviour {
         CenterServerUrl.Add("CN", "center-cn.gameservice.example");
     }
 
+    // The scene is gone: later packets and player reloads (re-login in the home scene) are not ours.
+    void OnDestroy() {
+        GameTcpClient.onReciveData -= OnReciveData;
+        Client.playerLoadedEvent -= playerLoadedEvent;
+    }
+
     //GAME START
     void Start() {
         // Keeps the screen awake during the long connect and preload steps.
@@ -684,15 +690,14 @@ public class LoginScreen_View : MonoBehaviour {
         }
         // The ping used for ranking is the round-trip time plus 25 ms for each position in the
         // list, so later servers must be clearly faster to win. For example, index 2 with a 40 ms
-        // ping ranks as 40 + 2 * 25 = 90. The stored best time is the raw ping, though, so later
-        // comparisons set a penalized time against an unpenalized one.
+        // ping ranks as 40 + 2 * 25 = 90, and the best time is kept the same way.
         float pingTime = ping.time + ipIndex * SERVER_LOAD;
         Debug.Log("PingConnect[" + ping.ip + "] success:" + pingTime);
         // A negative ping time (timeout or failure) never becomes the chosen server. The IP comes
         // from the Ping object, and the port is looked up by matching that IP against the URL
         // list.
         if (ping.time >= 0 && pingTime < fastServerPingTime) {
-            fastServerPingTime = ping.time;
+            fastServerPingTime = pingTime;
             fastServerIP = ping.ip;
             fastServerPort = getPortByURL(fastServerIP);
         }

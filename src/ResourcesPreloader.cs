@@ -1,7 +1,7 @@
 /*
- * The first item of the login loading queue, run once the player's record has arrived: it reads
- * the game contents table, then loads the models of the player's ships and flagships into
- * ResourcesLoader one a frame. GetPercent reports the share done, 1 when finished.
+ * The first item of the login loading queue, run once the player's record has arrived: it loads
+ * the models of the player's ships and flagships into ResourcesLoader one a frame. GetPercent
+ * reports the share done, 1 when finished.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -23,9 +23,7 @@ public class ResourcesPreloader
             paths.Add(ship.path);
         }
         done = 0;
-        total = paths.Count + 1;
-        GameContents.initContents();
-        done++;
+        total = paths.Count;
         foreach (string path in paths)
         {
             yield return null;
@@ -36,6 +34,6 @@ public class ResourcesPreloader
 
     public static float GetPercent()
     {
-        return (float)done / total;
+        return total == 0 ? 1 : (float)done / total;
     }
 }

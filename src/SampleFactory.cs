@@ -107,6 +107,8 @@ public class SampleFactory : MonoBehaviour
         techSample.Combine(shipTech);
         techSample.Combine(ammoTech);
         techSample.Combine(flagShipTech);
+        // The player record (reply 1001) reads levels from the contents table.
+        GameContents.initContents();
 
     }
 

@@ -38,9 +38,9 @@ public class TimeEventManager
                         events.Remove(te);
                     }
                 }
-
-                yield return new WaitForSeconds(SEC);
             }
+
+            yield return new WaitForSeconds(SEC);
         }
     }
 

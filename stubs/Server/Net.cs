@@ -18,7 +18,7 @@ namespace Server
         public MsgAttribute(short id, int sub = -1) { this.id = id; this.sub = sub; }
     }
 
-    public class ServerHost
+    public partial class ServerHost
     {
         public readonly Config config;
         public readonly World world;
@@ -43,6 +43,7 @@ namespace Server
         {
             Listen(config.centrePort, false);
             Listen(config.gamePort, true);
+            StartMore();
         }
 
         void Listen(int port, bool isGame)
@@ -65,9 +66,12 @@ namespace Server
             }) { IsBackground = true }.Start();
         }
 
+        partial void StartMore();
+
         public void Stop()
         {
             foreach (TcpListener l in listeners) l.Stop();
+            listeners.Clear();
             lock (sessions) { foreach (Session s in sessions.ToArray()) s.Close(); sessions.Clear(); }
         }
 
@@ -110,6 +114,7 @@ namespace Server
         readonly NetworkStream stream;
         public readonly bool isGame;
         public PlayerState player;
+        public string lang = "", idfa = "";
         public ServerHost Server { get { return server; } }
         public World World { get { return server.world; } }
 

@@ -14,6 +14,11 @@ namespace Server
         public int gamePort { get; set; } = 18889;
         public int logPort { get; set; } = 18890;
         public string resourcesPath { get; set; } = "";
+        // Clients older than this get the forced update (1026), pointed at appUrl.
+        public string minVersion { get; set; } = "0.0";
+        public string appUrl { get; set; } = "http://localhost/app";
+        // Commanders already on the server (their names are taken).
+        public string[] commanders { get; set; } = { "Nova" };
     }
 
     public static class Program

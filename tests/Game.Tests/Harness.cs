@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Host;
 using UnityEngine;
@@ -31,12 +32,49 @@ namespace Game.Tests
             s = s ?? NewSettings();
             Engine.Reset();
             Player.player = null;
+            ResetLogin();
+            ResetGame();
             lock (Log) Log.Clear();
             Engine.Log = line => { lock (Log) Log.Add(line); };
             Engine.PersistentDataPath = Path.GetFullPath(s.persistentDataPath);
             if (prefs != null) foreach (var kv in prefs) PlayerPrefs.SetString(kv.Key, kv.Value);
             App.Start(s);
             return s;
+        }
+
+        // What the login path keeps in statics across scenes, as a fresh start has it.
+        static void ResetLogin()
+        {
+            TorleVan.Net.GameTcpClient.DisConect();
+            TorleVan.Net.Client.LOGIN_USERID = string.Empty;
+            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(LoginScreen_View).GetField("getServer", f).SetValue(null, false);
+            typeof(LoginScreen_View).GetField("fastServerIP", f).SetValue(null, null);
+            typeof(LoginScreen_View).GetField("fastServerPort", f).SetValue(null, null);
+            typeof(LoginScreen_View).GetField("fastServerPingTime", f).SetValue(null, float.MaxValue);
+        }
+
+        // What the home scene leaves in statics: the listeners of the scenes gone (the whole
+        // process would have ended with them), the prefabs cached, the login report count.
+        static void ResetGame()
+        {
+            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(TorleVan.Net.GameTcpClient).GetField("onReciveData", f).SetValue(null, null);
+            TorleVan.Net.Client.playerLoadedEvent = null;
+            foreach (string cache in new[] { "prefabs", "pool" })
+                ((System.Collections.IDictionary)typeof(TorleVan.ResourcesLoader).GetField(cache, f).GetValue(null)).Clear();
+            Login_View.LOGIN_COUNT = 0;
+        }
+
+        // Logs in as a guest (a new one, or the one saved in TMP_USER_ID) and waits for the home
+        // scene's first screen.
+        public static bool EnterGame()
+        {
+            RunUntil(() => TorleVan.Net.GameTcpClient.isConnected());
+            Screens.Press("TouristLogin");
+            RunUntil(() => PlayerPrefs.GetString(Tag.TMP_USER_ID) != "");
+            Screens.Press("LoginTmpUser");
+            return RunUntil(() => TorleVan.UI.UIManager.current != null && TorleVan.UI.UIManager.current.currentTag != TorleVan.UI.UiTag.None, 30);
         }
 
         public static bool RunUntil(Func<bool> done, float seconds = 10)

@@ -1,7 +1,8 @@
 /*
  * Runs one persistent object that pumps GameTcpClient every frame, sends heartbeats and reconnects
  * after silence. It also turns incoming messages into player data, dialogs and rewards. Awake
- * registers OnReciveData and keeps the object across scene loads, and Start launches ConnectCheck.
+ * registers OnReciveData and keeps the object across scene loads, and Start launches ConnectCheck
+ * and the time events' timer.
  * In the home scene, Update calls ping, which either sends message 3001 or, after 25 seconds
  * without a reply, goes through OnApplicationFocus to retry; retry reconnects and resends the
  * login request for LOGIN_USERID. Replies 1001 and 1100 both refresh lastPingRsp, which ping,
@@ -56,6 +57,7 @@ namespace TorleVan.Net
         void Start()
         {
             StartCoroutine(ConnectCheck());
+            StartCoroutine(TimeEventManager.timer());
         }
 
         void OnDestroy()

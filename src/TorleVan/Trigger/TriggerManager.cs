@@ -65,13 +65,13 @@ namespace TorleVan.Trigger
 		}
 		
 		/// <summary>
-		/// Only enabled triggers subscribe to their events; triggers enabled later never subscribe.
+		/// Every trigger subscribes to its events, so a group enabled later hears them too; a
+		/// disabled trigger runs no actions.
 		/// </summary>
 		public void initTriggers(){
 			if(triggers != null){
 				foreach(Trigger trigger in triggers){
-					if(trigger.IsEnable)
-						trigger.init();
+					trigger.init();
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 // Stand-in for the FingerGestures manager: the global gesture event and the fingers on the screen. The host's
-// `tap <object>` calls FingerGestures.Tap(go), which does what a finger lifted over that object does.
+// `tap <object>` calls FingerGestures.Tap(go), which does what a finger lifted over that object does; `drag` and
+// `pinch` call Drag and Pinch.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +26,30 @@ public static class FingerGestures
         }
         if (toSelection)
             selection.SendMessage("OnTap", gesture, SendMessageOptions.DontRequireReceiver);
+        if (OnGestureEvent != null)
+            OnGestureEvent(gesture);
+        return gesture;
+    }
+
+    // A one-finger drag over empty space (host `drag`): every enabled DragRecognizer hears it move by delta, then end.
+    public static DragGesture Drag(Vector2 delta)
+    {
+        DragGesture gesture = new DragGesture { State = GestureRecognitionState.InProgress, DeltaMove = delta };
+        DragRecognizer[] all = Object.FindObjectsOfType<DragRecognizer>();
+        foreach (DragRecognizer r in all) if (r.enabled) r.Raise(gesture);
+        gesture.State = GestureRecognitionState.Ended;
+        gesture.DeltaMove = Vector2.zero;
+        foreach (DragRecognizer r in all) if (r.enabled) r.Raise(gesture);
+        if (OnGestureEvent != null)
+            OnGestureEvent(gesture);
+        return gesture;
+    }
+
+    // Two fingers closing in or spreading out by delta (host `pinch`), heard by every enabled PinchRecognizer.
+    public static PinchGesture Pinch(float delta)
+    {
+        PinchGesture gesture = new PinchGesture { Delta = delta };
+        foreach (PinchRecognizer r in Object.FindObjectsOfType<PinchRecognizer>()) if (r.enabled) r.Raise(gesture);
         if (OnGestureEvent != null)
             OnGestureEvent(gesture);
         return gesture;

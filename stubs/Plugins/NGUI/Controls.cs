@@ -86,11 +86,20 @@ public class UIPopupList : UIWidgetContainer
 		{
 			if (mValue == value) return;
 			mValue = value;
-			UIPopupList prev = current;
-			current = this;
-			EventDelegate.Execute(onChange);
-			current = prev;
+			Announce();
 		}
+	}
+
+	// The list announces the value it shows when it is switched on and when it starts, before any choice.
+	void OnEnable() { Announce(); }
+	void Start() { Announce(); }
+
+	void Announce()
+	{
+		UIPopupList prev = current;
+		current = this;
+		EventDelegate.Execute(onChange);
+		current = prev;
 	}
 }
 

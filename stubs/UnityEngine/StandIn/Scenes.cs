@@ -118,7 +118,8 @@ namespace UnityEngine.StandIn
 
         // Unset fields: string "", arrays and lists empty, [Serializable] classes a new instance,
         // GameObject/Transform a blank child named after the field, a component the scope's only one of
-        // that type, else a blank child carrying a new one (whose own fields are filled in turn).
+        // that type, else a blank child carrying a new one (whose own fields are filled in turn);
+        // [HideInInspector] and LeftEmpty references stay null.
         static void FillInspectorFields(List<Component> components, List<Component> scope)
         {
             var work = new Queue<(Component, int)>();
@@ -130,12 +131,18 @@ namespace UnityEngine.StandIn
             }
         }
 
+        // Reference fields ("Class.field") the scene and prefab files leave empty (set at run time).
+        public static readonly HashSet<string> LeftEmpty = new HashSet<string>();
+
         static void FillObject(object target, Component owner, List<Component> scope, int depth, int nest, Queue<(Component, int)> work)
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) != null) continue;
                 Type ft = f.FieldType;
+                // A hidden field can't have been set in the inspector, nor one the host names as left
+                // empty: their references stay null.
+                if (typeof(Object).IsAssignableFrom(ft) && (f.IsDefined(typeof(HideInInspector), false) || LeftEmpty.Contains(f.DeclaringType.Name + "." + f.Name))) continue;
                 object value = null;
                 if (ft == typeof(string)) value = "";
                 else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);

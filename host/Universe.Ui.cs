@@ -1,0 +1,66 @@
+// The "universe" scene, UI part (what the scene file holds): the UI root with UIManager, each screen a
+// child named after its UiTag member carrying its *_View, the pop-ups, the status bar and the help
+// overlay; DUIManager (3D-anchored panels, children named after DUIManager.UiTag) and TDUIManager
+// (info panels, children named after TDUIManager.UiTag); SUIManager (floating scene labels); and the
+// references the screens' inspectors hold to objects of the space part.
+using System;
+using UnityEngine;
+using TorleVan.UI;
+
+namespace Host
+{
+    public static partial class Universe
+    {
+        static GameObject uiRoot;
+
+        static readonly (string, Type)[] screens = {
+            ("Login", typeof(Login_View)), ("MainScreen", typeof(MainScreen_View)), ("Shipyard", typeof(ShipFactory_View)),
+            ("AmmoFactory", typeof(AmmoFactory_View)), ("Formation", typeof(Formation_View)), ("GameSetting", typeof(GameSetting_View)),
+            ("Base", typeof(Base_View)), ("Tech", typeof(Evolve_View)), ("Building", typeof(Building_View)),
+            ("ColonizeShip", typeof(ColonizeShip_View)), ("TurretFactory", typeof(TurretFactory_View)), ("SideBar", typeof(SideBar_View)),
+            ("DefendEdit", typeof(DefendEdit_View)), ("Store", typeof(Store_View)), ("BattleMode", typeof(BattleMode_View)),
+            ("Battle", typeof(BattleScreen_View)), ("StarMap", typeof(StarMap_View)), ("RefineBuilding", typeof(RefineBuilding_View)),
+            ("BattleResult", typeof(BattleEnd_View)), ("ShipEdit", typeof(ShipEdit_View)), ("CommandCenter", typeof(CommandCenter_View)),
+            ("Storage", typeof(Storage_View)), ("Corps", typeof(Corps_View)), ("BattleReplay", typeof(BattleReplay_View)),
+            ("Rank", typeof(Rank_View)), ("SLG", typeof(Slg_View)), ("SLG_END", typeof(SlgEnd_View)),
+            ("POP_Warning", typeof(Banner_View)), ("POP_Msg", typeof(Warning_View)), ("POP_Input", typeof(Input_View)),
+            ("StatusBar", typeof(StatusBar_View)), ("Help", typeof(Help_View)),
+        };
+
+        static readonly (string, Type)[] dynPanels = {
+            ("MainScreen", typeof(DynMainScene_View)), ("DefendEdit", typeof(DynDefendEdit_View)), ("TurretFactory", typeof(DynTurretSetup_View)),
+            ("Battle", typeof(DynBattle_View)), ("ColonizeShip", typeof(DynPlanetScene_View)), ("BattleMode", typeof(DynGalaxy_View)),
+            ("StarMap", typeof(DynStarmap_View)), ("Formation", typeof(DynFormation_View)), ("SlgMap", typeof(UIInterface)),
+        };
+
+        static readonly (string, Type)[] infoPanels = {
+            ("PlanetInfo", typeof(PlanetInfo_View)), ("BuildingInfo", typeof(BuildingInfo_View)), ("BuildingUpgrade", typeof(BuildingUpgreade_View)),
+        };
+
+        static partial void Ui()
+        {
+            uiRoot = Make("UI Root", null, typeof(UIManager));
+            foreach ((string name, Type view) in screens) Make(name, uiRoot, view);
+            Make("POP_Dialog", uiRoot, typeof(Dialog_View)).SetActive(false);
+            GameObject dui = Make("DUI Root", null, typeof(DUIManager));
+            foreach ((string name, Type view) in dynPanels) Make(name, dui, view);
+            GameObject tdui = Make("TDUI Root", null, typeof(TDUIManager));
+            foreach ((string name, Type view) in infoPanels) Make(name, tdui, view);
+            Make("SUI Root", null, typeof(SUIManager));
+
+            // What the screens' inspectors point at in the scene.
+            uiRoot.GetComponentInChildren<Login_View>().HomePlanet = planet.transform;
+            MainScreen_View main = uiRoot.GetComponentInChildren<MainScreen_View>();
+            main.HomePlanet = planet;
+            main.playerHome = station;
+            BattleScreen_View battle = uiRoot.GetComponentInChildren<BattleScreen_View>();
+            battle.pointFireTag = Make("pointFireTag", battle.gameObject, typeof(UIPlayTween));
+            battle.playerHome = station;
+            battle.formationRoot = formationRoot;
+            Slg_View slg = uiRoot.GetComponentInChildren<Slg_View>();
+            slg.slgMapRoot = slgMap;
+            slg.mapBehaviour = slgMap.GetComponent<SlgMapBehaviour>();
+            slg.MapCamera = slgMap.GetComponentInChildren<Camera>(true);
+        }
+    }
+}
