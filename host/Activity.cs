@@ -1,5 +1,6 @@
 // Stand-in for the Android activity (com.unity3d.player.UnityPlayer.currentActivity) that the game calls
-// through JNI: it answers as the phone's activity would, by sending a message back to a scene object.
+// through JNI: it answers as the phone's activity would, by sending a message back to a scene object. Its
+// payments (Google Play billing, WeChat Pay) are never paid.
 using System;
 using UnityEngine;
 
@@ -18,6 +19,15 @@ namespace Host
                     break;
                 case "loginGoogleCenter":
                     Send("GoogleServiceHandle", "GooglePlayLoginSuccessCallBack", s.accountId + "," + s.accountName);
+                    break;
+                case "buyProduct":
+                    // Google Play billing: the purchase sheet closes unpaid, which the store plugin reports as failed.
+                    App.Print("[activity] buyProduct(" + args[0] + "): not paid");
+                    App.Post(() => { if (StoreManager.purchaseFailed != null) StoreManager.purchaseFailed("Purchase Failed"); });
+                    break;
+                case "wechatPay":
+                    // WeChat Pay closes unpaid; only the game server would report a payment (it never comes).
+                    App.Print("[activity] wechatPay: payment closed unpaid");
                     break;
                 default:
                     App.Print("[activity] " + method + "(" + string.Join(",", args ?? new object[0]) + ")");

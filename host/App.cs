@@ -1,6 +1,6 @@
 // Stands in for the Unity player: points the engine stand-in at the host's scenes, prefabs and Android
 // activity, runs frames, and carries out the typed commands (tap, press, type, show, wait, quit; drag, pinch,
-// click, look, load in TouchScreen).
+// click, look, load, select, tapat, drop in TouchScreen).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,8 +68,8 @@ namespace Host
                     case "press": Print(Screens.Press(parts[1])); break;
                     case "type": Print(Screens.Type(parts[1], parts.Length > 2 ? parts[2] : "")); break;
                     case "show": Print(Screens.Show(parts.Length > 1 ? parts[1] : "")); break;
-                    case "drag": case "pinch": case "click": case "look": case "load": Print(TouchScreen.Run(cmd, line.Substring(cmd.Length).Trim())); break;
-                    default: Print("commands: tap <object>, press <path>, type <path> <text>, show [<path>], drag <dx> <dy>, pinch <delta>, click <object>, look <object>[:<Component>], load <scene>, wait <seconds>, quit"); break;
+                    case "drag": case "pinch": case "click": case "look": case "load": case "select": case "tapat": case "drop": Print(TouchScreen.Run(cmd, line.Substring(cmd.Length).Trim())); break;
+                    default: Print("commands: tap <object>, press <path>, type <path> <text>, show [<path>], drag <dx> <dy>, pinch <delta>, click <object>, look <object>[:<Component>], load <scene>, select <list> <index>, tapat <object> <x> <y> <z>, drop <item> <surface>, wait <seconds>, quit"); break;
                 }
             }
             catch (Exception e)

@@ -9,11 +9,11 @@ using TorleVan.Camera;
 
 namespace Host
 {
-    public static class Prefabs
+    public static partial class Prefabs
     {
         static readonly Type[] building = { typeof(MeshRenderer), typeof(BoxCollider), typeof(TBOrbitAdapter), typeof(BuildingBehaviour) };
         static readonly Type[] refinery = { typeof(MeshRenderer), typeof(TBOrbitAdapter), typeof(BuildingBehaviour), typeof(RefineBehaviour) };
-        static readonly Type[] ship = { typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(ShipBehaviour) };
+        static readonly Type[] ship = { typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(ShipBehaviour) };
         static readonly Type[] sound = { typeof(AudioSource), typeof(AudioAdapter) };
         static readonly Type[] voice = { typeof(AudioSource), typeof(AudioAdapter), typeof(VoiceAdapter) };
 
@@ -44,10 +44,10 @@ namespace Host
                 table[path] = type == 23 || type == 24 ? refinery : building;
                 values[path] = go => {
                     go.GetComponent<BuildingBehaviour>().buildingType = type;
+                    go.tag = "TAG_BLD";
+                    go.GetComponent<BuildingBehaviour>().holo = Resources.Load<Material>("bld_holo");
                     Child(go, "StartPoint");
-                    TBOrbitAdapter view = go.GetComponent<TBOrbitAdapter>();
-                    view.clonePersetName = path;
-                    view.usePersetView = true;
+                    go.GetComponent<TBOrbitAdapter>().usePersetView = true;
                     Hud(go, "BindUnitInfo", DUIManager.UiTag.MainScreen, "hud_unitInfo");
                 };
             }
@@ -68,6 +68,10 @@ namespace Host
                     if (name.StartsWith("ad_")) go.GetComponent<VoiceAdapter>().voiceClip = new[] { Resources.Load<AudioClip>(name + "_1"), Resources.Load<AudioClip>(name + "_2") };
                 };
             }
+            Battle();
+            Slg();
+            Colony();
+            Ships();
         }
 
         // A panel under the DUI root that follows the object; bind names the method that fills it.

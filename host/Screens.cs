@@ -1,5 +1,5 @@
 // Stands in for the touch screen and the display: a tap on a named object goes to FingerGestures; press,
-// type and show reach the NData context of what is on screen (an open pop-up first, then the current
+// type, select and show reach the NData context of what is on screen (an open pop-up first, then the current
 // screen, then the other screens shown beside it).
 using System;
 using System.Collections.Generic;
@@ -56,6 +56,19 @@ namespace Host
             foreach (NguiRootContext r in OnScreen())
                 if (r.Context.Type(path, text)) return "typed into " + path + " on " + r.name;
             return "no field at " + path;
+        }
+
+        // Selects item index of the bound list at path (-1 clears the selection), as a tap on the item does.
+        public static string Select(string path, int index)
+        {
+            foreach (NguiRootContext r in OnScreen())
+            {
+                Collection list = r.Context.FindCollection(path, null);
+                if (list == null) continue;
+                list.SelectItem(index);
+                return "selected " + path + "." + index + " on " + r.name;
+            }
+            return "no list at " + path;
         }
 
         public static string Show(string path)

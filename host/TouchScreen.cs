@@ -1,7 +1,9 @@
 // Stands in for more of the touch screen and the display: `drag <dx> <dy>` and `pinch <delta>` (FingerGestures),
 // `click <object>` (the OnClick NGUI sends to a widget touched), `look <object>[:<Component>]` (where an object is
-// and what it carries, or a component's plain values, for an NguiRootContext its model's bound values) and
-// `load <scene>` (opens a scene, as the editor would).
+// and what it carries, or a component's plain values, for an NguiRootContext its model's bound values),
+// `load <scene>` (opens a scene, as the editor would), `select <list> <index>` (a tap on an item of a bound
+// list), `tapat <object> <x> <y> <z>` (a tap on that local point of an object) and `drop <item> <surface>` (an NGUI drag-and-drop item carried onto a surface, or an object that
+// moves with a drag, TBDragToMove, carried onto another; objects by name or parent/child path).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +25,23 @@ namespace Host
                 case "drag": FingerGestures.Drag(new Vector2(num(0), num(1))); return "dragged " + arg;
                 case "pinch": FingerGestures.Pinch(num(0)); return "pinched " + arg;
                 case "load": Application.LoadLevel(arg); return null;
+                case "select": return Screens.Select(a[0], int.Parse(a[1]));
+                case "tapat":
+                    GameObject target = Screens.Find(a[0]);
+                    if (target == null) return "no object " + a[0];
+                    FingerGestures.Tap(target, target.transform.TransformPoint(new Vector3(num(1), num(2), num(3))));
+                    return null;
+                case "drop":
+                    UIDragDropItem item = Screens.Find(a[0]) == null ? null : Screens.Find(a[0]).GetComponent<UIDragDropItem>();
+                    TBDragToMove mover = Screens.Find(a[0]) == null ? null : Screens.Find(a[0]).GetComponent<TBDragToMove>();
+                    if (item == null && mover != null && a.Length > 1 && Screens.Find(a[1]) != null)
+                    {
+                        mover.DragTo(Screens.Find(a[1]).transform.position);
+                        return "dragged " + a[0] + " onto " + a[1];
+                    }
+                    if (item == null) return "no drag item " + a[0];
+                    item.Drop(a.Length > 1 ? Screens.Find(a[1]) : null);
+                    return "dropped " + arg;
                 case "click":
                     GameObject go = Screens.Find(arg);
                     if (go == null) return "no object " + arg;

@@ -11,6 +11,9 @@ namespace Host
     {
         static partial void Helpers()
         {
+            // The chase camera's target is set by the battle at run time; filled with a blank child of the
+            // main camera itself, the camera would chase itself and fight the orbit camera.
+            UnityEngine.StandIn.Engine.LeftEmpty.Add("SU_CameraFollow.Target");
             Make("TriggerManager", null, typeof(TriggerManager));
             GameObject bgm = Make("BGMManager", null, typeof(BGMManager));
             foreach (string tag in Enum.GetNames(typeof(BGMManager.BgmTag)))

@@ -26,8 +26,20 @@ namespace Host
                 GameObject b = Make("base_" + baseTypes[i], station, typeof(BoxCollider), typeof(BuildingBaseBehaviour));
                 b.transform.localPosition = new Vector3(4 * i - 20, 0, 0);
                 b.GetComponent<BuildingBaseBehaviour>().bindType = baseTypes[i];
+                // The slot's name panel, shown once the command centre's level unlocks the slot.
+                DUIAdapter hud = b.AddComponent<DUIAdapter>();
+                hud.bindMethod = "BindBldInfo";
+                hud.root = DUIManager.UiTag.MainScreen;
+                hud.uiPerfab = (GameObject)Prefabs.Get("hud_unitInfo", typeof(GameObject));
             }
             cam.GetComponent<TBOrbit>().target = station.transform;
+            // The colony ship's port, and the point it launches toward, which faces back at the port.
+            SpaceStationBehaviour ssb = station.GetComponent<SpaceStationBehaviour>();
+            ssb.colonizeShipPort = Make("colonizeShipPort", station).transform;
+            ssb.colonizeShipPort.localPosition = new Vector3(0, 0, 15);
+            ssb.colonizePoint = Make("colonizePoint", station).transform;
+            ssb.colonizePoint.localPosition = new Vector3(3, 0, 60);
+            ssb.colonizePoint.rotation = Quaternion.LookRotation(ssb.colonizeShipPort.position - ssb.colonizePoint.position);
 
             planet = Make("HomePlanet", null, typeof(SphereCollider), typeof(TBOrbitAdapter), typeof(PlanetBehaviour));
             planet.transform.position = new Vector3(0, -60, 120);

@@ -25,6 +25,7 @@ namespace Host
             ("Rank", typeof(Rank_View)), ("SLG", typeof(Slg_View)), ("SLG_END", typeof(SlgEnd_View)),
             ("POP_Warning", typeof(Banner_View)), ("POP_Msg", typeof(Warning_View)), ("POP_Input", typeof(Input_View)),
             ("StatusBar", typeof(StatusBar_View)), ("Help", typeof(Help_View)),
+            ("hangar", typeof(UIInterface)),
         };
 
         static readonly (string, Type)[] dynPanels = {
@@ -61,6 +62,33 @@ namespace Host
             slg.slgMapRoot = slgMap;
             slg.mapBehaviour = slgMap.GetComponent<SlgMapBehaviour>();
             slg.MapCamera = slgMap.GetComponentInChildren<Camera>(true);
+            // The store's tab buttons, each named after the tab Store_View.switchStore reads from it.
+            Store_View store = uiRoot.GetComponentInChildren<Store_View>();
+            for (int i = 1; i <= 4; i++) Make(i.ToString(), store.gameObject, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(store.switchStore));
+
+            // The settings screen: menu tabs, languages and support topics are buttons named as the view
+            // parses them, the forum and e-mail buttons call the view; the volume sliders and the support
+            // text, bound to the model, call the view when they change.
+            GameSetting_View setting = uiRoot.GetComponentInChildren<GameSetting_View>();
+            setting.menuRoot = NamedButtons(setting.gameObject, "menuRoot", "1", "2", "3", "4", "5");
+            setting.languageRoot = NamedButtons(setting.gameObject, "languageRoot", "EN", "CN", "TW", "DE", "ES", "FR", "IT", "JP", "KR", "RU", "AR");
+            setting.supportTypesRoot = NamedButtons(setting.gameObject, "supportTypesRoot", "1", "2", "3", "4");
+            Make("forumButton", setting.gameObject, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(setting.GoForum));
+            Make("emailButton", setting.gameObject, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(setting.CopyEmail));
+            App.Post(() => {
+                GameSetting_Model model = (GameSetting_Model)setting.GetComponent<NguiRootContext>().Context;
+                model.MusicPercentProperty.OnChange += setting.musicPercentChange;
+                model.SoundPercentProperty.OnChange += setting.soundPercentChange;
+                model.SupportMsgProperty.OnChange += setting.OnSupportMsgChange;
+            });
+        }
+
+        // A child holding a button (with its toggle) for each name.
+        static Transform NamedButtons(GameObject parent, string name, params string[] buttons)
+        {
+            GameObject root = Make(name, parent);
+            foreach (string b in buttons) Make(b, root, typeof(UIButton), typeof(UIToggle));
+            return root.transform;
         }
     }
 }

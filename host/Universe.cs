@@ -12,11 +12,19 @@ namespace Host
             Space();
             Ui();
             Helpers();
+            Battle();
+            Slg();
+            Colony();
+            Ships();
         }
 
         static partial void Ui();
         static partial void Space();
         static partial void Helpers();
+        static partial void Battle();
+        static partial void Slg();
+        static partial void Colony();
+        static partial void Ships();
 
         static GameObject Make(string name, GameObject parent, params Type[] components)
         {

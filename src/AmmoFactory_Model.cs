@@ -600,9 +600,9 @@ public class AmmoFactory_Model : UIModel
 	}
 	/// <summary>
 	/// This fills the static ammo-info panel. AmmoDmgAdd is the next level's weapon attack minus
-	/// the current one, for example 120 - 100 = 20. If the tech exists but is at max level
-	/// (nextLevelSid 0), AmmoDmgAdd and AmmoUpCost keep their old values and are not zeroed. The
-	/// upgrade branch reads weapon.atk even when weapon was null above.
+	/// the current one, for example 120 - 100 = 20; with no tech or at max level (nextLevelSid 0)
+	/// AmmoDmgAdd and AmmoUpCost are zero. The upgrade branch reads weapon.atk even when weapon was
+	/// null above.
 	/// </summary>
 	public static void refreshAmmoInfo(Ammo ammo)
 	{
@@ -618,7 +618,7 @@ public class AmmoFactory_Model : UIModel
 		}
 		AmmoTime = Player.getRemainTime(ammo.buildTime);
 		AmmoInfo = Localization.Get(ammo.info);
-		if (Player.player.AmmoTechs.ContainsKey(ammo.techType)) {
+		if (Player.player.AmmoTechs.ContainsKey(ammo.techType) && Player.player.AmmoTechs[ammo.techType].nextLevelSid != 0) {
 			AmmoTech tech = Player.player.AmmoTechs[ammo.techType];
 			if (tech.nextLevelSid != 0) {
 				AmmoTech nextTech = SampleFactory.techSample.getInstance(tech.nextLevelSid) as AmmoTech;
@@ -1075,6 +1075,8 @@ public class AmmoFactory_Model : UIModel
                 Player.player.AmmoList.Add(ammo);
                 AmmoListButton listButton = new AmmoListButton(ammo);
                 Buildbuttons.Add(listButton);
+                // The round's production timer follows; when it ends the server is told (1058).
+                new AmmoProduceEvent().bytesRead(data);
             }
             else
             {
@@ -1097,6 +1099,18 @@ public class AmmoFactory_Model : UIModel
                 UIManager.popWarning(message);
                 // On failure the server sends the full ammo list after the message, and the client
                 // replaces its own list with it to resync.
+                Player.player.AmmoList = Player.player.bytesReadAmmoList(data);
+            }
+        }
+        else if (id == 1058) // a round's production ended: its uid, or why not and the ammo list
+        {
+            if (data.readBool())
+            {
+                data.readInt();
+            }
+            else
+            {
+                UIManager.popWarning(data.readUTF(false));
                 Player.player.AmmoList = Player.player.bytesReadAmmoList(data);
             }
         }

@@ -24,6 +24,9 @@ using TorleVan.Net;
 
 		private void ammoBuildDone ()
 		{
+			// A round unloaded meanwhile has nothing to report.
+			if (Player.player == null || Player.player.getAmmo(uid) == null)
+				return;
 			ByteBuffer bb = new ByteBuffer ();
 			bb.writeShort (MessageId.MODULE);
 			bb.writeByte_ (AMMO_PRODUCT_END);

@@ -746,8 +746,8 @@ public class BattleSceneBehaviour : MonoBehaviour
                 {
 
                     var action = (DefDestoryAction)reaction;
-                    // DEF_DESTORY also searches Attackers, the same as ATTACK_DESTORY.
-                    var shipb = findAttacker(action.buildingType, action.z, action.x, action.y, action.shipType);
+                    // A defender destroyed is looked up among the Defenders.
+                    var shipb = findDefener(action.buildingType, action.z, action.x, action.y, action.shipType);
                     if (shipb != null)
                         shipb.DestoryType = true;
                     break;

@@ -77,6 +77,8 @@ public class BattleScreen_View : UIInterface {
 	
 	private float startWaitTime;
 	
+	private IEnumerator waitForBattle;
+	
 	void Awake()
 	{
 		_pointFireTag = pointFireTag;
@@ -244,7 +246,7 @@ public class BattleScreen_View : UIInterface {
 			||DynGalaxy_View.battleMode == DynGalaxy_View.BattleMode.corpsFight
 			||DynGalaxy_View.battleMode == DynGalaxy_View.BattleMode.exercise )
 			{
-			if(BattleSceneBehaviour.record != null){
+			if(BattleSceneBehaviour.record != null && BattleEnd_Model.Report != null){
 				ByteBuffer buff = new ByteBuffer();
 				buff.writeShort(3020);
 				buff.writeByte_(1);
@@ -467,7 +469,8 @@ public class BattleScreen_View : UIInterface {
 	private void readyForBattle()
 	{
 		startWaitTime = Time.realtimeSinceStartup;
-		StartCoroutine(waiteForBattle());
+		waitForBattle = waiteForBattle();
+		StartCoroutine(waitForBattle);
 	}
 	
 	private IEnumerator waiteForBattle(){
@@ -532,7 +535,7 @@ public class BattleScreen_View : UIInterface {
 		
 		// Stops any still running wait loop so it cannot call SailFleet or back() after the battle
 		// has started.
-		StopCoroutine(waiteForBattle());
+		StopCoroutine(waitForBattle);
 		
 		BGMManager.switchBGM(BGMManager.BgmTag.battleReadyBGM);
 		
@@ -624,8 +627,8 @@ public class BattleScreen_View : UIInterface {
 			
 			UISprite sprite = child.GetComponent<UISprite>();
 			
-			// Adds a listener on each call, so calling this more than once stacks useAmmo handlers
-			// on the same button.
+			// EventDelegate.Add skips a callback the list already holds, so each battle start leaves
+			// one useAmmo handler on the button.
 			EventDelegate.Add(poser.GetComponent<UIButton>().onClick,useAmmo);
 			
 			if(i < ammoCount)

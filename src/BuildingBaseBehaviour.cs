@@ -43,9 +43,9 @@ public class BuildingBaseBehaviour : MonoBehaviour
     //添加事件响应，取消、开始建造不能显示建筑和UI。
     void HandleBuildCancelEvent(byte bldType, Building bld)
     {
-        if (bldType == bindType)
+        if (bldType == bindType && bld == null)
         {
-            // A cancelled build brings the empty slot and its UI back.
+            // A cancelled first build (no building left) brings the empty slot and its UI back.
             gameObject.SetActive(true);
             showBaseDui(true);
         }
@@ -205,7 +205,7 @@ public class BuildingBaseBehaviour : MonoBehaviour
 
     /// <summary>
     /// The spawned building takes this slot's position, rotation and parent; the slot is then
-    /// destroyed.
+    /// switched off, to come back if the first build is cancelled.
     /// </summary>
     public void buildBuilding(Building building)
     {
@@ -240,6 +240,5 @@ public class BuildingBaseBehaviour : MonoBehaviour
             buildingInfo.IsVisiable = false;
         }
         gameObject.SetActive(false);
-        Destroy(gameObject);
     }
 }

@@ -100,7 +100,7 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
         {
             nameLabel.text = Localization.Get(building.name);
         }
-        if (levelLabel != null)
+        if (building != null && levelLabel != null)
         {
             levelLabel.text = "LV-" + building.level.ToString();
         }

@@ -369,7 +369,7 @@ public class Building_Model : TorleVan.UI.UIModel {
 				short bldSid = data.readShort ();
 				Building building = SampleFactory.buildingSample.getInstance (bldSid) as Building;
 				building.bytesRead (data);
-				if (building.type == Building_Model.CurrentBuilding.type) {
+				if (Building_Model.CurrentBuilding != null && building.type == Building_Model.CurrentBuilding.type) {
 					Building_Model.CurrentBuilding = building;
 					if (Building_Model.UpNow == 3) {
 						Building_Model.UpNow = 1;
@@ -494,7 +494,7 @@ public class Building_Model : TorleVan.UI.UIModel {
 				short bldSid = data.readShort ();
 				RefineBuilding building = SampleFactory.buildingSample.getInstance (bldSid) as RefineBuilding;
 				building.bytesRead (data);
-				if (building.type == Building_Model.CurrentBuilding.type) {
+				if (Building_Model.CurrentBuilding != null && building.type == Building_Model.CurrentBuilding.type) {
 					Building_Model.CurrentBuilding = building;
 					if (Building_Model.UpNow == 3) {
 						Building_Model.UpNow = 1;
@@ -530,8 +530,9 @@ public class Building_Model : TorleVan.UI.UIModel {
 			Player.player.Fleets = Player.player.bytesReadFleets(data);
 		} else if (id == 1050) {
 			// Applies these fleets to the station shown by ColonizeShipBehaviour.current, not to
-			// one looked up by uid.
-			ColonizeShipBehaviour.current.colonizeStation.bytesReadFleets(data);
+			// one looked up by uid; with no colony ship shown there is none to apply them to.
+			if (ColonizeShipBehaviour.current != null)
+				ColonizeShipBehaviour.current.colonizeStation.bytesReadFleets(data);
 		} else if (id == 1062) {
 			// Six fields in fixed order; UseFlagShipType is a single byte between the flag ship
 			// list and the flag techs.

@@ -39,9 +39,8 @@ public class CenterBuilding:Building
         // last.
         METALCAP_MAX = metalCap;
         CRYSTALCAP_MAX = crystalCap;
-        // The cast and lookup run before the nextLevelSid check, and next is dereferenced below
-        // even when nextLevelSid is 0.
-        CenterBuilding next = (CenterBuilding)SampleFactory.buildingSample.get(nextLevelSid);
+        // At the top level (nextLevelSid 0) this level stands in for the next one.
+        CenterBuilding next = (CenterBuilding)(SampleFactory.buildingSample.get(nextLevelSid) ?? this);
         if (nextLevelSid != 0)
         {
             METALCAP_MAX += next.metalCap;

@@ -67,6 +67,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 		normalShader = Shader.Find ("Mobile/Bumped Specular");
 		buildShader = Shader.Find ("Mobile/Particles/Additive");
 		bases = gameObject.GetComponentsInChildren<TurretBaseBehaviour>();
+		buildingBases = gameObject.GetComponentsInChildren<BuildingBaseBehaviour>();
 		airWay = GetComponent<Airway>();
 		
 		colliders = gameObject.GetComponentsInChildren<Collider>();

@@ -286,7 +286,7 @@ public class ColonizeShip_Model : TorleVan.UI.UIModel
             // startIndex is the key of the refinery in the current ship's buildings; its stored
             // output is set to zero after collection.
             RefineBuilding refine = (RefineBuilding)colonizeShip.colonizeStation.buildings[startIndex];
-            refine.resCount = 0;
+            refine.ResCount = 0;
         }
         else if (id == 1111)//收取残骸
         {

@@ -172,7 +172,7 @@ public class MapUnit
         }
         else
         {
-            return Player.player.corps.isLeader() && this.masterCorpsID.Equals(this.masterCorpsID);
+            return Player.player.corps.isLeader() && this.masterCorpsID.Equals(Player.player.CorpsId);
         }
     }
 

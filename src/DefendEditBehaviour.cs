@@ -424,6 +424,7 @@ public class DefendEditBehaviour : MonoBehaviour {
                 newUnit.formationUnit = formationUnit;
                 
                 ShipUnits.Add(formationUnit.uid, newUnit);
+                sendAddShip(formationUnit);
 
                 refreshNowPopnum();
             } else if (DefendEdit_Model.lastSelected.buttonClass == DefendUnitType.building) {
@@ -464,6 +465,7 @@ public class DefendEditBehaviour : MonoBehaviour {
 
                 // Throws if a building of this type is already in the map.
                 BuildUnits.Add(building.type, buildingBehaviour);
+                sendAddBuilding(building.type, building.position);
             }
 
         } else if (DefendEdit_Model.EditModeIndex == 3) {
@@ -475,6 +477,8 @@ public class DefendEditBehaviour : MonoBehaviour {
             BuildingBehaviour buildingBehaviour = selectUnit.GetComponent<BuildingBehaviour>();
             if (shipBehaviour != null) {
                 shipBehaviour.playJumpInEffect(shipBehaviour.transform.position, gesture.Hit.point);
+                shipBehaviour.formationUnit.Position = transform.parent.InverseTransformPoint(gesture.Hit.point);
+                sendRefreshShip(shipBehaviour.formationUnit);
 
             } else if (buildingBehaviour != null) {
                 buildingBehaviour.playJumpInEffect(buildingBehaviour.transform.position, gesture.Hit.point);

@@ -62,6 +62,7 @@ public class DefendEdit_Model : UIModel {
 		DefendEditBehaviour.popnumChange += refreshDefendPopnum;
 		shipButtons.OnSelectionChange += OnSelectionChange;
 		Player.player.colonizeStationListChange += colonizeStationListChange;
+		Player.player.shipsChange += shipsChange;
 	}
 
 	public static Property<bool> CanDelProperty

@@ -138,12 +138,12 @@ public class FormationBehaviour : MonoBehaviour, IComparable<FormationBehaviour>
 
 
     /// <summary>
-    /// Ignores taps unless the main orbit camera targets this transform. A tap on an object tagged
-    /// UNIT becomes the shared lastSelect.
+    /// Ignores taps unless the main orbit camera targets this transform or one of its layers. A tap
+    /// on an object tagged UNIT becomes the shared lastSelect.
     /// </summary>
     void OnTap(TapGesture gesture)
     {
-        if (TBOrbit.mainOrbit.Target != this.transform)
+        if (TBOrbit.mainOrbit.Target != this.transform && (TBOrbit.mainOrbit.Target == null || TBOrbit.mainOrbit.Target.parent != this.transform))
             return;
 
         // if slection is a unit . turn to selection state

@@ -637,6 +637,8 @@ public class Formation_Model : UIModel
 	/// </summary>
 	public void AddShipToFormation()
 	{
+		// Edits not saved yet go first, so the server fills the layout on screen.
+		SaveTo();
 		TorleVan.Net.ByteBuffer outData = new TorleVan.Net.ByteBuffer();
         outData.writeShort(3003);
 		
@@ -654,6 +656,7 @@ public class Formation_Model : UIModel
 	/// </summary>
 	public void BuyShipNow()
 	{
+		SaveTo();
 		TorleVan.Net.ByteBuffer outData = new TorleVan.Net.ByteBuffer();
         outData.writeShort(3003);
 		
@@ -1050,8 +1053,20 @@ public class Formation_Model : UIModel
 		refreshPopnumInfo();
 	}
 	
+	/// <summary>
+	/// FORMATION_DONE_REQ: the current formation's layout and name, as Formation.bytesWrite writes
+	/// them; the server answers 1006.
+	/// </summary>
 	public void SaveTo()
 	{
+		if (FormationBehaviour.current == null || FormationBehaviour.current.formation == null) {
+			return;
+		}
+		TorleVan.Net.ByteBuffer outData = new TorleVan.Net.ByteBuffer();
+		outData.writeShort(3003);
+		outData.writeByte_(2);
+		FormationBehaviour.current.formation.bytesWrite(outData);
+		TorleVan.Net.GameTcpClient.Send(outData);
 	}
 	
 	public void removeUnit()
@@ -1184,7 +1199,8 @@ public class Formation_Model : UIModel
 	}
 	
 	/// <summary>
-	/// Name is saved before done() so the finished formation carries the edited fleet name.
+	/// Name is saved before done() so the finished formation carries the edited fleet name, and the
+	/// edits go to the server.
 	/// </summary>
 	public void Done()
 	{
@@ -1192,7 +1208,7 @@ public class Formation_Model : UIModel
 			return ;
 		}
 		FormationBehaviour.current.saveFormationName(FleetName);
-		
+		SaveTo();
 		
 		FormationBehaviour.current.done();
 	}

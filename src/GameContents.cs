@@ -21,6 +21,9 @@ public class GameContents
 
     public static int[] scvCost = new int[] { 0, 500, 1000, 2000};
 
+    // Coins a global chat message costs.
+    public static int chatCost = 10;
+
     public static int[] evolveLevel = new int[]{10, 20, 40, 80, 100};
     #region 公用接口
 

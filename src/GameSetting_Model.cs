@@ -561,6 +561,8 @@ public class GameSetting_Model : UIModel
 				}
 				refreshAchievement( Player.player.Achievments[sid] );
 			}
+			refreshAchieveNewTag();
+			MainScreen_Model.refreshComanderAlert();
 		}
 		else if( id == 1096 )
 		{
@@ -599,6 +601,7 @@ public class GameSetting_Model : UIModel
 			Player.player.incrMail( mail );
 			Mails.Add( new MailBanner( mail ) );
 			refreshNewMailState();
+			MainScreen_Model.refreshComanderAlert();
 		}
 		else if( id == 1063 )
 		{
@@ -609,8 +612,9 @@ public class GameSetting_Model : UIModel
 			else
 			{
 				// When the flag is false the whole mail list is reread from the packet instead of
-				// a coin total.
+				// a coin total, and the rows are rebuilt from it.
 				Player.player.Mails = Player.player.bytesReadMails( data );
+				refreshMails();
 			}
 		}
 		else if( id == 1150 )
@@ -678,19 +682,15 @@ public class GameSetting_Model : UIModel
 		__buttons.Add( new AchieveData( achievment ) );
 	}
 
-	/// <summary>
-	/// removeAchievment deletes sid from Player.player.Achievments first, so the later ContainsKey
-	/// check is false right after and the Google Play unlock call does not run here.
-	/// </summary>
 	private void removeMission( short sid )
 	{
-		removeAchievment( sid );
 		if( GameComponent.PLATFORM_TYPE == AccountType.googlePlay && Player.player.Achievments.ContainsKey( sid ) && !string.IsNullOrEmpty( Player.player.Achievments[sid].googlePlayID ) )
 		{
 			AndroidJavaClass jc = new AndroidJavaClass( "com.unity3d.player.UnityPlayer" );
 			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>( "currentActivity" );
 			jo.Call( "unlockAchievement", Player.player.Achievments[sid].googlePlayID );
 		}
+		removeAchievment( sid );
 	}
 
 	private void removeAchievment( short sid )

@@ -168,8 +168,8 @@ public class GameSetting_View : UIInterface
 		
 		Localization.language = UIButton.current.name;
 		
-		// The language is stored and sent before the player confirms; cancelling only restores it
-		// locally.
+		// The language is stored and sent before the player confirms; cancelling stores and sends
+		// the previous one again.
 		sendServerLanguage();
 		
 		// Confirming quits the application so the new language takes effect on the next start.
@@ -207,6 +207,8 @@ public class GameSetting_View : UIInterface
 		lastSelectedLanguage.GetComponentInChildren<UIToggle>().value = true;
 		
 		Localization.language = lastSelectedLanguage.name;
+		
+		sendServerLanguage();
 	}
 	
 	void restart()

@@ -15,13 +15,13 @@ public class HangarBuilding:Building
         buildLocation = 1;
     }
     /// <summary>
-    /// CAP_MAX is a shared static value overwritten on every call. next is dereferenced even when
-    /// nextLevelSid is 0.
+    /// CAP_MAX is a shared static value overwritten on every call. At the top level (nextLevelSid 0)
+    /// this level stands in for the next one.
     /// </summary>
     public override List<BuildingInfo> getInfo()
     {
         CAP_MAX = storePop;
-        HangarBuilding next = (HangarBuilding)SampleFactory.buildingSample.get(nextLevelSid);
+        HangarBuilding next = (HangarBuilding)(SampleFactory.buildingSample.get(nextLevelSid) ?? this);
 
         if (nextLevelSid != 0)
         {

@@ -17,7 +17,7 @@ public class MainScreen_Model : UIModel
 
 	private AwardSevenday awardEvent;
 
-	private bool isFirstGlobalChat;
+	private bool isFirstGlobalChat = true;
 
 	private bool isGetToday;
 
@@ -655,6 +655,7 @@ public class MainScreen_Model : UIModel
 		// more subscriber.
 		GameTcpClient.onReciveData += this.OnReciveData;
 		this.ShowChatButton = true;
+		MainScreen_Model.ChatCost = GameContents.chatCost;
 		if (Player.player != null)
 		{
 			// The SCV sale shows only from level 3 onward and only before the first purchase.
@@ -1321,6 +1322,11 @@ public class MainScreen_Model : UIModel
 				else
 				{
 					this.ShowGiftIcon = true;
+					// A new commander gets this before the main screen is first shown, which builds the slots.
+					if (this.GiftList.Count == 0)
+					{
+						this.initLoginGift();
+					}
 					this.refreshLoginGift(data.readByte_(), data.readBool());
 					// Only the first event packet is kept. Later 1187 packets are not fully read.
 					if (this.awardEvent == null)

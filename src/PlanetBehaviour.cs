@@ -163,7 +163,7 @@ public class PlanetBehaviour : MonoBehaviour
     {
         if (shipStation != null)
         {
-            // A new ship is loaded only when none exists or the station's model path has changed.
+            // A new ship is loaded when none exists, or it shows another station or model path.
             if (playerColonialShip == null)
             {
                 shipStation.setRefineDredgerVisiable(true);
@@ -172,7 +172,7 @@ public class PlanetBehaviour : MonoBehaviour
 
                 colonizePath = shipStation.getPath();
             }
-            else if (!shipStation.getPath().Equals(colonizePath))
+            else if (!shipStation.getPath().Equals(colonizePath) || playerColonialShip.colonizeStation != shipStation)
             {
                 GameObject.Destroy(playerColonialShip.gameObject);
                 playerColonialShip = null;

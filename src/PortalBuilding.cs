@@ -25,7 +25,7 @@ public class PortalBuilding : Building
     public override List<BuildingInfo> getInfo()
     {
         POP_MAX = this.popNum;
-        PortalBuilding data = (PortalBuilding)SampleFactory.buildingSample.get(nextLevelSid);
+        PortalBuilding data = (PortalBuilding)(SampleFactory.buildingSample.get(nextLevelSid) ?? this);
         if (nextLevelSid != 0)
         {
             POP_MAX += data.popNum;

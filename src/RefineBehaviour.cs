@@ -396,11 +396,13 @@ public class RefineBehaviour : MonoBehaviour {
 
     void buidOverEvent(Building bld) {
         if (bldBehaviour == null) { return; }
-        // Only a finished building of this refinery's type replaces the refine object and rebuilds
-        // its dredgers.
+        // Only a finished building of this refinery's type replaces the refine object, listens to
+        // it and rebuilds its dredgers.
         if (bld.type == refine.type) {
             Debug.Log("----refreshDredgers---" + bld.type);
             refine = (RefineBuilding)bld;
+            refine.speedUpChange += speedUpChange;
+            refine.resCountChange += HandleResCountChange;
             refreshDredgers();
         }
     }

@@ -334,7 +334,7 @@ public class RefineBuilding : Building
     {
         List<BuildingInfo> infos = new List<BuildingInfo>();
 
-        RefineBuilding data = (RefineBuilding)SampleFactory.buildingSample.get(nextLevelSid);
+        RefineBuilding data = (RefineBuilding)(SampleFactory.buildingSample.get(nextLevelSid) ?? this);
 
         CAP_MAX = this.resourceCap;
         if (nextLevelSid != 0)

@@ -170,13 +170,15 @@ public class RefineBuilding_Model : UIModel
             }
             else
             {
+                // The builder robot Up sent out comes back.
+                Player.player.backSCV();
                 UIManager.popWarning(data.readUTF(false));
             }
         }
         else if (id == 1134)
         {
             // Completed refine; the new ship replaces the old one in the home station's building
-            // of the given type.
+            // of the given type, and the old one's upgrade timer stops.
             if (data.readBool())
             {
                 SoundKit.playSound("button_finish");
@@ -188,6 +190,9 @@ public class RefineBuilding_Model : UIModel
                 ship.bytesRead(data);
                 ColonizeStation station = Player.player.getColonizeStationByState(ColonizeStation.State.DEFEND_HOME);
                 RefineBuilding building = (RefineBuilding)station.buildings[type];
+                RefineShip old = building.getRefineShip(ship.uid);
+                if (old != null)
+                    TimeEventManager.removeTimeEvent(old.upEvent);
                 building.replaceRefineShip(ship);
 
                 RefineShipBox refineShipBox = getRefineShipBox(ship.uid);

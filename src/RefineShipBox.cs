@@ -261,8 +261,8 @@ public class RefineShipBox : EZData.Context
 	}
 
 	/// <summary>
-	/// Meant to be polled while an upgrade runs. Once the event reports it is over, it is
-	/// unregistered and dropped so later refresh() calls see no upgrade.
+	/// Meant to be polled while an upgrade runs. Once the event reports it is over, it is dropped
+	/// so later refresh() calls see no upgrade; the timer still runs its end action.
 	/// </summary>
 	public void refreshUpProgress()
 	{
@@ -276,7 +276,6 @@ public class RefineShipBox : EZData.Context
 			} else {
 				//升级完成
 				InUpgrade = false;
-				TimeEventManager.removeTimeEvent (ship.upEvent);
 				ship.upEvent = null;
 			}
 		} 

@@ -99,9 +99,9 @@ public class ShipEdit_Model : UIModel
 	}
 	
 	/// <summary>
-	/// Written from three places: refreshUpgradeInfo from the sample's upgradeEvent, the
-	/// once-a-second loop in refreshUpgradeState from the station's colonizeUpgradeEvent, and the
-	/// server replies. The last writer wins until the next tick.
+	/// Written from three places: refreshUpgradeInfo and the once-a-second loop in
+	/// refreshUpgradeState from the station's colonizeUpgradeEvent, and the server replies. The last
+	/// writer wins until the next tick.
 	/// </summary>
 	private readonly EZData.Property<Boolean> _privateInUpgradeProperty = new EZData.Property<Boolean>();
 	public EZData.Property<Boolean> InUpgradeProperty { get { return _privateInUpgradeProperty; } }
@@ -673,13 +673,14 @@ public class ShipEdit_Model : UIModel
 		}
 		if(id == 1078)
 		{
-			// Success clears the station's colonizeUpgradeEvent. The next coroutine tick then
-			// finds no event and sets InUpgrade false for that ship when it is on screen.
+			// Success stops and clears the station's colonizeUpgradeEvent. The next coroutine tick
+			// then finds no event and sets InUpgrade false for that ship when it is on screen.
 			if(data.readBool())
 			{
                 Player.player.backSCV();//减少建造车数量
 				int colonizeUID = data.readInt();
 				ColonizeStation colonizeS = Player.player.getColonizeStationByUID(colonizeUID);
+				TimeEventManager.removeTimeEvent(colonizeS.colonizeUpgradeEvent);
 				colonizeS.colonizeUpgradeEvent = null;
 				Player.player.Metal =  data.readInt();
 		        Player.player.Crystal = data.readInt();
@@ -799,7 +800,8 @@ public class ShipEdit_Model : UIModel
     /// <summary>
     /// Refreshes the output totals and the upgrade preview, then copies the name, level, life
     /// truncated to an int, the base count as the length of unlockAmmList, and the population
-    /// figures from the shown station.
+    /// figures from the shown station, and lists its installed turrets and which of the ship's
+    /// bases are locked.
     /// </summary>
     public void refreshColonizeshipInfo()
     {
@@ -816,6 +818,12 @@ public class ShipEdit_Model : UIModel
         ShipBaseCount = cs.unlockAmmList.Length;
         ShipPop = cs.PopNum ;
         ShipEnergy = cs.FortPopNum ;
+        InstallTurrets.Clear();
+        foreach (Fort fort in cs.forts.Values)
+            InstallTurrets.Add(new TurretItem(fort));
+        UnlockBases.Clear();
+        foreach (TurretBaseBehaviour tb in ColonizeShipBehaviour.current.bases)
+            UnlockBases.Add(new TurretBaseBox(!cs.checkTurretUnlock(tb.Index)));
     }
     void refreshUpgradeInfo()
     {
@@ -831,7 +839,7 @@ public class ShipEdit_Model : UIModel
         CanUpgrade = curCS.nextLevelSid != 0;
         if(CanUpgrade)
         {
-            InUpgrade = curCS.upgradeEvent != null;
+            InUpgrade = ColonizeShipBehaviour.current.colonizeStation.colonizeUpgradeEvent != null;
             if(!InUpgrade)
             {
                 ColonizeStation nextCS = (SampleFactory.colonizeStation.get(curCS.nextLevelSid)) as ColonizeStation;
@@ -921,8 +929,8 @@ public class ShipEdit_Model : UIModel
 	}
 	/// <summary>
 	/// Compares coins against the CoinCost last computed by the coroutine. On success it removes
-	/// the local timer event and clears upgradeEvent before sending, so the local countdown stops
-	/// without waiting for the reply.
+	/// the local timer event and clears colonizeUpgradeEvent before sending, so the local countdown
+	/// stops without waiting for the reply.
 	/// </summary>
 	public void FinishNow()
 	{
@@ -931,8 +939,8 @@ public class ShipEdit_Model : UIModel
 			UIManager.popDialog("not_enough_ucoin",null,StatusBar_Model.toStore);
 			return;
 		}
-        TimeEventManager.removeTimeEvent(ColonizeShipBehaviour.current.colonizeStation.upgradeEvent);
-        ColonizeShipBehaviour.current.colonizeStation.upgradeEvent = null;
+        TimeEventManager.removeTimeEvent(ColonizeShipBehaviour.current.colonizeStation.colonizeUpgradeEvent);
+        ColonizeShipBehaviour.current.colonizeStation.colonizeUpgradeEvent = null;
 		sendFinish(ColonizeShipBehaviour.current.colonizeStation.uid);
 	
 	}

@@ -140,9 +140,11 @@ public class ShipFactoryPipeline
 
     public void removeShipBuildData(ShipBuildData button)
     {
-        // Unknown entries are ignored, so removing twice raises the event only once.
+        // Unknown entries are ignored, so removing twice raises the event only once. When the head
+        // goes, the next entry's clock starts now.
         if (buildbuttons.Contains(button))
         {
+            if (buildbuttons.IndexOf(button) == 0 && buildbuttons.Count > 1) buildbuttons[1].CurrentStartTime = Time.realtimeSinceStartup;
             if (removeBuildDataEvent != null)
             {
                 removeBuildDataEvent(index, button);

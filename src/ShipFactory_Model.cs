@@ -604,10 +604,10 @@ using TorleVan.Net;
                                         if (Player.player.ShipTechs.ContainsKey(ship.type))
                                         {
                                                 ShipTech st = Player.player.ShipTechs[ship.type];
-                                                // Gains and costs only apply below Tech.MAX_LEVEL.
-                                                // At max level the upgrade panel is hidden and the
-                                                // gains are set to zero.
-                                                if (st.level < Tech.MAX_LEVEL)
+                                                // Gains and costs only apply below Tech.MAX_LEVEL
+                                                // while a next level exists. At the top the upgrade
+                                                // panel is hidden and the gains are set to zero.
+                                                if (st.level < Tech.MAX_LEVEL && st.nextLevelSid != 0)
                                                 {
                                                         IsShowUpgrade = true;
                                                         ShipTech nst = SampleFactory.techSample.getInstance(st.nextLevelSid) as ShipTech;

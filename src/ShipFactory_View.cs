@@ -96,9 +96,7 @@ public class ShipFactory_View : UIInterface
             currentUpTech = value;
             if (currentUpTech != null)
             {
-                // Assumes techSid exists in techSample and is a Tech; otherwise tch is null and
-                // the next line throws.
-                Tech tch = SampleFactory.techSample[currentUpTech.techSid] as Tech;
+                Tech tch = SampleFactory.techSample.get(currentUpTech.techSid) as Tech;
                 ShipFactory_Model.UpNextLevel = tch.level;
             }
         }

@@ -218,6 +218,10 @@ public class SlgEnd_Model : TorleVan.UI.UIModel
     {
         switch (id)
         {
+            case 1211:// a new season's result: its award can be claimed again
+                isSend = false;
+                IsGet = false;
+                break;
             case 1212:// 领取奖励
                 // The server sends the new merit total, and it replaces the player's value rather
                 // than being added to it.
@@ -230,7 +234,7 @@ public class SlgEnd_Model : TorleVan.UI.UIModel
 
     /// <summary>
     /// Tells the server the panel closed (command 3022, sub-code 8). The isSend flag makes later
-    /// calls on the same model do nothing, so the message goes out at most once.
+    /// calls on the same model do nothing, so the message goes out at most once a season.
     /// </summary>
     public void close()
     {

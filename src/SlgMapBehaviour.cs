@@ -616,7 +616,7 @@ public class SlgMapBehaviour : MonoBehaviour
           string startCorpsID = data.readUTF(false);
           string endCorpsID = data.readUTF(false);
           bool stringType = data.readBool();
-          byte changeCount = data.readByte_();
+          sbyte changeCount = data.readByte();
 
           Debug.Log("星弦的更新 startCorpsID=" + startCorpsID + ",endCorpsID=" + endCorpsID + ",stringType=" +
             stringType + ",changeCount=" + changeCount);
@@ -625,7 +625,7 @@ public class SlgMapBehaviour : MonoBehaviour
           {
             // The name has to match the one built by StarStringBehaviour.initName for deleteString
             // to find it.
-            string deletName = (stringType == true ? "1" : "0") + ("_") + (startCorpsID) + ("-") + (endCorpsID);
+            string deletName = (stringType == true ? "0" : "1") + ("_") + (startCorpsID) + ("-") + (endCorpsID);
             stringsRoot.deleteString(deletName, (byte)Mathf.Abs(changeCount));
           }
           else

@@ -43,7 +43,7 @@ public class SlgNebulaBehaviour : MonoBehaviour
     char[] nebulaTypeID = nebulaType.ToCharArray();
     byte[] nebIDs = new byte[4];
     //变化角度
-    if (nebulaTypeID.Length < nebIDs.Length)
+    if (nebulaTypeID.Length < nebIDs.Length + 1)
     {
       Debug.LogError("nebulaType erro:" + nebulaType);
       return;

@@ -1392,9 +1392,9 @@ public class Slg_Model : UIModel
         //能量刷新
         if (id == (short)NetTag.SLG_ENERGY_REFRESH)
         {
-            // The energy value is a single byte, 0 to 255. The rest of the payload is timer data
-            // for the recovery event.
-            Energy = data.readByte ();
+            // The energy value is a single byte; through the player it also moves the energy bar. The
+            // rest of the payload is timer data for the recovery event.
+            Player.player.SlgEnergy = data.readByte ();
             // One event object is reused across refreshes, so refreshEnergyRecover always reads
             // the latest timer.
             if (energyRefreshEvent != null)
@@ -1430,7 +1430,7 @@ public class Slg_Model : UIModel
                     int colorInt = data.readInt();
                     string flag = data.readUTF(false);
 
-                    SlgChatMsg msg = new SlgChatMsg(user, colorType, content, chanel, ttReal, colorInt, flag);
+                    SlgChatMsg msg = new SlgChatMsg(user, colorType, flag, chanel, colorInt, ttReal, content);
                     list.Add(msg);
                 }
                 // Sorting uses SlgChatMsg's own comparison, so it must implement IComparable. The
@@ -1455,7 +1455,7 @@ public class Slg_Model : UIModel
             int colorInt = data.readInt();
             string flag = data.readUTF(false);
 
-            SlgChatMsg msg = new SlgChatMsg(user, colorType, content, chanel, ttReal, colorInt, flag);
+            SlgChatMsg msg = new SlgChatMsg(user, colorType, flag, chanel, colorInt, ttReal, content);
             ChatList.Add(msg);
             SoundKit.playSound("newMsg");
         }

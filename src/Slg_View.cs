@@ -652,12 +652,11 @@ public class Slg_View : UIInterface
 
     public void startRefreshAttackBox()
     {
-        StartCoroutine(refreshAttackBox());
+        StartCoroutine("refreshAttackBox");
     }
 
     /// <summary>
-    /// Polls once a second while StarStatus is 2 and stops itself otherwise. StopAllCoroutines also
-    /// ends the energy coroutine.
+    /// Polls once a second while StarStatus is 2 and stops itself otherwise.
     /// </summary>
     IEnumerator refreshAttackBox()
     {
@@ -679,7 +678,7 @@ public class Slg_View : UIInterface
 
     public void stopRefreshAttackBox()
     {
-        StopAllCoroutines();
+        StopCoroutine("refreshAttackBox");
     }
 
     private static bool UnderAttackBoxTmpHide = false;

@@ -211,7 +211,7 @@ public class InvitationBox : EZData.Context
         {
             string str = Localization.Get("slg_alliance_check");
             str = str.Replace("#allianceName#", AllianceName);
-            TorleVan.UI.UIManager.popDialog(str, new Dialog_View.DialogCancel(sendAccept), new Dialog_View.DialogAction(sendAccept));
+            TorleVan.UI.UIManager.popDialog(str, new Dialog_View.DialogCancel(sendRefuse), new Dialog_View.DialogAction(sendAccept));
         }
     }
     /// <summary>

@@ -807,8 +807,9 @@ public class StatusBar_Model : TorleVan.UI.UIModel
 
 	/// <summary>
 	/// The first check holds only while the view has no center building yet: it fills energy to cap
-	/// and starts the view's energy increase. Any center building then refreshes the resource
-	/// fractions and refills energy; a store building only refreshes the resource fractions.
+	/// and starts the view's energy increase. Any center building then becomes the one the energy
+	/// increase reads, refreshes the resource fractions and refills energy; a store building only
+	/// refreshes the resource fractions.
 	/// </summary>
 	private void HandleBuildOverEvent(Building newBld)
 	{
@@ -819,6 +820,7 @@ public class StatusBar_Model : TorleVan.UI.UIModel
 		}
 		if (newBld is CenterBuilding)
 		{
+			view.centerBuilding = (CenterBuilding)newBld;
 			refreshResPercent();
 			Player.player.Energy = Player.player.getEnergyCap();
 			refreshEnergyPercent();
@@ -1110,7 +1112,7 @@ public class StatusBar_Model : TorleVan.UI.UIModel
 		{
 			return;
 		}
-		Store_Model.CurrentIndex = 2;
+		Store_Model.CurrentIndex = 3;
 		TorleVan.UI.UIManager.switchTo(TorleVan.UI.UiTag.Store);
 	}
 

@@ -30,7 +30,7 @@ public class StoreBuilding : Building
         METALCAP_MAX = metalCap;
         CRYSTALCAP_MAX = crystalCap;
 
-        StoreBuilding nextSample = (StoreBuilding)(SampleFactory.buildingSample.get(nextLevelSid));
+        StoreBuilding nextSample = (StoreBuilding)(SampleFactory.buildingSample.get(nextLevelSid) ?? this);
         if (nextLevelSid != 0)
         {
             METALCAP_MAX += nextSample.metalCap;

@@ -146,13 +146,13 @@ public class Store_Model:UIModel
         Configuration.ProductIdentifiers = productIds.ToArray();
     }
     /// <summary>
-    /// Clears IsDouble on every coin-tab item. The array passed in is not read.
+    /// Sets IsDouble on the coin-tab items whose sid is in the array and clears it on the others.
     /// </summary>
     private void refreshDoubleState(short[] needDoubleItems)
     {
         foreach (StoreItemData item in ucoinStore)
         {
-            item.IsDouble = false;
+            item.IsDouble = Array.IndexOf(needDoubleItems, item.item.sid) >= 0;
         }
     }
 

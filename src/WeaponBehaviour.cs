@@ -176,6 +176,7 @@ public float[] fireList;
                                     transform.LookAt(ship.target.transform);
                                 }
                             }
+                            return true;
                         }
                         else if (ship.ship.kind == Ship.KIND_TURRET && weapon.attackType == 3)
                         {
@@ -185,7 +186,6 @@ public float[] fireList;
                                 ship.setTarget(target);
                             }
                         }
-                        return true;
                     }
                 }
             }

@@ -132,6 +132,7 @@ namespace Server
             }
             s.player = s.World.Player(userId);
             s.player.lang = lang;
+            s.player.FinishDue();
             b.writeBool(true);
             s.player.Write(b);
             s.Send(b);
@@ -171,11 +172,13 @@ namespace Server
             s.Send(b);
         }
 
-        // The client's login report once it has entered the game; nothing to answer.
+        // The client's login report once it has entered the game: the day's state follows (Handlers.Social.cs).
         [Msg(3015, 4)]
         static void ClientLogin(Session s, ByteBuffer d)
         {
-            if (s.player != null) s.player.lastLogin = DateTime.UtcNow;
+            if (s.player == null) return;
+            s.player.lastLogin = DateTime.UtcNow;
+            SendEntered(s);
         }
 
         [Msg(3015, 13)]

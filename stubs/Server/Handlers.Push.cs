@@ -9,7 +9,10 @@ namespace Server
     public static partial class Handlers
     {
         // push 3002 <text> | 3003 <type> <text> | 3004 <text> | 1231 <url> <email> |
-        // 1233 coin=N metal=N crystal=N score=N merit=N energy=N act=N
+        // 1233 coin=N metal=N crystal=N score=N merit=N energy=N act=N | 1152, 1125, 1151, 2057 (Handlers.Social.cs) |
+        // 1010 <sender>|<title>|<text>[|<coins>], 1071 <sid>=<value>... (Handlers.Commander.cs) |
+        // 1049 <exp>, 1230, 1032 <pipeline>, 1047, 1048, 1050 <station uid>, 1062, 1088 (Handlers.Buildings.cs) |
+        // 1080 <repair seconds> (Handlers.Ships.cs) | 1130 [count] (Handlers.Battle.cs)
         public static string Push(ServerHost server, string[] a)
         {
             short id;
@@ -35,8 +38,20 @@ namespace Server
                     break;
                 case 1233:
                     return PushAward(server, a.Skip(2).ToArray());
+                case 1130:
+                    return PushSupport(server, a);
+                case 1125: case 1151: case 1152: case 2057:
+                    return PushSocial(server, id, a);
+                case 1010: case 1071:
+                    return PushCommander(server, id, a);
+                case 1049: case 1230: case 1032: case 1047: case 1048: case 1050: case 1062: case 1088:
+                    return PushState(server, id, a);
+                case 1025: case 1136: case 1211: case 1254: case 1258: case 1259: case 1262: case 1217:
+                    return PushSlg(server, id, a);
+                case 1080:
+                    return PushShips(server, a);
                 default:
-                    return "push: 3002, 3003, 3004, 1231 or 1233";
+                    return "push: 1025, 1136, 1211, 1217, 1254, 1258, 1259, 1262 (Handlers.Slg.cs), 3002, 3003, 3004, 1231, 1233, 1152, 1125, 1151, 2057, 1010, 1071, 1049, 1230, 1032, 1047, 1048, 1050, 1062, 1088 or 1080 <repair seconds> (Handlers.Ships.cs)";
             }
             server.Broadcast(b);
             return "pushed " + id + " to " + GameClients(server) + " client(s)";

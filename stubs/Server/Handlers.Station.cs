@@ -36,7 +36,7 @@ namespace Server
         }
 
         // Resources waiting in a station's refineries -> 1055: station uid, then each refinery's
-        // type and count (its dredgers' proResource per hour since the last collect, up to its cap).
+        // type and count (PlayerState.Output).
         [Msg(3010, 11)]
         static void RefreshResources(Session s, ByteBuffer d)
         {
@@ -49,12 +49,8 @@ namespace Server
                 b.writeByte_((byte)station.refineries.Count);
                 foreach (RefineryState r in station.refineries)
                 {
-                    RefineBuilding rb = (RefineBuilding)SampleFactory.buildingSample.get(r.sid);
-                    int pro = 0;
-                    foreach (Item ship in r.ships) pro += ((RefineShip)SampleFactory.refineShipSample.get(ship.sid)).proResource;
-                    double count = (DateTime.UtcNow - r.collected).TotalHours * pro;
-                    b.writeByte_(rb.type);
-                    b.writeInt((int)Math.Min(rb.resourceCap, count));
+                    b.writeByte_(((Building)SampleFactory.buildingSample.get(r.sid)).type);
+                    b.writeInt(PlayerState.Output(r));
                 }
             }
             s.Send(b);

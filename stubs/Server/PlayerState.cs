@@ -54,7 +54,7 @@ namespace Server
         public int uid;
     }
 
-    public class RefineryState
+    public partial class RefineryState
     {
         public short sid;
         public Vector3 position;
@@ -63,7 +63,7 @@ namespace Server
         public DateTime collected = DateTime.UtcNow;
     }
 
-    public class StationState
+    public partial class StationState
     {
         public short sid;
         public int uid;
@@ -75,7 +75,7 @@ namespace Server
         public short skinSid;
     }
 
-    public class PlayerState
+    public partial class PlayerState
     {
         public readonly string userId;
         public string roleName = "";
@@ -171,10 +171,13 @@ namespace Server
             mails.Add(new Mail { uid = world.NextUid(), sender = "Fleet Command", title = "Welcome, Commander", contents = "Your colony ship is ready to launch.", leftTime = 7 * 86400 });
             foreach (MonthCard card in SampleFactory.monthCardSample)
             {
+                // Only month cards bought are listed (the client takes a card listed as bought).
                 if (card.type == 0) dayGifts[card.sid] = false;
-                else monthCards[card.sid] = 0;
             }
+            NewColony(world);
         }
+
+        partial void NewColony(World world);
 
         public StationState Station(int uid)
         {
@@ -212,8 +215,8 @@ namespace Server
             b.writeBool(safe);
             if (safe) safeTime.Write(b);
             b.writeByte_(energyBuyCount); energyBuyPeriod.Write(b);
-            // 4: no corps yet
-            b.writeUTF(corpsId);
+            // 4: the corps id, then the corps (PlayerState.Corps.cs)
+            WriteCorps(b);
             // 5
             WriteBuildings(b);
             // 6, 7
@@ -222,16 +225,12 @@ namespace Server
             // 8, 9
             WriteTechs(b, shipTechs);
             WriteShips(b);
-            // 10: one pipeline per factory building, queue empty
-            b.writeByte_((byte)pipelines.Count);
-            foreach (byte type in pipelines)
-            {
-                b.writeByte_((byte)pipelines.IndexOf(type)); b.writeByte_(type); b.writeByte_(0);
-            }
+            // 10: one pipeline per factory building with its queue (PlayerState.Ships.cs)
+            WritePipelines(b);
             // 11
             WriteFleets(b);
             // 12: tech research under way
-            b.writeByte_(0);
+            WriteResearches(b);
             // 13-18
             WriteTechs(b, ammoTechs);
             b.writeByte_((byte)ammos.Count);
@@ -241,10 +240,10 @@ namespace Server
             b.writeByte_(useFlagShipType);
             WriteTechs(b, flagTechs);
             // 19, 20: Fort.bytesWrite writes type, uid and index, not this record, so the sid goes by hand.
-            WriteForts(b, forts.Values);
+            WriteTurretTypes(b);
             WriteForts(b, fortList);
             // 21, 22: turrets being built or upgraded
-            b.writeByte_(0); b.writeByte_(0);
+            WriteTurretTimers(b);
             // 23-26
             b.writeByte_((byte)missions.Count);
             foreach (KeyValuePair<short, int> m in missions)
@@ -263,10 +262,10 @@ namespace Server
             foreach (short sid in fieldStars)
             {
                 FieldStar star = Get(SampleFactory.fieldStarSample, sid);
-                b.writeShort(sid); b.writeBool(false); b.writeByte_(0);
+                b.writeShort(sid); b.writeBool(false); b.writeByte_(StarScore(sid));
                 b.writeInt(star.metalReward); b.writeInt(star.crystalReward); b.writeBool(false);
             }
-            b.writeByte_(0); // no space hulks
+            WriteHulks(b);
             // 27
             b.writeByte_((byte)mails.Count);
             foreach (Mail m in mails)
@@ -274,10 +273,16 @@ namespace Server
                 b.writeInt(m.uid); b.writeBool(m.isRead); b.writeUTF(m.sender); b.writeUTF(m.title);
                 b.writeUTF(m.contents); b.writeInt(m.leftTime); b.writeInt(m.coinCount);
             }
-            // 28: no battle reports, none new; 29: no safe-time cool-downs
-            b.writeByte_(0); b.writeBool(false);
-            b.writeByte_(0);
+            // 28: battle reports (PlayerState.Battle.cs); 29: safe-time cool-downs (PlayerState.Social.cs)
+            WriteReports(b);
+            WriteSafeTimeCDs(b);
             // 30, 31
+            WriteMonthCards(b);
+        }
+
+        // Also the month cards push (2057).
+        public void WriteMonthCards(ByteBuffer b)
+        {
             b.writeByte_((byte)monthCards.Count);
             foreach (KeyValuePair<short, int> c in monthCards)
             {
@@ -316,29 +321,38 @@ namespace Server
             foreach (StationState s in stations)
             {
                 Get(SampleFactory.colonizeStation, s.sid).bytesWrite(b);
-                b.writeByte_(s.advanceLevel); b.writeInt(s.uid); b.writeByte_((byte)s.state); b.writeInt(s.planetId);
-                b.writeByte_((byte)s.abilities.Count);
-                foreach (short sid in s.abilities) Get(SampleFactory.abilitySample, sid).bytesWrite(b);
-                b.writeByte_((byte)s.refineries.Count);
-                foreach (RefineryState r in s.refineries)
-                {
-                    Get(SampleFactory.buildingSample, r.sid).bytesWrite(b);
-                    b.writeFloat(r.position.x); b.writeFloat(r.position.y); b.writeFloat(r.position.z);
-                    b.writeByte_((byte)r.ships.Count);
-                    foreach (Item ship in r.ships)
-                    {
-                        Get(SampleFactory.refineShipSample, ship.sid).bytesWrite(b);
-                        b.writeInt(ship.uid); b.writeBool(false);
-                    }
-                    b.writeByte_(r.state);
-                    b.writeBool(false); b.writeBool(false);
-                }
-                // forts installed, defending ships (i16 count), upgrade under way
-                b.writeByte_(0);
-                b.writeShort(0);
-                b.writeBool(false);
-                b.writeShort(s.skinSid);
+                WriteStation(b, s);
             }
+        }
+
+        // One station after its sid: what ColonizeStation.bytesRead reads.
+        public void WriteStation(ByteBuffer b, StationState s)
+        {
+            b.writeByte_(s.advanceLevel); b.writeInt(s.uid); b.writeByte_((byte)s.state); b.writeInt(s.planetId);
+            b.writeByte_((byte)s.abilities.Count);
+            foreach (short sid in s.abilities) Get(SampleFactory.abilitySample, sid).bytesWrite(b);
+            b.writeByte_((byte)s.refineries.Count);
+            foreach (RefineryState r in s.refineries) WriteRefinery(b, s.uid, r);
+            // forts installed, defending ships (i16 count), upgrade under way (PlayerState.Colony.cs)
+            WriteDefence(b, s);
+            b.writeShort(s.skinSid);
+        }
+
+        // A colony refinery: its sid, then what RefineBuilding.bytesRead reads (the upgrade under way:
+        // PlayerState.Buildings.cs).
+        public static void WriteRefinery(ByteBuffer b, int stationUid, RefineryState r)
+        {
+            Get(SampleFactory.buildingSample, r.sid).bytesWrite(b);
+            b.writeFloat(r.position.x); b.writeFloat(r.position.y); b.writeFloat(r.position.z);
+            b.writeByte_((byte)r.ships.Count);
+            foreach (Item ship in r.ships)
+            {
+                Get(SampleFactory.refineShipSample, ship.sid).bytesWrite(b);
+                b.writeInt(ship.uid); WriteRefineShipUp(b, stationUid, r, ship);
+            }
+            b.writeByte_(r.state);
+            WriteRefineUpgrade(b, stationUid, r);
+            WriteSpeedUp(b, r);
         }
 
         public void WriteSkins(ByteBuffer b)
@@ -384,10 +398,10 @@ namespace Server
         public void WriteFlagShips(ByteBuffer b)
         {
             b.writeByte_((byte)flagShips.Count);
-            foreach (short sid in flagShips.Values)
+            foreach (KeyValuePair<byte, short> f in flagShips)
             {
-                Get(SampleFactory.shipSample, sid).bytesWrite(b);
-                b.writeBool(false);
+                Get(SampleFactory.shipSample, f.Value).bytesWrite(b);
+                WriteRepair(b, f.Key);
             }
         }
 

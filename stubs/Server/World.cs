@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 
 namespace Server
 {
-    public class World
+    public partial class World
     {
         public readonly Config config;
         public readonly Dictionary<string, PlayerState> players = new Dictionary<string, PlayerState>();

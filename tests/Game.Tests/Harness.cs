@@ -64,6 +64,8 @@ namespace Game.Tests
             foreach (string cache in new[] { "prefabs", "pool" })
                 ((System.Collections.IDictionary)typeof(TorleVan.ResourcesLoader).GetField(cache, f).GetValue(null)).Clear();
             Login_View.LOGIN_COUNT = 0;
+            SampleFactory.buildingSample = new SampleContext<Building>();
+            SampleFactory.techSample = new SampleContext<Tech>();
         }
 
         // Logs in as a guest (a new one, or the one saved in TMP_USER_ID) and waits for the home
@@ -75,6 +77,26 @@ namespace Game.Tests
             RunUntil(() => PlayerPrefs.GetString(Tag.TMP_USER_ID) != "");
             Screens.Press("LoginTmpUser");
             return RunUntil(() => TorleVan.UI.UIManager.current != null && TorleVan.UI.UIManager.current.currentTag != TorleVan.UI.UiTag.None, 30);
+        }
+
+        // Logs in as a returning guest whose commander is named and whose home station is set, up to
+        // the main screen; gives the server's state of that player.
+        public static Server.PlayerState EnterMainScreen(Server.ServerHost server, string id = "guest-returning")
+        {
+            Server.PlayerState me = server.world.Player(id);
+            me.roleName = "Vega";
+            me.stations[0].state = ColonizeStation.State.DEFEND_HOME;
+            me.missions[51] = 1;
+            PlayerPrefs.SetString(Tag.TMP_USER_ID, id);
+            Assert.True(EnterGame());
+            Assert.Equal(TorleVan.UI.UiTag.MainScreen, TorleVan.UI.UIManager.current.currentTag);
+            return me;
+        }
+
+        // The value a bound property of what is on screen shows.
+        public static string Shown(string name)
+        {
+            return Screens.OnScreen().SelectMany(r => r.Context.Show("")).First(p => p.Key == name).Value;
         }
 
         public static bool RunUntil(Func<bool> done, float seconds = 10)

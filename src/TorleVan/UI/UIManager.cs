@@ -59,7 +59,8 @@ namespace TorleVan.UI
 
         /// <summary>
         /// Waits one frame so every screen has run its Start, then switches off the screens not
-        /// shown, reports the client login and shows the first screen.
+        /// shown, lets DUIManager switch off its panels once faded too, reports the client login
+        /// and shows the first screen.
         /// </summary>
         private IEnumerator enterScene()
         {
@@ -75,6 +76,7 @@ namespace TorleVan.UI
                     }
                 }
             }
+            DUIManager.initOver = true;
             Login_View.sendClientLogin();
             if (currentTag == UiTag.None)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the FingerGestures manager: the global gesture event and the fingers on the screen. The host's
-// `tap <object>` calls FingerGestures.Tap(go), which does what a finger lifted over that object does; `drag` and
-// `pinch` call Drag and Pinch.
+// `tap <object>` calls FingerGestures.Tap(go), which does what a finger lifted over that object does (`tapat`: over
+// a point of it); `drag` and `pinch` call Drag and Pinch.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,10 +13,12 @@ public static class FingerGestures
     public static readonly List<Vector2> Touches = new List<Vector2>();
 
     // Raises the tap on every enabled TapRecognizer (their OnGesture and the handlers on their objects), sends
-    // "OnTap" to the selection, and raises OnGestureEvent.
-    public static TapGesture Tap(GameObject selection)
+    // "OnTap" to the selection, and raises OnGestureEvent. point: where the finger hits the selection (its
+    // position when not given).
+    public static TapGesture Tap(GameObject selection, Vector3? point = null)
     {
         TapGesture gesture = new TapGesture(selection);
+        if (point != null) gesture.Hit.point = point.Value;
         bool toSelection = selection != null;
         foreach (TapRecognizer r in Object.FindObjectsOfType<TapRecognizer>())
         {

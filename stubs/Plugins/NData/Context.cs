@@ -21,11 +21,20 @@ namespace EZData
 
 		public Collection FindCollection(string path, IBinding binding) { return Find(path) as Collection; }
 
+		// A command runs; a collection row (a path ending in its number) is selected, as a tap on the row does.
 		public bool Press(string path)
 		{
-			Command command = Find(path) as Command;
-			if (command == null) return false;
-			command();
+			object target = Find(path);
+			Command command = target as Command;
+			if (command != null)
+			{
+				command();
+				return true;
+			}
+			int dot = path.LastIndexOf('.');
+			Collection list = target is Context && dot > 0 ? Find(path.Substring(0, dot)) as Collection : null;
+			if (list == null) return false;
+			list.SelectItem(int.Parse(path.Substring(dot + 1)));
 			return true;
 		}
 

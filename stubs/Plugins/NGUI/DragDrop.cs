@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UICamera touch record and UIDragDropItem: the drag hooks a subclass overrides.
-// Releasing ends the drag; a drag is started and dropped by whoever drives the touch (none here yet).
+// Releasing ends the drag; Drop is what a finger does (the host's `drop <item> <surface>`).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -21,4 +21,11 @@ public class UIDragDropItem : MonoBehaviour
 	protected virtual void OnDragDropRelease(GameObject surface) { OnDragDropEnd(); }
 
 	protected virtual void OnDragDropEnd() { }
+
+	// The item is picked up, carried and let go over surface (null: over nothing).
+	public void Drop(GameObject surface)
+	{
+		OnDragDropStart();
+		OnDragDropRelease(surface);
+	}
 }

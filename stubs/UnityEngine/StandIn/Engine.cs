@@ -62,6 +62,7 @@ namespace UnityEngine.StandIn
                     s_fixedTime += s_fixedDeltaTime;
                     s_inFixed = true;
                     Broadcast("FixedUpdate");
+                    Rigidbody.Step(s_fixedDeltaTime);
                     ResumeCoroutines(true);
                     s_inFixed = false;
                 }
