@@ -40,14 +40,6 @@ namespace Server
             if (error == null) PushCorps(s, s.player.corps.members.Select(m => m.player).Concat(alsoTell).ToArray());
         }
 
-        static void Fail(Session s, short id, string error)
-        {
-            ByteBuffer b = Reply(id);
-            b.writeBool(false);
-            b.writeUTF(error);
-            s.Send(b);
-        }
-
         // The corps list of a player with none -> 1027.
         [Msg(3021, 1)]
         static void CorpsList(Session s, ByteBuffer d)
@@ -83,7 +75,7 @@ namespace Server
             if (error == null && p.coin < Corps.COST) error = "Not enough coins to found a corps.";
             if (error != null)
             {
-                Fail(s, 1028, error);
+                Refuse(s, 1028, error);
                 return;
             }
             CorpsState c = s.World.NewCorps(p, look.name);
@@ -108,7 +100,7 @@ namespace Server
                 : GameContents.getPlayerLevel(p.levelSid).level < c.levelLimit ? "Your level is too low for that corps." : null;
             if (error != null)
             {
-                Fail(s, 1029, error);
+                Refuse(s, 1029, error);
                 return;
             }
             ByteBuffer b = Reply(1029);
@@ -140,7 +132,7 @@ namespace Server
             string notice = Str(d);
             if (c == null || !c.Can(s.player, CorpsPosition.MODIFY_NOTICE))
             {
-                Fail(s, 1102, "Your title may not change the notice.");
+                Refuse(s, 1102, "Your title may not change the notice.");
                 return;
             }
             c.notice = notice;
@@ -167,7 +159,7 @@ namespace Server
                 : crystal > p.crystal || metal > p.metal ? "Not enough resources." : null;
             if (error != null)
             {
-                Fail(s, 1123, error);
+                Refuse(s, 1123, error);
                 return;
             }
             p.crystal -= crystal;
@@ -207,7 +199,7 @@ namespace Server
             CorpsState c = p.corps;
             if (c == null || (c.Member(p).position == 1 && c.members.Count > 1))
             {
-                Fail(s, 1104, c == null ? "You are not in a corps." : "Make another member the leader first.");
+                Refuse(s, 1104, c == null ? "You are not in a corps." : "Make another member the leader first.");
                 return;
             }
             c.members.RemoveAll(m => m.player == p);

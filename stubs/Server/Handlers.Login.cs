@@ -122,17 +122,15 @@ namespace Server
             string userId = Str(d);
             Str(d);
             string lang = Str(d);
-            ByteBuffer b = Reply(1001);
             if (userId == "")
             {
-                b.writeBool(false);
-                b.writeUTF("No user id: log in again.");
-                s.Send(b);
+                Refuse(s, 1001, "No user id: log in again.");
                 return;
             }
             s.player = s.World.Player(userId);
             s.player.lang = lang;
             s.player.FinishDue();
+            ByteBuffer b = Reply(1001);
             b.writeBool(true);
             s.player.Write(b);
             s.Send(b);
