@@ -51,6 +51,13 @@ namespace Host
                     Hud(go, "BindUnitInfo", DUIManager.UiTag.MainScreen, "hud_unitInfo");
                 };
             }
+            // The stars of the scene file that SceneBehaviour lays out: blank art carrying their StarBehaviour, kept
+            // inactive, as StarBehaviour.Awake reads the sid from the object's name, which addStar sets after Instantiate.
+            for (int sid = 1; sid <= 3; sid++)
+            {
+                table["star_" + sid] = new[] { typeof(MeshRenderer), typeof(StarBehaviour) };
+                values["star_" + sid] = go => go.SetActive(false);
+            }
             table["hud_unitInfo"] = new[] { typeof(UIWidget) };
             values["hud_unitInfo"] = go => { Child(go, "name", typeof(UILabel)); Child(go, "level", typeof(UILabel)); };
             foreach (string name in new[] { "ad_centerBuilding", "ad_res_crystal", "ad_res_metal", "ad_shipyad", "ad_stargate", "ad_turretfactory",

@@ -58,7 +58,8 @@ namespace Host
             return "no field at " + path;
         }
 
-        // Selects item index of the bound list at path (-1 clears the selection), as a tap on the item does.
+        // Selects item index of the bound list at path (-1 clears the selection), or of the pop-up list object of
+        // that name, as a tap on the item does.
         public static string Select(string path, int index)
         {
             foreach (NguiRootContext r in OnScreen())
@@ -68,7 +69,11 @@ namespace Host
                 list.SelectItem(index);
                 return "selected " + path + "." + index + " on " + r.name;
             }
-            return "no list at " + path;
+            // A pop-up list object: a tap on its item sets its value, which runs its onChange.
+            UIPopupList popup = Find(path) == null ? null : Find(path).GetComponent<UIPopupList>();
+            if (popup == null) return "no list at " + path;
+            popup.value = popup.items[index];
+            return "selected " + popup.value + " of " + path;
         }
 
         public static string Show(string path)

@@ -2,7 +2,7 @@
 // `click <object>` (the OnClick NGUI sends to a widget touched), `look <object>[:<Component>]` (where an object is
 // and what it carries, or a component's plain values, for an NguiRootContext its model's bound values),
 // `load <scene>` (opens a scene, as the editor would), `select <list> <index>` (a tap on an item of a bound
-// list), `tapat <object> <x> <y> <z>` (a tap on that local point of an object) and `drop <item> <surface>` (an NGUI drag-and-drop item carried onto a surface, or an object that
+// list or of a pop-up list), `tapat <object> <x> <y> <z>` (a tap on that local point of an object) and `drop <item> <surface>` (an NGUI drag-and-drop item carried onto a surface, or an object that
 // moves with a drag, TBDragToMove, carried onto another; objects by name or parent/child path).
 using System;
 using System.Collections.Generic;

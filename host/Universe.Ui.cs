@@ -50,7 +50,8 @@ namespace Host
             Make("SUI Root", null, typeof(SUIManager));
 
             // What the screens' inspectors point at in the scene.
-            uiRoot.GetComponentInChildren<Login_View>().HomePlanet = planet.transform;
+            Login_View login = uiRoot.GetComponentInChildren<Login_View>();
+            login.HomePlanet = planet.transform;
             MainScreen_View main = uiRoot.GetComponentInChildren<MainScreen_View>();
             main.HomePlanet = planet;
             main.playerHome = station;
@@ -80,6 +81,10 @@ namespace Host
                 model.MusicPercentProperty.OnChange += setting.musicPercentChange;
                 model.SoundPercentProperty.OnChange += setting.soundPercentChange;
                 model.SupportMsgProperty.OnChange += setting.OnSupportMsgChange;
+                // The commander-name field shows the bound name, and its change calls the view's check.
+                Login_Model name = (Login_Model)login.GetComponent<NguiRootContext>().Context;
+                name.InputNameProperty.OnChange += () => login.inputBox.value = name.InputName;
+                login.inputBox.onChange.Add(new EventDelegate(login.OnInput));
             });
         }
 

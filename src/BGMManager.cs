@@ -26,10 +26,10 @@ public class BGMManager : MonoBehaviour {
 	public static bool IsMute
 	{
 		get{return isMute;}
-		set{isMute = value;}
+		set{isMute = value; setMute(value);}
 	}
 	
-     void setMute(bool isMute)
+     static void setMute(bool isMute)
 	{
 		foreach (AudioAdapter bgm in bgmMap.Values)
 		{

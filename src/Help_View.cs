@@ -37,6 +37,7 @@ public class Help_View : UIInterface
 		}
 		captionRoutine = playCaption(keys, delays);
 		StartCoroutine(captionRoutine);
+		showOverlay();
 	}
 
 	private IEnumerator playCaption(string[] keys, int[] delays)
@@ -60,6 +61,7 @@ public class Help_View : UIInterface
 		model.ShowNpcHead = showNpcHead;
 		model.Talk = Localization.Get(talks[0]);
 		model.ShowTalk = true;
+		showOverlay();
 	}
 
 	/// <summary>
@@ -93,6 +95,7 @@ public class Help_View : UIInterface
 		{
 			return;
 		}
+		showOverlay();
 		GameObject anchor = string.IsNullOrEmpty(anchorHierarchy) ? null : GameObject.Find(anchorHierarchy);
 		if (anchor == null)
 		{
@@ -100,6 +103,14 @@ public class Help_View : UIInterface
 			return;
 		}
 		hand.position = anchor.transform.position;
+	}
+
+	private void showOverlay()
+	{
+		if (!IsShown)
+		{
+			show();
+		}
 	}
 
 	public override void back()

@@ -119,6 +119,7 @@ public class OutLog : MonoBehaviour
         upLoad.Dispose();
         if (File.Exists(outpath))
 	    {
+            File.Delete(outpath);
         }
 
 		startLog = true;

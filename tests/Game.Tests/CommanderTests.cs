@@ -156,7 +156,7 @@ namespace Game.Tests
             Assert.Equal("1", StatusBar_Model.RankTip);
 
             Screens.Press("SwitchToLocalRank");
-            Assert.Equal(Localization.Get("lan1"), rank.PlayerLocalLabel);
+            Assert.True(Harness.RunUntil(() => rank.PlayerLocalLabel == Localization.Get("lan1")));
             Screens.Press("SwitchToCorpsRank");
             Assert.Equal(server.world.Corps.Count, rank.CropsRank.Count);
         }

@@ -59,7 +59,8 @@ namespace Game.Tests
         }
 
         // E1: entering the main screen shows the welcome captions and enables the shipyard group, which
-        // then hears the shipyard being selected: the officer talks and a hand points at it.
+        // then hears the shipyard being selected: the officer talks, answered by a tap, and a hand points
+        // at it; in the shipyard the first ship ordered brings the build caption.
         [Fact]
         public void TutorialTriggersRunOnTheirEventsAndEnableTheNextGroup()
         {
@@ -70,6 +71,12 @@ namespace Game.Tests
             Screens.Tap("bld_shipyard(Clone)");
             Assert.Equal(Localization.Get("Tutorial3"), help.Talk);
             Assert.Equal((int)ShowGesture.GestureTypes.tap, help.GestureType);
+            Assert.StartsWith("pressed", Screens.Press("NextTalk"));
+            Assert.False(help.ShowTalk);
+            Screens.Press("Enter");
+            Assert.True(Harness.RunUntil(() => UIManager.current.currentTag == UiTag.Shipyard));
+            Screens.Press("Produce");
+            Assert.True(Harness.RunUntil(() => help.Caption == Localization.Get("Tutorial4"), 3));
         }
 
         // E3: a tapped building takes its preset from `locations`; a drag turns and a pinch zooms.
@@ -91,15 +98,20 @@ namespace Game.Tests
             Assert.Equal(preset.idealDistance - 2f * orbit.pinchZoomSensitivity, orbit.IdealDistance, 3);
         }
 
-        // E4: turning the music off on the settings screen is saved; after a restart the main screen's
-        // music stays muted and silent.
+        // E4: turning the music off on the settings screen silences it at once and is saved, turning it on
+        // brings it back; after a restart with the music off the main screen's music stays muted and silent.
         [Fact]
         public void MusicSettingIsSavedAndReadBackAfterARestart()
         {
             Settings s = Home();
-            Assert.True(Harness.RunUntil(() => BGMManager.currentBgm.audioSrc.isPlaying));
-            Assert.False(BGMManager.currentBgm.audioSrc.mute);
+            AudioSource playing = BGMManager.currentBgm.audioSrc;
+            Assert.True(Harness.RunUntil(() => playing.isPlaying));
+            Assert.False(playing.mute);
             Screens.Press("PlayerInfo");
+            Screens.Press("HandleMusicToggle");
+            Assert.True(playing.mute);
+            Screens.Press("HandleMusicToggle");
+            Assert.False(playing.mute);
             Screens.Press("HandleMusicToggle");
             Assert.Equal(0, PlayerPrefs.GetInt(GameSetting.MUSIC_OPEN));
 
@@ -111,7 +123,7 @@ namespace Game.Tests
         }
 
         // E5: an error line goes to the log file; at the next start the file is posted to the settings'
-        // url, where the server stand-in prints it.
+        // url, where the server stand-in prints it, and removed.
         [Fact]
         public void ErrorLineIsWrittenThenPostedToTheServerAtTheNextStart()
         {
@@ -130,9 +142,10 @@ namespace Game.Tests
             }
             finally { Console.SetOut(console); }
             Assert.Contains("fileName: AMG1_", printed.ToString());
+            Assert.True(Harness.RunUntil(() => !File.Exists(file) || !File.ReadAllText(file).Contains("E5 fault")));
         }
 
-        // E6: SceneLoader switches its parts on and calls back; SceneBehaviour reads `scene`; the shipyard's
+        // E6: SceneLoader switches its parts on and calls back; SceneBehaviour builds the stars of `scene`; the shipyard's
         // HUD panel is bound and placed; a dialog raises the UI camera and puts it back; the test scene runs.
         [Fact]
         public void SceneHelpersDoTheirWorkAndCallBack()
@@ -143,7 +156,7 @@ namespace Game.Tests
             Home();
             Assert.True(Harness.RunUntil(() => loaded));
             SceneLoader.sceneLoadOverEvent = null;
-            Assert.Equal(new short[] { 1, 2, 3 }, UnityEngine.Object.FindObjectOfType<SceneBehaviour>().stars.Select(x => x.sid));
+            Assert.Equal(new short[] { 1, 2, 3 }, UnityEngine.Object.FindObjectOfType<SceneBehaviour>().GetComponentsInChildren<StarBehaviour>(true).Select(x => x.sid));
 
             BuildingBehaviour yard = GameObject.Find("bld_shipyard(Clone)").GetComponent<BuildingBehaviour>();
             Assert.Equal("MainScreen", yard.unitInfo.uiObj.transform.parent.name);

@@ -53,7 +53,7 @@ namespace Game.Tests
         {
             server = LoginTests.StartGameAndServer();
             Assert.True(Harness.RunUntil(() => GameTcpClient.isConnected()));
-            UnityEngine.Object.FindObjectOfType<UIPopupList>().value = "lan6";
+            Screens.Select("LanguageList", 5);
             Assert.Equal("FR", Localization.language);
             Assert.Equal("Icon_Nationality_fr", Shown("LangIcon"));
             string tip = Shown("Tips");
@@ -69,6 +69,8 @@ namespace Game.Tests
             PlayerState me = server.world.players[Client.LOGIN_USERID];
             Screens.Press("CheckName");
             Assert.Equal(Localization.Get("noInputAnything"), Shown("ErroMsg"));
+            Screens.Type("InputName", "No/va");
+            Assert.Equal(Localization.Get("IllegalCharacter"), Shown("ErroMsg"));
             Screens.Type("InputName", "Nova");
             Screens.Press("CheckName");
             Assert.True(Harness.RunUntil(() => Shown("ErroMsg").Contains("taken")));

@@ -64,6 +64,7 @@ namespace Game.Tests
             foreach (string cache in new[] { "prefabs", "pool" })
                 ((System.Collections.IDictionary)typeof(TorleVan.ResourcesLoader).GetField(cache, f).GetValue(null)).Clear();
             Login_View.LOGIN_COUNT = 0;
+            BGMManager.bgmMap.Clear();
             SampleFactory.buildingSample = new SampleContext<Building>();
             SampleFactory.techSample = new SampleContext<Tech>();
         }
