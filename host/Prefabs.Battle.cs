@@ -18,7 +18,7 @@ namespace Host
             // What the game sets at run time: targets and the hp, info and tag panels.
             Engine.LeftEmpty.UnionWith(new[] { "ShipBehaviour.target", "ShipBehaviour.hpTag", "ShipBehaviour.unitInfo", "ShipBehaviour.battleTag",
                 "ShipBehaviour.turretBehaviour", "BuildingBehaviour.hpTag", "ColonizeShipBehaviour.hpTag", "Aircraft.target", "AmmoMissile.target", "AmmoLaserBehaviour.Target" });
-            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01" })
+            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "flagship_02" })
             {
                 table[path] = table[path].Concat(new[] { typeof(Aircraft), typeof(TBOrbitAdapter), typeof(SU_Spaceship) }).ToArray();
                 Action<GameObject> before;

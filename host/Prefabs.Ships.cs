@@ -27,14 +27,14 @@ namespace Host
                 go.GetComponent<CombatUnitBehaviour>().mark = Child(go, "mark", typeof(MeshRenderer));
             };
             // Ships are units: a formation slot's ship is picked by a tap on a UNIT.
-            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01" })
+            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "flagship_02" })
             {
                 Action<GameObject> before;
                 values.TryGetValue(path, out before);
                 values[path] = go => { before?.Invoke(go); go.tag = Tag.TAG_UNIT; };
             }
             if (!table["colonize_01"].Contains(typeof(MeshFilter))) table["colonize_01"] = new[] { typeof(MeshFilter) }.Concat(table["colonize_01"]).ToArray();
-            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "turret_laser", "turret_missile", "colonize_01" })
+            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "flagship_02", "turret_laser", "turret_missile", "colonize_01" })
             {
                 Type[] comps;
                 Action<GameObject> set;

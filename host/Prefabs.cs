@@ -21,7 +21,7 @@ namespace Host
         static readonly Dictionary<string, Type[]> table = new Dictionary<string, Type[]> {
             { "colonize_01", new[] { typeof(MeshRenderer), typeof(MeshCollider), typeof(Rigidbody), typeof(Airway), typeof(TBOrbitAdapter), typeof(ColonizeShipBehaviour) } },
             { "s_ship_01", new[] { typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(Aircraft), typeof(TBOrbitAdapter), typeof(DredgerBehaviour) } },
-            { "ship_assault", ship }, { "ship_fighter", ship }, { "flagship_01", ship },
+            { "ship_assault", ship }, { "ship_fighter", ship }, { "flagship_01", ship }, { "flagship_02", ship },
             { "ShipRangeMark", new[] { typeof(LineRenderer), typeof(LocationMark) } }, { "ShipAlertMark", new[] { typeof(LineRenderer), typeof(LocationMark) } },
             { "targetLink", new[] { typeof(LineRenderer) } },
             { "mapUnit", new[] { typeof(BoxCollider), typeof(MapUnitBehaviour) } },

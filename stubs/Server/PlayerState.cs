@@ -114,7 +114,8 @@ namespace Server
         public Dictionary<short, bool> dayGifts = new Dictionary<short, bool>();
 
         // A new player, as /work/DATA.md suggests: the home buildings, a free colony station with
-        // both refineries, the level-1 ships, techs and ammo, one flagship and one formation.
+        // both refineries, the level-1 ships, techs and ammo, two flagships (the first flown) and one
+        // formation.
         public PlayerState(World world, string userId)
         {
             this.userId = userId;
@@ -158,10 +159,9 @@ namespace Server
             foreach (short sid in new short[] { 1201, 1203 }) ammoTechs[Get(SampleFactory.techSample, sid).type] = sid;
             foreach (short sid in new short[] { 31, 33 }) ammos[Get(SampleFactory.ammoSample, sid).Type] = sid;
             ammoList.Add(new Item { sid = 31, uid = world.NextUid() });
-            Ship flagship = Get(SampleFactory.shipSample, 201);
-            flagShips[flagship.type] = flagship.sid;
-            useFlagShipType = flagship.type;
-            flagTechs[Get(SampleFactory.techSample, 1101).type] = 1101;
+            foreach (short sid in new short[] { 201, 203 }) flagShips[Get(SampleFactory.shipSample, sid).type] = sid;
+            useFlagShipType = Get(SampleFactory.shipSample, 201).type;
+            foreach (short sid in new short[] { 1101, 1103 }) flagTechs[Get(SampleFactory.techSample, sid).type] = sid;
             forts[Get(SampleFactory.fortSample, 501).type] = new Item { sid = 501, uid = world.NextUid() };
 
             missions[51] = 0;

@@ -188,16 +188,20 @@ namespace Game.Tests
         public void TheFlagshipChosenIsTheOneFlown()
         {
             server = LoginTests.StartGameAndServer();
-            server.world.Player("guest-returning").useFlagShipType = 0;
             PlayerState me = Harness.EnterMainScreen(server);
             Enter("bld_flagship", UiTag.AmmoFactory);
-            Assert.Equal("False", Harness.Shown("Toggle"));
-            Screens.Press("NextShip");
             Assert.Equal("Vanguard", Harness.Shown("FlagshipName"));
-            Screens.Press("selectFlagship");
-            Assert.True(Harness.RunUntil(() => me.useFlagShipType == 1));
             Assert.Equal("True", Harness.Shown("Toggle"));
-            Assert.Equal(1, Player.player.UseFlagShipType);
+            Screens.Press("NextShip");
+            Assert.Equal("Bastion", Harness.Shown("FlagshipName"));
+            Assert.Equal("False", Harness.Shown("Toggle"));
+            Screens.Press("selectFlagship");
+            Assert.True(Harness.RunUntil(() => me.useFlagShipType == 2));
+            Assert.Equal("True", Harness.Shown("Toggle"));
+            Assert.Equal("Icon_flagship_02", Harness.Shown("UseStarShipIcon"));
+            Screens.Press("PrevShip");
+            Assert.Equal("Vanguard", Harness.Shown("FlagshipName"));
+            Assert.Equal("False", Harness.Shown("Toggle"));
         }
 
         [Fact]
