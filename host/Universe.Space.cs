@@ -23,7 +23,7 @@ namespace Host
             station.GetComponent<TBOrbitAdapter>().usePersetView = true;
             for (int i = 0; i < baseTypes.Length; i++)
             {
-                GameObject b = Make("base_" + baseTypes[i], station, typeof(BoxCollider), typeof(BuildingBaseBehaviour));
+                GameObject b = Make("base_" + baseTypes[i], station, typeof(BoxCollider), typeof(TBOrbitAdapter), typeof(BuildingBaseBehaviour));
                 b.transform.localPosition = new Vector3(4 * i - 20, 0, 0);
                 b.GetComponent<BuildingBaseBehaviour>().bindType = baseTypes[i];
                 // The slot's name panel, shown once the command centre's level unlocks the slot.

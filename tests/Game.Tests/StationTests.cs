@@ -96,12 +96,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SideBarFocusesABuildingFinishesItsUpgradeAndEntersIt()
+        public void SideBarBuildsOnAnEmptySlotFocusesABuildingFinishesItsUpgradeAndEntersIt()
         {
             PlayerState me = Enter(p => Upgrading(p, 6, 100));
             Screens.Press("Station");
             Assert.True(On(UiTag.SideBar));
             SideBar_Model bar = (SideBar_Model)UnityEngine.Object.FindObjectOfType<SideBar_View>().GetComponent<NguiRootContext>().Context;
+            Screens.Select("BuildingList", bar.BuildingList.Items.FindIndex(b => b.bldType == 80));
+            Assert.Equal("base_80", TBOrbit.mainOrbit.Target.name);
+            Screens.Press("Build");
+            Assert.True(On(UiTag.Base));
+            Screens.Press("Build");
+            Assert.True(Until(Docked));
+            Screens.Press("Station");
             int row = bar.BuildingList.Items.FindIndex(b => b.bldType == 6);
             Screens.Select("BuildingList", row);
             Assert.Equal("bld_store_crystal(Clone)", TBOrbit.mainOrbit.Target.name);
