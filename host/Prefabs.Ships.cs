@@ -1,7 +1,8 @@
 // The prefab table, ships part (what the prefabs hold): the shipyards' berth "lv8_02" where the ship
 // being built shows, the flagship factory's apron (WeaponFactoryBehaviour), the formation slot (a box
 // the size of a ship's place, with its mark), the ships' UNIT tag, the colony ship's mesh, which the
-// tech stage frames, and the advanced models (path + "_0N", advance 1-5) the tech stage shows.
+// tech stage frames, the second colony-ship type (colonize_02, made as the first), and the advanced
+// models (path + "_0N", advance 1-5) the tech stage shows.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -34,7 +35,10 @@ namespace Host
                 values[path] = go => { before?.Invoke(go); go.tag = Tag.TAG_UNIT; };
             }
             if (!table["colonize_01"].Contains(typeof(MeshFilter))) table["colonize_01"] = new[] { typeof(MeshFilter) }.Concat(table["colonize_01"]).ToArray();
-            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "turret_laser", "turret_missile", "colonize_01" })
+            // The second colony-ship type is built as the first.
+            table["colonize_02"] = table["colonize_01"];
+            values["colonize_02"] = values["colonize_01"];
+            foreach (string path in new[] { "ship_assault", "ship_fighter", "flagship_01", "turret_laser", "turret_missile", "colonize_01", "colonize_02" })
             {
                 Type[] comps;
                 Action<GameObject> set;

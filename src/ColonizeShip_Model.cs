@@ -322,7 +322,9 @@ public class ColonizeShip_Model : TorleVan.UI.UIModel
                 showStation.state = ColonizeStation.State.DEFEND_HOME;
                 PlanetBehaviour.selectedPlanet.refreshDefendColonize(showStation);
 
-                refreshCanCollectState();
+                // The screen is already shown, so switchTo does not set it up again: it is set up
+                // here for the ship now loaded.
+                initColonizeStation(ColonizeShipBehaviour.current);
             }
             else
             {

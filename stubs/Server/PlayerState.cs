@@ -113,8 +113,9 @@ namespace Server
         public Dictionary<short, int> monthCards = new Dictionary<short, int>();
         public Dictionary<short, bool> dayGifts = new Dictionary<short, bool>();
 
-        // A new player, as /work/DATA.md suggests: the home buildings, a free colony station with
-        // both refineries, the level-1 ships, techs and ammo, one flagship and one formation.
+        // A new player, as /work/DATA.md suggests: the home buildings, a free colony station of each
+        // colony-ship type with both refineries, the level-1 ships, techs and ammo, one flagship and
+        // one formation.
         public PlayerState(World world, string userId)
         {
             this.userId = userId;
@@ -128,19 +129,22 @@ namespace Server
                 if (b is FactoryBuilding) pipelines.Add(b.type);
             }
 
-            ColonizeStation cs = Get(SampleFactory.colonizeStation, 811);
-            StationState station = new StationState { sid = cs.sid, uid = world.NextUid(), state = ColonizeStation.State.FREE, planetId = 1, skinSid = cs.defaultSkinSid };
-            station.abilities.AddRange(new short[] { 16, 18 });
-            float x = 6;
-            foreach (short sid in new short[] { 2301, 2401 })
+            foreach (short stationSid in new short[] { 811, 813 })
             {
-                RefineryState r = new RefineryState { sid = sid, position = new Vector3(x, 0, 0) };
-                r.ships.Add(new Item { sid = 551, uid = world.NextUid() });
-                station.refineries.Add(r);
-                x = -x;
+                ColonizeStation cs = Get(SampleFactory.colonizeStation, stationSid);
+                StationState station = new StationState { sid = cs.sid, uid = world.NextUid(), state = ColonizeStation.State.FREE, planetId = 1, skinSid = cs.defaultSkinSid };
+                station.abilities.AddRange(new short[] { 16, 18 });
+                float x = 6;
+                foreach (short sid in new short[] { 2301, 2401 })
+                {
+                    RefineryState r = new RefineryState { sid = sid, position = new Vector3(x, 0, 0) };
+                    r.ships.Add(new Item { sid = 551, uid = world.NextUid() });
+                    station.refineries.Add(r);
+                    x = -x;
+                }
+                stations.Add(station);
+                skins.Add(cs.defaultSkinSid);
             }
-            stations.Add(station);
-            skins.Add(cs.defaultSkinSid);
 
             foreach (short sid in new short[] { 1001, 1003 }) shipTechs[Get(SampleFactory.techSample, sid).type] = sid;
             ships[Get(SampleFactory.shipSample, 301).type] = new ShipState { sid = 301, count = 10 };

@@ -71,27 +71,28 @@ namespace Game.Tests
             Assert.StartsWith("pressed", Screens.Press("rightButton"));
         }
 
-        // C1: the colony station shows the defending ship; switching makes the other one defend, and
-        // asking again for the one that defends is refused with the station list.
+        // C1: the colony station shows the defending ship; switching makes the new player's other
+        // colony ship (the second type) defend and the screen shows it, and switching back the first.
         [Fact]
         public void SwitchingTheDefendingColonyShip()
         {
-            StationState second = null;
-            PlayerState me = Home(p => {
-                second = new StationState { sid = 811, uid = server.world.NextUid(), planetId = 1, skinSid = 821 };
-                p.stations.Add(second);
-            });
+            PlayerState me = Home(p => p.stations[0].sid = 812);
+            StationState first = me.stations[0], second = me.stations[1];
             OpenColony();
-            int first = Ship().uid;
+            Assert.Equal("LV-2", Harness.Shown("ShipLevel"));
             Screens.Press("ChangeNext");
             Assert.True(Harness.RunUntil(() => ColonizeShipBehaviour.current != null && Ship().uid == second.uid));
             Assert.Equal(ColonizeStation.State.DEFEND_HOME, second.state);
-            Assert.Equal(ColonizeStation.State.FREE, me.Station(first).state);
+            Assert.Equal(ColonizeStation.State.FREE, first.state);
             Assert.Equal(ColonizeStation.State.DEFEND_HOME, Ship().state);
+            Assert.Equal("LV-1", Harness.Shown("ShipLevel"));
+            Assert.Equal("Frontier Ship", Harness.Shown("ColonizeShipName"));
 
-            Screens.Press("ChangeNext");
-            Assert.True(Harness.RunUntil(() => Banner().Contains("already defends")));
-            Assert.Equal(second.uid, Player.player.getColonizeStationByState(ColonizeStation.State.DEFEND_HOME).uid);
+            Screens.Press("ChangePre");
+            Assert.True(Harness.RunUntil(() => ColonizeShipBehaviour.current != null && Ship().uid == first.uid));
+            Assert.Equal(ColonizeStation.State.DEFEND_HOME, first.state);
+            Assert.Equal("LV-2", Harness.Shown("ShipLevel"));
+            Assert.Equal("Colony Ship", Harness.Shown("ColonizeShipName"));
         }
 
         // C2: the colonize-ship editor upgrades the ship, cancels (the crystal comes back and no timer
