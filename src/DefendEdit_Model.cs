@@ -164,7 +164,6 @@ public class DefendEdit_Model : UIModel {
 
 	private void shipsChange(Dictionary<byte, Ship> ships)
 	{
-		lastSelected = null;
 		foreach (KeyValuePair<byte, Ship> kvp in ships) 
 		{
 			shipChange (kvp.Value);

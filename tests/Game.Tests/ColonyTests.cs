@@ -234,8 +234,9 @@ namespace Game.Tests
         }
 
         // C5: the defence layout: a ship placed (3012/5) leaves the hangar, is moved (3012/12) and
-        // taken back (3012/6); the refinery not yet placed is put down (3012/11); a ship placed then
-        // cleared goes back to the hangar with the layout saved on leaving (3012/3). Each -> 1067.
+        // taken back (3012/6); the refinery not yet placed is put down (3012/11); a ship placed, then,
+        // still selected, places a second; both cleared go back to the hangar with the layout saved on
+        // leaving (3012/3). Each -> 1067.
         [Fact]
         public void DefenceLayoutIsEditedAndSaved()
         {
@@ -274,6 +275,8 @@ namespace Game.Tests
             Settle();
             Assert.Null(Screens.Tap("defendRange"));
             Assert.True(Harness.RunUntil(() => st.defenders.Count == 1));
+            Assert.Null(TouchScreen.Run("tapat", "defendRange 0 0 -0.2"));
+            Assert.True(Harness.RunUntil(() => st.defenders.Count == 2));
             Screens.Press("Clear");
             Screens.Press("back");
             Assert.True(On(UiTag.ShipEdit));
