@@ -1,7 +1,7 @@
 // The prefab table, colony part (what the prefabs hold): the colony ship's defence range steps and its
 // turret bases "1"-"3" with their panel (a toggle button named after the base, tagged TBASE as a drop
-// surface, with its level label), the turrets, the refineries' collect bar, the dredgers' laser, and the
-// space hulks they collect.
+// surface, with its level label), the turrets, the refineries' collect bar, the dredgers' laser and flight
+// (speed, turn, drag), and the space hulks they collect.
 using System;
 using UnityEngine;
 
@@ -44,7 +44,13 @@ namespace Host
                 Child(go, "Count", typeof(UILabel)); Child(go, "collect", typeof(UIButton));
             };
             Action<GameObject> dredger = values["s_ship_01"];
-            values["s_ship_01"] = go => { dredger(go); go.GetComponent<DredgerBehaviour>().laserPrefab = Child(go, "laser", typeof(LineRenderer)); };
+            values["s_ship_01"] = go => {
+                dredger(go);
+                go.GetComponent<DredgerBehaviour>().laserPrefab = Child(go, "laser", typeof(LineRenderer));
+                go.GetComponent<Aircraft>().speed = 10;
+                go.GetComponent<Aircraft>().angleSpeed = 500;
+                go.GetComponent<Rigidbody>().drag = 2;
+            };
             foreach (string path in new[] { "debris_s", "debris_m", "debris_l" })
                 table[path] = new[] { typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(DebrisBehaviour) };
         }

@@ -371,8 +371,8 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => rb.refine.ResCount >= 59 && rb.refinebar.IsVisiable));
         }
 
-        // C8: collecting starts the dredgers on the space hulks; as each hulk is worn down they bring
-        // it in (3012/13 -> 1111) until none is left.
+        // C8: collecting starts the dredgers on the space hulks; their lasers wear each hulk down and
+        // they bring it in (3012/13 -> 1111) until none is left, the reward shown on the status bar.
         [Fact]
         public void DredgersCollectTheSpaceHulks()
         {
@@ -381,13 +381,9 @@ namespace Game.Tests
             Assert.Equal(2, Player.player.DebrisList.Count);
             Screens.Press("CollectAllRes");
             Assert.Equal("True", Harness.Shown("InCollect"));
-            Assert.True(Harness.RunUntil(() => PlanetBehaviour.selectedPlanet.debrisList.All(d => d == null || d.beLock)));
-            // The engine stand-in's Physics.Raycast hits nothing, so the dredgers' lasers never reach
-            // the hulks: the hits that would wear them down are given here.
-            foreach (DebrisBehaviour d in PlanetBehaviour.selectedPlanet.debrisList) d.hulk.HP = 0;
-            Assert.True(Harness.RunUntil(() => me.hulks.Count == 0 && Player.player.Metal == 5300));
+            Assert.True(Harness.RunUntil(() => me.hulks.Count == 0 && Harness.Shown("Metal") == "5300", 30));
             Assert.Equal("False", Harness.Shown("InCollect"));
-            Assert.Equal(1005, Player.player.Coin);
+            Assert.Equal("1005", Harness.Shown("playerMoney"));
             Assert.Empty(Player.player.DebrisList);
         }
     }

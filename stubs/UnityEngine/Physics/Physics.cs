@@ -1,7 +1,8 @@
 // Plain stand-in for the Unity engine (part 18, physics): bodies move under the forces added to them
 // (each fixed step: velocity with drag, then position; frozen and kinematic bodies stay put), there
 // are no contacts, OverlapSphere finds the colliders whose bounds the sphere touches, SphereCastAll the
-// ones whose bounds the swept sphere enters, and every other cast hits nothing.
+// ones whose bounds the swept sphere enters (the point where it touches them), and Raycast, Linecast and
+// SphereCast the nearest of those ahead that they don't start in.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -88,12 +89,20 @@ namespace UnityEngine
 
     public sealed class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => SphereCast(origin, 0f, direction, out hitInfo, float.MaxValue);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => SphereCast(origin, 0f, direction, out hitInfo, maxDistance);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => SphereCast(ray.origin, 0f, ray.direction, out hitInfo, float.MaxValue);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) => SphereCast(start, 0f, end - start, out hitInfo, (end - start).magnitude);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) => SphereCast(origin, radius, direction, out hitInfo, float.MaxValue);
+        // The nearest of SphereCastAll's hits within maxDistance on the default layers (all but Ignore
+        // Raycast), leaving out the colliders the cast starts in.
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default(RaycastHit);
+            foreach (RaycastHit h in SphereCastAll(new Ray(origin, direction), radius))
+                if (h.distance > 0f && h.distance <= maxDistance && h.collider.m_gameObject.layer != 2 && (hitInfo.collider == null || h.distance < hitInfo.distance)) hitInfo = h;
+            return hitInfo.collider != null;
+        }
         // The enabled colliders of active objects on the mask's layers whose bounds come within radius.
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
@@ -139,7 +148,10 @@ namespace UnityEngine
                 float[] n = new float[3];
                 if (axis >= 0) n[axis] = d[axis] > 0 ? -1f : 1f;
                 Vector3 normal = new Vector3(n[0], n[1], n[2]);
-                hits.Add(new RaycastHit { collider = c, point = ray.GetPoint(near), normal = normal, distance = near });
+                // The point where the sphere touches the bounds.
+                Vector3 at = ray.GetPoint(near), bmin = b.min, bmax = b.max;
+                Vector3 point = new Vector3(Mathf.Clamp(at.x, bmin.x, bmax.x), Mathf.Clamp(at.y, bmin.y, bmax.y), Mathf.Clamp(at.z, bmin.z, bmax.z));
+                hits.Add(new RaycastHit { collider = c, point = point, normal = normal, distance = near });
             }
             return hits.ToArray();
         }
