@@ -70,7 +70,8 @@ namespace Host
                 return "selected " + path + "." + index + " on " + r.name;
             }
             // A pop-up list object: a tap on its item sets its value, which runs its onChange.
-            UIPopupList popup = Find(path) == null ? null : Find(path).GetComponent<UIPopupList>();
+            GameObject go = Find(path);
+            UIPopupList popup = go == null ? null : go.GetComponent<UIPopupList>();
             if (popup == null) return "no list at " + path;
             popup.value = popup.items[index];
             return "selected " + popup.value + " of " + path;
