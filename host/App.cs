@@ -68,7 +68,7 @@ namespace Host
                     case "press": Print(Screens.Press(parts[1])); break;
                     case "type": Print(Screens.Type(parts[1], parts.Length > 2 ? parts[2] : "")); break;
                     case "show": Print(Screens.Show(parts.Length > 1 ? parts[1] : "")); break;
-                    case "drag": case "pinch": case "click": case "look": case "load": case "select": case "tapat": case "drop": Print(TouchScreen.Run(cmd, line.Substring(cmd.Length).Trim())); break;
+                    case "drag": case "pinch": case "click": case "look": case "load": case "select": case "slide": case "tapat": case "drop": Print(TouchScreen.Run(cmd, line.Substring(cmd.Length).Trim())); break;
                     default: Print("commands: tap <object>, press <path>, type <path> <text>, show [<path>], drag <dx> <dy>, pinch <delta>, click <object>, look <object>[:<Component>], load <scene>, select <list> <index>, tapat <object> <x> <y> <z>, drop <item> <surface>, wait <seconds>, quit"); break;
                 }
             }

@@ -54,7 +54,13 @@ namespace Host
         public static string Type(string path, string text)
         {
             foreach (NguiRootContext r in OnScreen())
-                if (r.Context.Type(path, text)) return "typed into " + path + " on " + r.name;
+                if (r.Context.Type(path, text))
+                {
+                    // A field object named after the property takes the text too, which runs its onChange.
+                    UIInput field = Find(path) == null ? null : Find(path).GetComponent<UIInput>();
+                    if (field != null) field.value = text;
+                    return "typed into " + path + " on " + r.name;
+                }
             return "no field at " + path;
         }
 

@@ -2,7 +2,7 @@
 // `click <object>` (the OnClick NGUI sends to a widget touched), `look <object>[:<Component>]` (where an object is
 // and what it carries, or a component's plain values, for an NguiRootContext its model's bound values),
 // `load <scene>` (opens a scene, as the editor would), `select <list> <index>` (a tap on an item of a bound
-// list or of a pop-up list), `tapat <object> <x> <y> <z>` (a tap on that local point of an object) and `drop <item> <surface>` (an NGUI drag-and-drop item carried onto a surface, or an object that
+// list or of a pop-up list), `slide <slider> <value>` (a slider dragged to that value, 0 to 1, and the finger lifted), `tapat <object> <x> <y> <z>` (a tap on that local point of an object) and `drop <item> <surface>` (an NGUI drag-and-drop item carried onto a surface, or an object that
 // moves with a drag, TBDragToMove, carried onto another; objects by name or parent/child path).
 using System;
 using System.Collections.Generic;
@@ -26,6 +26,12 @@ namespace Host
                 case "pinch": FingerGestures.Pinch(num(0)); return "pinched " + arg;
                 case "load": Application.LoadLevel(arg); return null;
                 case "select": return Screens.Select(a[0], int.Parse(a[1]));
+                case "slide":
+                    UIProgressBar bar = Screens.Find(a[0]) == null ? null : Screens.Find(a[0]).GetComponent<UIProgressBar>();
+                    if (bar == null) return "no slider " + a[0];
+                    bar.value = num(1);
+                    bar.OnDragEnd();
+                    return "slid " + a[0] + " to " + bar.value;
                 case "tapat":
                     GameObject target = Screens.Find(a[0]);
                     if (target == null) return "no object " + a[0];

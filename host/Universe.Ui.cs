@@ -76,7 +76,25 @@ namespace Host
             setting.supportTypesRoot = NamedButtons(setting.gameObject, "supportTypesRoot", "1", "2", "3", "4");
             Make("forumButton", setting.gameObject, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(setting.GoForum));
             Make("emailButton", setting.gameObject, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(setting.CopyEmail));
+
+            // The corps screen: the location and join-condition lists, the colour selector (its sprite takes the
+            // colour), the notice field, and the donation sliders, starting empty, whose thumbs turn red with the bar.
+            // The SLG screen: the chat channel list.
+            Corps_View corps = uiRoot.GetComponentInChildren<Corps_View>();
+            Popup(corps.gameObject, "locationList", corps.selectLocation, "lan0", "lan1", "lan2", "lan3", "lan4", "lan5", "lan6", "lan7", "lan8", "lan9", "lan12");
+            Popup(corps.gameObject, "conditionList", corps.selectConditionType, "Corps_condition0", "Corps_condition1");
+            Popup(slg.gameObject, "chanelList", slg.selectChanel, "alliance", "MainScreen_button_3", "GameSetting_global", "GameSetting_local");
+            corps.corpsColorSelector = Make("corpsColorSelector", corps.gameObject, typeof(UISlider), typeof(UISliderColors)).GetComponent<UISliderColors>();
+            corps.corpsColorSelector.sprite = Make("sprite", corps.corpsColorSelector.gameObject, typeof(UISprite)).GetComponent<UISprite>();
+            corps.corpsColorSelector.GetComponent<UISlider>().onChange.Add(new EventDelegate(corps.onCorpsColorChange));
+            Make("Notice", corps.gameObject, typeof(UIInput)).GetComponent<UIInput>().onChange.Add(new EventDelegate(corps.NoticeChange));
+            corps.crystalSlider = Slider(corps.gameObject, "crystalSlider");
+            corps.metalSlider = Slider(corps.gameObject, "metalSlider");
             App.Post(() => {
+                // The donation sliders are bound to the model's amounts.
+                Corps_Model donate = (Corps_Model)corps.GetComponent<NguiRootContext>().Context;
+                corps.crystalSlider.onChange.Add(new EventDelegate(() => donate.CrystalDonate = corps.crystalSlider.value));
+                corps.metalSlider.onChange.Add(new EventDelegate(() => donate.MetalDonate = corps.metalSlider.value));
                 GameSetting_Model model = (GameSetting_Model)setting.GetComponent<NguiRootContext>().Context;
                 model.MusicPercentProperty.OnChange += setting.musicPercentChange;
                 model.SoundPercentProperty.OnChange += setting.soundPercentChange;
@@ -86,6 +104,23 @@ namespace Host
                 name.InputNameProperty.OnChange += () => login.inputBox.value = name.InputName;
                 login.inputBox.onChange.Add(new EventDelegate(login.OnInput));
             });
+        }
+
+        // A child holding a pop-up list of these items, calling the view when one is chosen.
+        static void Popup(GameObject parent, string name, EventDelegate.Callback chosen, params string[] items)
+        {
+            UIPopupList list = Make(name, parent, typeof(UIPopupList)).GetComponent<UIPopupList>();
+            list.items.AddRange(items);
+            list.onChange.Add(new EventDelegate(chosen));
+        }
+
+        // A child holding a slider at 0 with its thumb widget.
+        static UISlider Slider(GameObject parent, string name)
+        {
+            UISlider slider = Make(name, parent, typeof(UISlider)).GetComponent<UISlider>();
+            slider.thumb = Make("thumb", slider.gameObject, typeof(UIWidget)).transform;
+            slider.value = 0;
+            return slider;
         }
 
         // A child holding a button (with its toggle) for each name.

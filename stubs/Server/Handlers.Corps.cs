@@ -62,6 +62,7 @@ namespace Server
             if (s.World.CorpsNameTaken(name, self)) return "That corps name is taken.";
             if (icon >= Corps.CorpsIcons.Length) return "No such corps badge.";
             c.name = name; c.info = info; c.icon = icon; c.color = color; c.location = location; c.condition = condition;
+            ServerHost.Log("corps " + name + ": location " + location + ", condition " + condition + ", colour " + color.ToString("X8"));
             return null;
         }
 

@@ -642,23 +642,24 @@ namespace Server
             b.writeUTF(l.roleName); b.writeInt(l.corps.color); b.writeUTF(l.corps.name);
         }
 
-        // Who of the map hears a line said to the alliance (NetTag.CHAT 3), the corps (Chat.SEND_MSG_TO_CORPS_CHAT)
-        // or the whole map (Zone.SEND_MSG_TO_ALL).
+        // Who of the map hears a line said to the alliance (NetTag.CHAT 3), the corps (Chat.SEND_MSG_TO_CORPS_CHAT),
+        // the whole map (Zone.SEND_MSG_TO_ALL) or the sender's language (Chat.SEND_MSG_TO_LANGUAGE_CHAT).
         static bool Hears(PlayerState p, SlgLine l, int channel)
         {
-            return p.corps != null && (channel == 2 || (channel == 1 && p.corps == l.corps) || (channel == 0 && p.corps.master == l.corps.master));
+            return p.corps != null && (channel == 2 || (channel == 1 && p.corps == l.corps) || (channel == 0 && p.corps.master == l.corps.master)
+                || (channel == 3 && p.lang == l.lang));
         }
 
-        static void SlgSay(Session s, ByteBuffer d, int channel)
+        static void SlgSay(Session s, string text, int channel)
         {
-            string text = Str(d).Trim();
+            text = text.Trim();
             CorpsState mine = Mine(s);
             if (mine == null || text == "")
             {
                 Warn(s, mine == null ? "You are not in a corps." : "There is nothing to send.");
                 return;
             }
-            SlgLine l = new SlgLine { userId = s.player.userId, roleName = s.player.roleName, text = text, corps = mine, channel = channel };
+            SlgLine l = new SlgLine { userId = s.player.userId, roleName = s.player.roleName, text = text, corps = mine, channel = channel, lang = s.player.lang };
             Keep(s.World.slgChat, l);
             ByteBuffer b = Reply((short)NetTag.GET_CHAT_MSG_SC);
             WriteSlgLine(b, l);
@@ -668,19 +669,19 @@ namespace Server
         [Msg((short)NetTag.CHAT, 3)]
         static void AllianceChat(Session s, ByteBuffer d)
         {
-            SlgSay(s, d, 0);
+            SlgSay(s, Str(d), 0);
         }
 
         [Msg((short)NetTag.CHAT, Chat.SEND_MSG_TO_CORPS_CHAT)]
         static void SlgCorpsChat(Session s, ByteBuffer d)
         {
-            SlgSay(s, d, 1);
+            SlgSay(s, Str(d), 1);
         }
 
         [Msg((short)NetTag.ZONE, Zone.SEND_MSG_TO_ALL)]
         static void ZoneChat(Session s, ByteBuffer d)
         {
-            SlgSay(s, d, 2);
+            SlgSay(s, Str(d), 2);
         }
 
         // The SLG screen opens (3022/11) -> GET_CHAT_MSG_LIST_SC (the lines the player hears), then

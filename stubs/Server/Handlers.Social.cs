@@ -116,7 +116,8 @@ namespace Server
             SendTo(s, ChatPush(1098, c, false), p => true);
         }
 
-        // Language chat: the players of the sender's language hear it (2060).
+        // Language chat: the players of the sender's language hear it (2060), and on the SLG map (its language
+        // channel, Chat.SEND_MSG_TO_LANGUAGE_CHAT) those in a corps.
         [Msg(3019, 2)]
         static void LanguageChat(Session s, ByteBuffer d)
         {
@@ -125,6 +126,7 @@ namespace Server
             string lang = s.player.lang;
             World.Add(World.Channel(s.World.languageChat, lang), c);
             SendTo(s, ChatPush(2060, c, false), p => p.lang == lang);
+            if (s.player.corps != null) SlgSay(s, c.text, 3);
         }
 
         // Corps chat: only a corps member can speak, and the corps hears it (1120).

@@ -29,7 +29,7 @@ namespace Server
     // A line of the SLG chat or of a corps' system messages.
     public class SlgLine
     {
-        public string userId = "", roleName = "", text;
+        public string userId = "", roleName = "", text, lang;
         public CorpsState corps;
         public int channel;
         public DateTime at = DateTime.UtcNow;

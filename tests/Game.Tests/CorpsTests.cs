@@ -41,8 +41,9 @@ namespace Game.Tests
             return c;
         }
 
-        // G1: a donation takes the resources and feeds the tech; a name another corps has is refused;
-        // an applicant let in becomes deputy.
+        // G1: the donation sliders preview the merit, red past the stock; a donation takes the resources
+        // and feeds the tech; a typed notice offers to publish; a name another corps has is refused; an
+        // applicant let in becomes deputy.
         [Fact]
         public void LeaderDonatesIsRefusedATakenNameAndMakesAnApplicantDeputy()
         {
@@ -51,12 +52,20 @@ namespace Game.Tests
             c.applies.Add(new MemberState { player = altair });
             Screens.Press("CorpsView");
             Corps_Model corps = Model<Corps_Model>();
+            Corps_View view = UnityEngine.Object.FindObjectOfType<Corps_View>();
             Screens.Press("Techs.0.ShowDonate");
-            Screens.Type("CrystalDonate", "0.02");
+            TouchScreen.Run("slide", "metalSlider 0.5");
+            TouchScreen.Run("slide", "crystalSlider 0.02");
+            Assert.Equal((104, 10), (corps.CorpsMerit, corps.Contribution));
+            Assert.Equal((Color.red, Color.white), (view.metalSlider.thumb.GetComponent<UIWidget>().color, view.crystalSlider.foregroundWidget.color));
+            TouchScreen.Run("slide", "metalSlider 0");
+            Assert.Equal(4, corps.CorpsMerit);
             Screens.Press("Donate");
             Assert.True(Harness.RunUntil(() => Player.player.Crystal == 1000));
             Assert.Equal(504, Player.player.CorpsMerit);
             Assert.Equal("4/1,000", corps.Techs.GetItem(0).ExpLabel);
+            Screens.Type("Notice", "Drills at nine");
+            Assert.True(corps.ShowPublish);
 
             Screens.Press("ShowEdit");
             Screens.Type("EditCorpsName", "Iron Star");
@@ -70,6 +79,33 @@ namespace Game.Tests
             Screens.Press("rightButton");
             Assert.True(Harness.RunUntil(() => corps.Members.Items.Any(m => m.TitleName == "Deputy")));
             Assert.Equal(2, c.Member(altair).position);
+        }
+
+        // G1: a newcomer's application to a corps that reviews applicants is sent; the corps they found
+        // takes the location, join condition and colour chosen on the form; leaving it is asked first.
+        [Fact]
+        public void NewcomerAppliesThenFoundsACorpsWithTheChosenLook()
+        {
+            server = LoginTests.StartGameAndServer();
+            Harness.EnterMainScreen(server);
+            Screens.Press("CorpsView");
+            Corps_Model corps = Model<Corps_Model>();
+            Assert.True(Harness.RunUntil(() => corps.CorpsList.Count == 3));
+            Screens.Select("CorpsList", corps.CorpsList.Items.FindIndex(b => b.CorpsName == "Blue Halo"));
+            Screens.Press("Join");
+            Assert.True(Harness.RunUntil(() => Seen("Text") == "Application sent. The corps will review it."));
+            Screens.Press("ShowCreate");
+            Assert.Equal("International", corps.EditLocation);
+            Screens.Type("EditCorpsName", "Nebula Wardens");
+            Screens.Select("locationList", 4);
+            Screens.Select("conditionList", 1);
+            TouchScreen.Run("slide", "corpsColorSelector 0.5");
+            Screens.Press("Save");
+            Assert.True(Harness.RunUntil(() => corps.CorpsName == "Nebula Wardens"));
+            CorpsState c = server.world.Corps.Values.First(x => x.name == "Nebula Wardens");
+            Assert.Equal((4, 1, NGUIMath.ColorToInt(Color.yellow)), (c.location, c.condition, c.color));
+            Screens.Press("Quit");
+            Assert.Equal("Leave the corps?", Seen("Msg"));
         }
 
         // G2: the star map opens from the battle modes, a tapped star shows its rewards, and a refresh
@@ -229,8 +265,8 @@ namespace Game.Tests
             Assert.False(slg.ShowLeague);
         }
 
-        // G8: an alliance chat line comes back to the sender, a shared battle in it replays, a system
-        // message shows last, and the energy bar stands full.
+        // G8: an alliance chat line comes back to the sender, as do lines said on each other channel chosen;
+        // a shared battle in it replays, a system message shows last, and the energy bar stands full.
         [Fact]
         public void SlgChatReplaysASharedBattleAndShowsSystemMessages()
         {
@@ -249,6 +285,15 @@ namespace Game.Tests
             SlgChatMsg line = Slg_Model.ChatList.GetItem(0);
             Assert.Equal("well fought ", line.Msg);
             Assert.Equal("Vega", line.PlayerName);
+            string[] channels = { "Corps", "Global", "Language" };
+            for (int i = 1; i <= 3; i++)
+            {
+                Screens.Select("chanelList", i);
+                Assert.Equal(channels[i - 1], slg.SelectChanel);
+                Screens.Type("LastMsg", "line " + i);
+                Screens.Press("ChatSend");
+                Assert.True(Harness.RunUntil(() => Slg_Model.ChatList.Items.Any(m => m.Msg == "line " + i)));
+            }
             server.Command("push 1254 The war rages on.");
             Assert.True(Harness.RunUntil(() => slg.LastSystemMsg == "The war rages on."));
             line.Replay();

@@ -141,6 +141,19 @@ public class UISlider : UIProgressBar
 public class UISliderColors : MonoBehaviour
 {
 	public UISprite sprite;
+	public Color[] colors = { Color.red, Color.yellow, Color.green };
+
+	// The sprite takes the colour at the slider's value as the slider moves, before the slider's other listeners run.
+	void Awake() { GetComponent<UIProgressBar>().onChange.Insert(0, new EventDelegate(Tint)); }
+
+	void Tint()
+	{
+		float at = GetComponent<UIProgressBar>().value * (colors.Length - 1);
+		int i = Mathf.Clamp((int)at, 0, colors.Length - 2);
+		Color c = Color.Lerp(colors[i], colors[i + 1], at - i);
+		c.a = sprite.color.a;
+		sprite.color = c;
+	}
 }
 
 public class UIEventListener : MonoBehaviour
