@@ -19,6 +19,7 @@ namespace Host
             ("Base", typeof(Base_View)), ("Tech", typeof(Evolve_View)), ("Building", typeof(Building_View)),
             ("ColonizeShip", typeof(ColonizeShip_View)), ("TurretFactory", typeof(TurretFactory_View)), ("SideBar", typeof(SideBar_View)),
             ("DefendEdit", typeof(DefendEdit_View)), ("Store", typeof(Store_View)), ("BattleMode", typeof(BattleMode_View)),
+            ("Mission", typeof(Mission_View)),
             ("Battle", typeof(BattleScreen_View)), ("StarMap", typeof(StarMap_View)), ("RefineBuilding", typeof(RefineBuilding_View)),
             ("BattleResult", typeof(BattleEnd_View)), ("ShipEdit", typeof(ShipEdit_View)), ("CommandCenter", typeof(CommandCenter_View)),
             ("Storage", typeof(Storage_View)), ("Corps", typeof(Corps_View)), ("BattleReplay", typeof(BattleReplay_View)),

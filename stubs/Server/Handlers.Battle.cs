@@ -462,6 +462,7 @@ namespace Server
         {
             if (s.player == null) return;
             s.player.warGameDone = true;
+            MissionProgress(s, 101, 1);
             ServerHost.Log(s.player.userId + " has won the war game");
         }
 

@@ -357,6 +357,7 @@ namespace Server
             {
                 foreach (KeyValuePair<RefineryState, Vector3> pl in places) pl.Key.position = pl.Value;
                 SetDefence(s.player, st, layout);
+                if (layout.Count > 0) MissionProgress(s, 101, 1);
             }
             DefenceReply(s, why);
         }

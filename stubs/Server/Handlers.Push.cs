@@ -12,7 +12,7 @@ namespace Server
         // 1233 coin=N metal=N crystal=N score=N merit=N energy=N act=N | 1152, 1125, 1151, 2057 (Handlers.Social.cs) |
         // 1010 <sender>|<title>|<text>[|<coins>], 1071 <sid>=<value>... (Handlers.Commander.cs) |
         // 1049 <exp>, 1230, 1032 <pipeline>, 1047, 1048, 1050 <station uid>, 1062, 1088 (Handlers.Buildings.cs) |
-        // 1080 <repair seconds> (Handlers.Ships.cs) | 1130 [count] (Handlers.Battle.cs)
+        // 1080 <repair seconds> (Handlers.Ships.cs) | 1130 [count] (Handlers.Battle.cs) | 1089 <sid>=<value>... (Handlers.Mission.cs)
         public static string Push(ServerHost server, string[] a)
         {
             short id;
@@ -50,8 +50,10 @@ namespace Server
                     return PushSlg(server, id, a);
                 case 1080:
                     return PushShips(server, a);
+                case 1089:
+                    return PushMissions(server, a);
                 default:
-                    return "push: 1025, 1136, 1211, 1217, 1254, 1258, 1259, 1262 (Handlers.Slg.cs), 3002, 3003, 3004, 1231, 1233, 1152, 1125, 1151, 2057, 1010, 1071, 1049, 1230, 1032, 1047, 1048, 1050, 1062, 1088 or 1080 <repair seconds> (Handlers.Ships.cs)";
+                    return "push: 1025, 1136, 1211, 1217, 1254, 1258, 1259, 1262 (Handlers.Slg.cs), 3002, 3003, 3004, 1231, 1233, 1152, 1125, 1151, 2057, 1010, 1071, 1049, 1230, 1032, 1047, 1048, 1050, 1062, 1088, 1080 <repair seconds> (Handlers.Ships.cs) or 1089 <mission sid>=<value>... (Handlers.Mission.cs)";
             }
             server.Broadcast(b);
             return "pushed " + id + " to " + GameClients(server) + " client(s)";

@@ -18,7 +18,7 @@ namespace Server
             if (station != null && station.state == ColonizeStation.State.FREE)
             {
                 station.state = ColonizeStation.State.DEFEND_HOME;
-                if (s.player.missions.ContainsKey(51)) s.player.missions[51] = 1;
+                MissionProgress(s, 51, 1);
                 b.writeInt(uid);
                 ServerHost.Log(s.player.userId + " launched the colony ship of station " + uid);
             }

@@ -182,6 +182,20 @@ namespace Server
 
         partial void NewColony(World world);
 
+        // A mission held: its sid, whether it can be replaced, no resource type, its progress.
+        public void WriteMission(ByteBuffer b, short sid)
+        {
+            Mission m = Get(SampleFactory.missionSample, sid);
+            m.bytesWrite(b);
+            b.writeBool(Replaceable(m)); b.writeByte_(0); b.writeInt(missions[sid]);
+        }
+
+        // Side missions (type 2) can be replaced by another.
+        public static bool Replaceable(Mission m)
+        {
+            return m.type == 2;
+        }
+
         public StationState Station(int uid)
         {
             return stations.Find(s => s.uid == uid);
@@ -249,11 +263,7 @@ namespace Server
             WriteTurretTimers(b);
             // 23-26
             b.writeByte_((byte)missions.Count);
-            foreach (KeyValuePair<short, int> m in missions)
-            {
-                Get(SampleFactory.missionSample, m.Key).bytesWrite(b);
-                b.writeBool(false); b.writeByte_(0); b.writeInt(m.Value);
-            }
+            foreach (short sid in missions.Keys) WriteMission(b, sid);
             b.writeByte_((byte)achievements.Count);
             foreach (KeyValuePair<short, int> a in achievements)
             {

@@ -1,6 +1,6 @@
-// Jobs M2-M6, B1-B7 and C9: the status and side bars, the builder robots, the colony ship's launch, and
-// building, upgrading, finishing and cancelling the station's buildings, played from the main screen
-// against the server stand-in started in this process.
+// Jobs M1-M6, B1-B7 and C9: the missions, the status and side bars, the builder robots, the colony
+// ship's launch, and building, upgrading, finishing and cancelling the station's buildings, played from
+// the main screen against the server stand-in started in this process.
 using System;
 using System.Linq;
 using Host;
@@ -177,6 +177,35 @@ namespace Game.Tests
             Assert.Equal(ColonizeStation.State.DEFEND_HOME, me.stations[0].state);
             Assert.True(Until(() => Player.player.getColonizeStationByState(ColonizeStation.State.DEFEND_HOME) != null));
             Assert.Equal(1, me.missions[51]);
+            Assert.True(Until(() => Player.player.Missions[51].State == Mission.MissionState.finished));
+        }
+
+        static int Row(short sid)
+        {
+            Mission_Model model = (Mission_Model)UnityEngine.Object.FindObjectOfType<Mission_View>().GetComponent<NguiRootContext>().Context;
+            return model.MissionList.Items.FindIndex(m => m.mission.sid == sid);
+        }
+
+        // The mission screen: an unfinished mission is refused, a finished one pays and opens the
+        // next, whose progress the server pushes, and a side mission is replaced by another.
+        [Fact]
+        public void MissionAwardIsClaimedProgressPushedAndSideMissionReplaced()
+        {
+            PlayerState me = Enter(p => p.missions[305] = 0);
+            Screens.Press("Mission");
+            Assert.True(On(UiTag.Mission));
+            Assert.Equal("2", Harness.Shown("MissionList"));
+            Screens.Press("MissionList." + Row(305) + ".getAward");
+            Assert.True(Until(() => Screens.Show("").Contains("Goal not reached yet.")));
+            Screens.Press("MissionList." + Row(51) + ".getAward");
+            Assert.True(Until(() => Row(101) >= 0 && Player.player.Coin == 1010 && Player.player.Metal == 5500));
+            Assert.Equal(-1, Row(51));
+            Assert.Equal(1010, me.coin);
+
+            server.Command("push 1089 101=1");
+            Assert.True(Until(() => Screens.Show("MissionList." + Row(101)).Contains("Count = 1/1")));
+            Screens.Press("MissionList." + Row(305) + ".Replace");
+            Assert.True(Until(() => Row(307) >= 0 && Row(305) < 0));
         }
 
         [Fact]
