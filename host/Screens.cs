@@ -57,7 +57,7 @@ namespace Host
                 if (r.Context.Type(path, text))
                 {
                     // A field object named after the property takes the text too, which runs its onChange.
-                    UIInput field = Find(path) == null ? null : Find(path).GetComponent<UIInput>();
+                    UIInput field = Find(path)?.GetComponent<UIInput>();
                     if (field != null) field.value = text;
                     return "typed into " + path + " on " + r.name;
                 }

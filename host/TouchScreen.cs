@@ -27,7 +27,7 @@ namespace Host
                 case "load": Application.LoadLevel(arg); return null;
                 case "select": return Screens.Select(a[0], int.Parse(a[1]));
                 case "slide":
-                    UIProgressBar bar = Screens.Find(a[0]) == null ? null : Screens.Find(a[0]).GetComponent<UIProgressBar>();
+                    UIProgressBar bar = Screens.Find(a[0])?.GetComponent<UIProgressBar>();
                     if (bar == null) return "no slider " + a[0];
                     bar.value = num(1);
                     bar.OnDragEnd();

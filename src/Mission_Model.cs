@@ -70,6 +70,6 @@ public class Mission_Model : UIModel
 			}
 			missions[sid].bytesRead( data );
 		}
-		Player.player.missionsChange( missions );
+		Player.player.Missions = missions;
 	}
 }

@@ -100,9 +100,7 @@ namespace Server
             int sent = 0;
             lock (server.world)
             {
-                Session[] list;
-                lock (server.sessions) list = server.sessions.Where(x => x.isGame && x.player != null).ToArray();
-                foreach (Session s in list)
+                foreach (Session s in Sessions(server))
                 {
                     List<short> held = progress.Keys.Where(sid => s.player.missions.ContainsKey(sid)).ToList();
                     foreach (short sid in held) MissionProgress(s, sid, progress[sid]);
