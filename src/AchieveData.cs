@@ -75,21 +75,20 @@ public class AchieveData : Context, IComparable<AchieveData>
 		// A needValue of 0 makes the float division give NaN or infinity instead of throwing.
 		float a = ( (float)mission.value / (float)mission.needValue );
 		float b = ( (float)other.mission.value / (float)other.mission.needValue );
-		// When both are at zero progress, the higher sid comes first. CompareTo never returns 0,
-		// so equal items compare as 1 both ways.
+		// When both are at zero progress, the higher sid comes first. Equal items compare as 0.
 		if( a == 0f && b == 0f )
 		{
 			if( mission.sid > other.mission.sid )
 			{
 				return -1;
 			}
-			return 1;
+			if( mission.sid < other.mission.sid )
+			{
+				return 1;
+			}
+			return 0;
 		}
-		if( a > b )
-		{
-			return -1;
-		}
-		return 1;
+		return b.CompareTo( a );
 	}
 
 	public void init( Achievement achievment )
