@@ -27,7 +27,7 @@ public class AdaptiveScreen3D : MonoBehaviour
                 uiRoot.manualHeight = ManualHeight;
             }
             
-            float scale = System.Convert.ToSingle(uiRoot.manualHeight / ManualHeight);
+            float scale = System.Convert.ToSingle(uiRoot.manualHeight) / ManualHeight;
             // The field of view scales from a base of 60 degrees by the manualHeight ratio.
             camera3d.fieldOfView = 60f * scale;
         }
