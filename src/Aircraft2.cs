@@ -59,8 +59,8 @@ public class Aircraft2 : MonoBehaviour
     void Start()
     {
 
-        // Half the squared bounds diagonal is used as the sphere-cast radius; a 2x2x2 box gives 6.
-        selfRadius = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude / 2f;
+        // Half the bounds diagonal is used as the sphere-cast radius; a 2x2x2 box gives about 1.73.
+        selfRadius = gameObject.GetComponent<Collider>().bounds.size.magnitude / 2f;
 
         StartCoroutine(Fly());
     }
@@ -98,7 +98,7 @@ public class Aircraft2 : MonoBehaviour
     {
         if(target!=null)
         {
-            return Mathf.Abs(Quaternion.Angle(this.transform.rotation, target.rotation));
+            return Mathf.Abs(Vector3.Angle(this.transform.forward, target.position - this.transform.position));
         }
         return 0;
     }
@@ -110,8 +110,8 @@ public class Aircraft2 : MonoBehaviour
     {
         while (true)
         {
-            // Runs every 0.02 s on its own timer, separate from the physics step.
-            yield return new WaitForSeconds(0.02f);
+            // Runs once per physics step.
+            yield return new WaitForFixedUpdate();
             AI();
         }
 
@@ -202,7 +202,7 @@ public class Aircraft2 : MonoBehaviour
 
         Vector3 uv = Vector3.up - transform.up;
         // Rolls back toward world up using only the x part of the up error.
-        GetComponent<Rigidbody>().AddRelativeTorque(-transform.forward * uv.x * 2.0f * angleSpeed);
+        GetComponent<Rigidbody>().AddRelativeTorque(-Vector3.forward * uv.x * 2.0f * angleSpeed);
 
         // Thrust is cut only while the target is clear, in view, and between minRange and range;
         // the fighter then coasts on its momentum.
