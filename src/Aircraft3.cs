@@ -49,7 +49,7 @@ public class Aircraft3 : MonoBehaviour
     void Start()
     {
 
-        selfRadius = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude / 2f;
+        selfRadius = gameObject.GetComponent<Collider>().bounds.size.magnitude / 2f;
         // B is overwritten with mass times speed, using speed from before init.
         B = GetComponent<Rigidbody>().mass * speed;
         minRange = range / 2;
@@ -87,7 +87,7 @@ public class Aircraft3 : MonoBehaviour
     {
         if (target != null)
         {
-            return Mathf.Abs(Quaternion.Angle(this.transform.rotation, target.rotation));
+            return Mathf.Abs(Vector3.Angle(this.transform.forward, target.position - this.transform.position));
         }
         return 0;
     }
@@ -99,7 +99,7 @@ public class Aircraft3 : MonoBehaviour
     {
         while (true)
         {
-            yield return new WaitForSeconds(0.02f);
+            yield return new WaitForFixedUpdate();
             AI();
         }
     }
@@ -159,7 +159,7 @@ public class Aircraft3 : MonoBehaviour
         GetComponent<Rigidbody>().AddTorque(axis * angle * angleSpeed);
 
         Vector3 uv = Vector3.up - transform.up;
-        GetComponent<Rigidbody>().AddRelativeTorque(-transform.forward * uv.x * 2.0f * angleSpeed);
+        GetComponent<Rigidbody>().AddRelativeTorque(-Vector3.forward * uv.x * 2.0f * angleSpeed);
 
         if (alwaysFly || distanceToTarget > range || distanceToTarget < minRange || !isHit)
         {
