@@ -19,10 +19,10 @@ public class AircraftAI : MonoBehaviour
     public float lockSpeed = 2f;
 
     void Start () {
-        // radius and avoidRange are built from the squared bounds diagonal, not its length, so
-        // they grow with the square of the collider size.
-        radius = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude/2;
-        avoidRange = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude*4f ;
+        // radius and avoidRange are built from the bounds diagonal length, so
+        // they grow linearly with the collider size.
+        radius = gameObject.GetComponent<Collider>().bounds.size.magnitude/2;
+        avoidRange = gameObject.GetComponent<Collider>().bounds.size.magnitude*4f ;
         
         // Throws an InvalidCastException if the collider is not a BoxCollider.
         hight = ((BoxCollider)GetComponent<Collider>()).size.y;
@@ -30,8 +30,8 @@ public class AircraftAI : MonoBehaviour
         B = 2f * GetComponent<Rigidbody>().mass * speed;
 	}
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step
+	void FixedUpdate () {
         // Avoidance runs before tracking, so the repulsion force is added in the same frame as the
         // forward thrust.
         avoidObstacle();
@@ -42,7 +42,7 @@ public class AircraftAI : MonoBehaviour
     void blance() {
 
         Vector3 up = Vector3.up - transform.up;
-        GetComponent<Rigidbody>().AddRelativeTorque(-transform.forward * up.x * lockSpeed);
+        GetComponent<Rigidbody>().AddRelativeTorque(-Vector3.forward * up.x * lockSpeed);
     }
     
     bool isLookTarget(RaycastHit hit) {
@@ -129,8 +129,8 @@ public class AircraftAI : MonoBehaviour
         
         Vector3 nextPoint = target.position;
         Quaternion r = Quaternion.LookRotation(target.position - transform.position);
-        // Uses fixedDeltaTime although it is called from Update, so the turn rate per frame does
-        // not follow frame time.
+        // Uses fixedDeltaTime as it is called from FixedUpdate, so the turn rate follows the
+        // physics step.
         transform.rotation = Quaternion.Lerp(transform.rotation, r, Time.fixedDeltaTime * lockSpeed);
         RaycastHit hit;
         // Thrust is withheld only when the line to the target hits the target or one of its
