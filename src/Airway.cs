@@ -58,8 +58,8 @@ public class Airway : MonoBehaviour
             _idealRot = Quaternion.LookRotation(target.position - transform.position);
         }
         if (gameObject.GetComponent<Collider>() != null) {
-            // Squared bounds size halved, the same scale as AircraftAI's radius.
-            checkRange = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude/2 ;
+            // Bounds size halved, the same scale as AircraftAI's radius.
+            checkRange = gameObject.GetComponent<Collider>().bounds.size.magnitude/2 ;
         }
 
         
@@ -74,7 +74,7 @@ public class Airway : MonoBehaviour
         return distanceToTarget < range;
     }
     /// <summary>
-    /// Fans rays out in 1-degree steps up to 89 degrees; the first clear ray in the Z-axis pair and
+    /// Fans rays out in 1-degree steps up to 89 degrees; the first clear ray in the pitch pair and
     /// in the Y-axis pair sets that pair's escape turn, and the pair with the smaller angle wins.
     /// </summary>
     Quaternion RayDetection() {
@@ -108,8 +108,8 @@ public class Airway : MonoBehaviour
             rayD = fwd;
             rotL = Quaternion.Euler(0, i, 0);
             rotR = Quaternion.Euler(0, -i, 0);
-            rotU = Quaternion.Euler(0, 0, i);
-            rotD = Quaternion.Euler(0, 0, -i);
+            rotU = Quaternion.AngleAxis(i, transform.right);
+            rotD = Quaternion.AngleAxis(-i, transform.right);
 
             rayR = rotR * rayR;
             rayL = rotL * rayL;
@@ -126,7 +126,7 @@ public class Airway : MonoBehaviour
                     float aOffset = getShipAngleOffset(lastHitN);
                     // The ship-size offset widens the turn so the hull clears the obstacle edge;
                     // the result is clamped to ±360.
-                    onlyOneN = Quaternion.Euler(0, 0, Mathf.Clamp(i + aOffset,-360,360));
+                    onlyOneN = Quaternion.AngleAxis(Mathf.Clamp(i + aOffset,-360,360), transform.right);
                 }
             } else {
                 lastHitN = ray;
@@ -138,7 +138,7 @@ public class Airway : MonoBehaviour
                 if (rayAngle <= minAngleN) {
                     minAngleN = rayAngle;
                     float aOffset = getShipAngleOffset(lastHitN);
-                    onlyOneN = Quaternion.Euler(0, 0, Mathf.Clamp(-i + aOffset,-360,360));
+                    onlyOneN = Quaternion.AngleAxis(Mathf.Clamp(-i - aOffset,-360,360), transform.right);
                 }
             } else {
                 lastHitN = ray;
@@ -161,14 +161,14 @@ public class Airway : MonoBehaviour
                 if (rayAngle <= minAngleA) {
                     minAngleA = rayAngle;
                     float aOffset = getShipAngleOffset(lastHitA);
-                    onlyOneA = Quaternion.Euler(0, Mathf.Clamp(-i + aOffset, -360, 360), 0);
+                    onlyOneA = Quaternion.Euler(0, Mathf.Clamp(-i - aOffset, -360, 360), 0);
                 }
             } else {
                 lastHitA = ray;
             }
 
         }
-        // A tie goes to the Z-axis turn.
+        // A tie goes to the pitch turn.
         if (minAngleN <= minAngleA) {
             return onlyOneN;
         }
@@ -183,13 +183,13 @@ public class Airway : MonoBehaviour
             Vector3 r = lastHit.point - localPos;
             Vector3 reflect = Vector3.Reflect(r, lastHit.normal);
             
-            // Mathf.Sin and Mathf.Cos take radians, but theta is in degrees here.
+            // Mathf.Sin and Mathf.Cos take radians, so theta is converted from degrees here.
             float theta = (180 - Mathf.Abs(Vector3.Angle(r, reflect))) / 2;
-            float m = Mathf.Sin(theta) * lastHit.distance;
-            float l = Mathf.Abs(m / Mathf.Cos((angleStep + 90) - theta));
+            float m = Mathf.Sin(theta * Mathf.Deg2Rad) * lastHit.distance;
+            float l = Mathf.Abs(m / Mathf.Cos(((angleStep + 90) - theta) * Mathf.Deg2Rad));
 
             // The offset falls as l grows, so nearer edges give larger extra turns.
-            float theta2 = transform.GetComponent<Collider>().bounds.size.sqrMagnitude * 180 / (Mathf.PI * l);
+            float theta2 = transform.GetComponent<Collider>().bounds.size.magnitude * 180 / (Mathf.PI * l);
             return theta2;
         }
         return 0;
