@@ -110,7 +110,7 @@ public class AmmoBulletBehaviour : AmmoAble {
         ResourcesLoader.returnObjectByName(ammoType, gameObject);
         // Particles are stopped and cleared so a reused bullet does not show its old trail.
         clearParticle();
-        Destroy(gameObject);
+        gameObject.SetActive(false);
     }
     void Awake() {
         particles = GetComponentsInChildren<ParticleSystem>();
