@@ -23,6 +23,11 @@ public class AmmoFactory_View : UIInterface
         TorleVan.Net.Client.playerLoadedEvent += HandlePlayerLoaded;
     }
 
+    void OnDestroy()
+    {
+        TorleVan.Net.Client.playerLoadedEvent -= HandlePlayerLoaded;
+    }
+
     void HandlePlayerLoaded (Player player)
     {
         model.refreshAll(Player.player);
@@ -31,7 +36,7 @@ public class AmmoFactory_View : UIInterface
     public override void show()
     {
         SoundKit.playSound("ad_weaponfactory");
-        if (TBOrbit.mainOrbit.Target == null || TBOrbit.mainOrbit.Target.name.Equals("apron") == false)
+        if (TBOrbit.mainOrbit.Target != null && TBOrbit.mainOrbit.Target.name.Equals("apron") == false)
         {
             factory = TBOrbit.mainOrbit.Target.GetComponent<WeaponFactoryBehaviour>();
 
