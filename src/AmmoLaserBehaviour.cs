@@ -41,10 +41,16 @@ public class AmmoLaserBehaviour : AmmoAble
 	{
         Target = ship.target;
 		this.ammoType = src.ammoType;
+		if(this._cacheEffect!=null && this.src!=null)
+		{
+			ResourcesLoader.returnObjectByName(this.src.hitEffect, this._cacheEffect);
+			this._cacheEffect = null;
+		}
 		this.src = src;
 		this.lifeTime = src.lifeTime;
 		this.hitCd = src.hitCD;
 		this.lockSpeed = src.lockSpeed;
+		lastHitTime = startTime = Time.fixedTime;
 		this._cacheEffect = ResourcesLoader.rentObject(src.hitEffect,Vector3.zero,Quaternion.identity);
 		if(this._cacheEffect==null)
 		{
@@ -184,8 +190,8 @@ public class AmmoLaserBehaviour : AmmoAble
         {
             return;
         }
-        // Lifetime runs on fixed time from Start, so pooled reuse depends on Start having run for
-        // this instance.
+        // Lifetime runs on fixed time from the last init, so each pooled reuse starts a fresh
+        // lifetime.
         if ((Time.fixedTime - startTime) < lifeTime)//计时
         {
             fireLaser();//射线发射
