@@ -377,8 +377,8 @@ public class AmmoMissile : AmmoAble
 
             //Hit check
             Collider[] overlappedColliders = Physics.OverlapSphere(transform.position, colliderRadius, layerMask);
-            // Every overlapping collider found this step calls OnHit, so one step can apply damage
-            // more than once.
+            // Only the first valid overlapping collider found this step calls OnHit, so one step
+            // applies damage once.
             if (overlappedColliders.Length > 0)
             {
                 foreach (var c in overlappedColliders)
@@ -397,6 +397,7 @@ public class AmmoMissile : AmmoAble
                         continue;
                     }
                     OnHit(c.gameObject);
+                    break;
                 }
             }
 
