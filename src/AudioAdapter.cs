@@ -41,8 +41,8 @@ public class AudioAdapter : MonoBehaviour {
 
     void init()
     {
-        // When the source has to be looked up here, the clip length, default volume and player
-        // settings below are not applied.
+        // When the source is not set in the inspector it is looked up here first; the clip length,
+        // default volume and player settings below are then applied to it.
         if (audioSrc == null)
         {
             audioSrc = GetComponent<AudioSource>();
@@ -55,7 +55,7 @@ public class AudioAdapter : MonoBehaviour {
                 }
             }
         }
-        else
+        if (audioSrc != null)
         {
             
            
@@ -99,7 +99,7 @@ public class AudioAdapter : MonoBehaviour {
 
 
     /// <summary>
-    /// Moves the volume toward defaultVolume times the music percentage, one step every 0.1 s.
+    /// Moves the volume toward defaultVolume times the music or sound percentage, one step every 0.1 s.
     /// </summary>
     IEnumerator fadeIn()
     {
@@ -108,8 +108,8 @@ public class AudioAdapter : MonoBehaviour {
             yield return null;
         }
 
-        // Uses the music percentage for sound effects too.
-        float idealPercent = defaultVolume *  PlayerPrefs.GetFloat(GameSetting.MUSIC_PERCENT);
+        // Uses the music percentage for music and the sound percentage for sound effects.
+        float idealPercent = defaultVolume *  PlayerPrefs.GetFloat(isMusic ? GameSetting.MUSIC_PERCENT : GameSetting.SOUND_PERCENT);
 
 
         // Ends only when volume equals the target exactly; MoveTowards reaches it exactly,
@@ -174,11 +174,13 @@ public class AudioAdapter : MonoBehaviour {
 
         if (audioSrc != null)
         {
+            // A fade-out still running from a pause or stop would silence the track again.
+            StopAllCoroutines();
             if (useFadeIn)
             {
                 audioSrc.volume = 0f;
 
-                float idealPercent = defaultVolume *  PlayerPrefs.GetFloat(GameSetting.MUSIC_PERCENT);
+                float idealPercent = defaultVolume *  PlayerPrefs.GetFloat(isMusic ? GameSetting.MUSIC_PERCENT : GameSetting.SOUND_PERCENT);
 
                 // The fade runs in 0.1 s ticks, so fadeInTime * 10 is the number of steps; 0.5 s
                 // at a target of 0.8 gives 5 steps of 0.16.
