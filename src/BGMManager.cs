@@ -76,6 +76,7 @@ public class BGMManager : MonoBehaviour {
 			if (currentBgm != null)
 			{
 				currentBgm.pauseAudio(true);
+				currentBgm = null;
 			}
 			return;
 		}
