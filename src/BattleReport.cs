@@ -48,15 +48,12 @@ public class BattleReport : IComparable<BattleReport>
 	public Dictionary<short, Ship> ships = new Dictionary<short, Ship>();
 
 	/// <summary>
-	/// Never returns 0, so equal leftTime values order by argument position. Sorting is ascending
+	/// Returns 0 when leftTime values are equal. Sorting is ascending
 	/// by leftTime.
 	/// </summary>
 	public int CompareTo(BattleReport other)
 	{
-		if(this.leftTime < other.leftTime)
-			return-1;
-		else
-			return 1;
+		return this.leftTime.CompareTo(other.leftTime);
 	}
 
 	/// <summary>
@@ -85,11 +82,12 @@ public class BattleReport : IComparable<BattleReport>
 		{
 			short sid = data.readShort();
 			Ship ship = SampleFactory.shipSample.getInstance(sid) as Ship;
-			// For an unknown ship id its count byte is not read, so every field after it shifts.
+			// The count byte is read for every ship id, known or not, so later fields stay aligned.
 			// The duplicate-id Add would also throw.
+			byte count = data.readByte_();
 			if(ship != null)
 			{
-				ship.Count = data.readByte_();
+				ship.Count = count;
 				report.ships.Add(sid, ship);
 			}
 		}
@@ -127,9 +125,10 @@ public class BattleReport : IComparable<BattleReport>
 		{
 			short sid = data.readShort();
 			Ship ship = SampleFactory.shipSample.getInstance(sid) as Ship;
+			byte count = data.readByte_();
 			if(ship != null)
 			{
-				ship.Count = data.readByte_();
+				ship.Count = count;
 				report.ships.Add(sid, ship);
 			}else{
 				Debug.LogWarning("--->> erro shipSid = "+sid);
@@ -166,9 +165,10 @@ public class BattleReport : IComparable<BattleReport>
 		{
 			short sid = data.readShort();
 			Ship ship = SampleFactory.shipSample.getInstance(sid) as Ship;
+			byte count = data.readByte_();
 			if(ship != null)
 			{
-				ship.Count = data.readByte_();
+				ship.Count = count;
 				report.ships.Add(sid, ship);
 			}
 			else
