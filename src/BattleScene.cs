@@ -327,8 +327,9 @@ public class BattleScene
                 break;
             case 1008:
                 // A start reply is accepted only after a ready reply. In any other state it is
-                // treated as a failure and a warning string is read from the remaining bytes.
-                if (data.readBool() && sceneState == BattleState.BATTLE_READY)
+                // treated as a failure; a warning string is read only when the server reports failure.
+                bool startOk = data.readBool();
+                if (startOk && sceneState == BattleState.BATTLE_READY)
                 {
                     Player.player.Energy = data.readInt();
                     Fleet playerFleet = new Fleet();
@@ -345,8 +346,11 @@ public class BattleScene
                     {
                         errorBattleStartEvent();
                     }
-					string warnType = data.readUTF(false);
-					UIManager.popWarning(warnType);
+					if (!startOk)
+					{
+						string warnType = data.readUTF(false);
+						UIManager.popWarning(warnType);
+					}
 				}
 				break;
 			case 1012:
