@@ -827,7 +827,7 @@ public class BattleScreen_Model : UIModel
                 {
                     // BattleBuffIndex records which slot opened the table: 1 for A, 2 for B, 0
                     // when the table is closed. A reply that arrives after the table was closed
-                    // lands in the else branch and resets slot B's icon.
+                    // fills no slot.
                     if (BattleBuffIndex == 1)
                     {
                         this.BattleBuff_A = bbi.Icon;
@@ -835,10 +835,6 @@ public class BattleScreen_Model : UIModel
                     else if (BattleBuffIndex == 2)
                     {
                         this.BattleBuff_B = bbi.Icon;
-                    }
-                    else
-                    {
-                        this.BattleBuff_B = "Icon_buff_01";
                     }
                 }
             }
@@ -1056,6 +1052,7 @@ public class BattleScreen_Model : UIModel
             if (lastSelected != null)
             {
                 lastSelected.SelectedToggle = false;
+                lastSelected = null;
             }
             SelectFleetIndex = -1;
         }
