@@ -51,9 +51,16 @@ public class BattleTest : MonoBehaviour
             {
                 Ship ship = (SampleFactory.shipSample.getInstance(sb)) as Ship;
                 ShipBehaviour shipBehaviour = ShipBehaviour.loadShipObject(ship);
-                shipBehaviour.ship.reset();
-                shipBehaviour.gameObject.tag = "0";
-                BattleSceneBehaviour.Defenders.Add(shipBehaviour.gameObject);
+                if (shipBehaviour != null)
+                {
+                    shipBehaviour.ship.reset();
+                    shipBehaviour.gameObject.tag = "0";
+                    BattleSceneBehaviour.Defenders.Add(shipBehaviour.gameObject);
+                }
+                else
+                {
+                    Debug.Log("load ship=" + ship);
+                }
             }
         }
 
