@@ -130,12 +130,12 @@ public class BuildingBaseBehaviour : MonoBehaviour
         {
             Destroy(holoObj);
         }
-        // When the path fails, an error is logged and the GetComponent call on the next line then
-        // throws.
+        // When the path fails, an error is logged and no hologram is made.
         holoObj = ResourcesLoader.loadInstance(building.path);
         if (holoObj == null)
         {
             Debug.LogError("Building path err:" + building.path);
+            return;
         }
         // The preview is drawn as a level-1 hologram.
         holoObj.GetComponent<BuildingBehaviour>().getHolo(1);
