@@ -69,6 +69,9 @@ public class CameraPath : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		if (movePath == null || lookPath == null || followTarget == null) {
+			return;
+		}
 		iTween.PutOnPath(gameObject, this.movePath, percentage);
 		iTween.PutOnPath(followTarget, this.lookPath, percentage);
 		transform.LookAt(iTween.PointOnPath(lookPath,percentage));
