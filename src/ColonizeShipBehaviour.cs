@@ -29,6 +29,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 	public Shader buildShader;
 	
 	bool destoryType;
+	bool bombed;
 	
 	public DUIAdapter unitInfo;
 	UILabel nameLabel;
@@ -118,7 +119,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 	}
 	
 	public void showUnitInfo(bool isShow){
-		if (fightShips == null || fightShips.Count == 0)
+		if ((fightShips == null || fightShips.Count == 0) && (fightBuildings == null || fightBuildings.Count == 0))
 			return;
 
 		if (unitInfo != null)
@@ -155,6 +156,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 		if(colonizeStation!=null)
 			colonizeStation.fleetsChange -= fleetsChange;
 		Ship.shipAdvanceUpEvent -= HandleShipAdvanceUpEvent;
+		Building_Model.buidOverEvent -= buidOverEvent;
 		ColonizeStation.installTurretEvent -= addTurretEvent;
 		ColonizeStation.unInstallTurretEvent -= removeTurretEvent;
 	}
@@ -370,7 +372,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 				b.fightReset();
 				building.initBuilding(b);
 			}
-			// A null behaviour is still added; findBuild reads every entry and does not skip null.
+			// A null behaviour is still added; findBuild skips null entries.
 			fightBuildings.Add(building);
 		}
 	}
@@ -459,6 +461,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 				Destroy(building.gameObject);
 		}
 		defendEdit.BuildUnits.Clear();
+		refines.Clear();
 		foreach (Building building in colonizeStation.buildings.Values) {
 			// A building at the zero position has not been placed and is skipped.
 			if(building.position==Vector3.zero)
@@ -502,7 +505,8 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 				}
 			}
 		}
-		// Added on every call and never removed, so repeated calls stack handlers.
+		// Removed first so repeated calls keep a single handler; OnDestroy removes it too.
+		Building_Model.buidOverEvent -= buidOverEvent;
 		Building_Model.buidOverEvent += buidOverEvent;
 	}
 	
@@ -761,9 +765,11 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 					destoryType = true;
 			}
 		}
-		// Also runs for hits after death once destoryType is set, including when set from outside.
-		if(destoryType)
+		// Also runs for a hit after death once destoryType is set, including when set from outside; it runs only once.
+		if(destoryType && !bombed){
+			bombed = true;
 			ColonizeShipBomb();
+		}
 	}
 	
 	private float addEffect(short effectSid,float damage){
@@ -795,7 +801,7 @@ public class ColonizeShipBehaviour : MonoBehaviour {
 	
 	public BuildingBehaviour findBuild(int buildingType){
 		for (int i = 0; i < fightBuildings.Count; i++) {
-			if(fightBuildings[i].buildingType==buildingType){
+			if(fightBuildings[i]!=null && fightBuildings[i].buildingType==buildingType){
 				return fightBuildings[i];
 			}
 		}
