@@ -313,6 +313,7 @@ public class	ColonizeStation:Building
         c.buildings = new Dictionary<byte, Building>();
         c.forts = new Dictionary<byte, Fort>();
         c.fleets = new ArrayList();
+        c.abilitys = new Dictionary<int, Ability>();
         c.unlockAmmList = ToolKit.SplitStringToInts(this.unlockAmm);
         c.unlockBlds = ToolKit.SplitStringToInts(this.unlockType);
 		return c;
@@ -381,6 +382,7 @@ public class	ColonizeStation:Building
 		bytesReadFleets (data);
 
 		// An upgrade in progress is present only when this flag is set.
+		colonizeUpgradeEvent = null;
 		if(data.readBool())
 		{
 			colonizeUpgradeEvent=new ColonizeShipUpgradeEvent();
