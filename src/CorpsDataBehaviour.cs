@@ -100,7 +100,7 @@ public class CorpsDataBehaviour : MonoBehaviour
             {
                 roleName.text = corpsData.roleName.ToString();
             }
-            if (colonizeLevel != null)
+            if (colonizeLevel != null && corpsData.colonizer != null)
             {
                 colonizeLevel.text = "LV-" + corpsData.colonizer.Level;
             }
