@@ -32,7 +32,11 @@ public class CorpsMember : System.IComparable<CorpsMember>
     public int CompareTo(CorpsMember other)
     {
         
-        // Never returns 0, so equal contributions are not treated as equal by the sort.
+        // Returns 0 for equal contributions, so the sort treats them as equal.
+        if (this.contribute == other.contribute)
+        {
+            return 0;
+        }
         if (this.contribute < other.contribute)//执行此方法的可以认为是大值
         {
             return 1;
