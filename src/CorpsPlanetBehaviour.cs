@@ -63,6 +63,7 @@ public class CorpsPlanetBehaviour : MonoBehaviour
         {
             return;
         }
+        this.tagState = state;
         
         if (this._tag != null)
         {
@@ -89,10 +90,11 @@ public class CorpsPlanetBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike setTag, this leaves tagState unchanged.
+    /// Also resets tagState, so a later setTag with state 1 shows the marker again.
     /// </summary>
     public void clearTag()
     {
+        this.tagState = 0;
         if (this._tag != null)
         {
             Destroy(this._tag);
