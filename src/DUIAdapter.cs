@@ -158,6 +158,7 @@ public class DUIAdapter : MonoBehaviour {
         if (isVisiable)
         {            
             var screenPos = _camera.WorldToScreenPoint(this.transform.position);
+            Vector3 curOffset = offset;
             if (hideEffect)
             {
                 alphaUpdate(screenPos);
@@ -173,12 +174,11 @@ public class DUIAdapter : MonoBehaviour {
                 float scale = height / TBOrbit.mainOrbit.maxDistance;
                 float tmpscale = Mathf.Clamp(scale, 0.1f, 1);
                 uiObj.transform.localScale = new Vector3(tmpscale * scaleOffset, tmpscale * scaleOffset, tmpscale * scaleOffset);
-                // This multiplies the stored offset, so it shrinks on every frame while the scale
-                // is below 1.
-                offset *= tmpscale;
+                // This scales a copy of the stored offset for this frame only.
+                curOffset = offset * tmpscale;
             }
             screenPos = _uicamera.ScreenToWorldPoint(screenPos);
-            screenPos += offset; //加上偏移
+            screenPos += curOffset; //加上偏移
             // z is set to 0 so the panel stays on the UI plane.
             screenPos.z = 0;
             uiObj.transform.position = screenPos;
