@@ -65,8 +65,8 @@ public class DUIManager : MonoBehaviour {
             return;
         }
 		string key=uiname.ToString();
-        // A tag with no child of that name throws KeyNotFoundException here instead of returning.
-        if (current.UI[key] == null) return;
+        // A tag with no child of that name returns without switching.
+        if (!current.UI.ContainsKey(key) || current.UI[key] == null) return;
 		var ui=current.UI[key];
 		if (ui != null) {
             if (!ui.activeSelf)
@@ -95,7 +95,7 @@ public class DUIManager : MonoBehaviour {
         string key = tag.ToString();
         if(current == null)
             return;
-        if (current.UI[key] == null)
+        if (!current.UI.ContainsKey(key) || current.UI[key] == null)
         {
             Debug.LogWarning("Not fund this UI:" + key);
             return;
