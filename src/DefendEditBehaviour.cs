@@ -50,6 +50,7 @@ public class DefendEditBehaviour : MonoBehaviour {
         foreach (GameObject g in removeList) {
             Destroy(g);
         }
+        removeList.Clear();
     }
 
     public delegate void PopnumChange(int nowPop);
@@ -429,6 +430,10 @@ public class DefendEditBehaviour : MonoBehaviour {
                 refreshNowPopnum();
             } else if (DefendEdit_Model.lastSelected.buttonClass == DefendUnitType.building) {
                 Building building = DefendEdit_Model.lastSelected.building;
+
+                if (BuildUnits.ContainsKey(building.type)) {
+                    return;
+                }
                 
                 GameObject buildingObj = ResourcesLoader.loadInstance(building.path);
 
@@ -463,7 +468,6 @@ public class DefendEditBehaviour : MonoBehaviour {
 
                 DefendEdit_Model.lastSelected.Decr();
 
-                // Throws if a building of this type is already in the map.
                 BuildUnits.Add(building.type, buildingBehaviour);
                 sendAddBuilding(building.type, building.position);
             }
