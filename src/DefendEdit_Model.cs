@@ -48,6 +48,8 @@ public class DefendEdit_Model : UIModel {
 
 	int currentLayer = 0;
 
+	private static DefendEdit_Model instance;
+
 	public DefendEdit_Model(DefendEdit_View view)
 	{
 		// Without a player, nothing is subscribed and view stays null.
@@ -56,7 +58,16 @@ public class DefendEdit_Model : UIModel {
 		
 		BuildMode = false;
 		EditModeIndex = IDLE_MODE;
-		// These subscriptions are never removed, so each new model adds another set of handlers.
+		// The previous model's handlers are removed before this model subscribes its own.
+		if(instance != null)
+		{
+			GameTcpClient.onReciveData -= new GameTcpClient.OnReciveData(instance.OnReciveData);
+			DefendEditBehaviour.popnumChange -= instance.refreshDefendPopnum;
+			shipButtons.OnSelectionChange -= instance.OnSelectionChange;
+			Player.player.colonizeStationListChange -= instance.colonizeStationListChange;
+			Player.player.shipsChange -= instance.shipsChange;
+		}
+		instance = this;
 		GameTcpClient.onReciveData += new GameTcpClient.OnReciveData(OnReciveData);
 		
 		DefendEditBehaviour.popnumChange += refreshDefendPopnum;
@@ -390,12 +401,13 @@ public class DefendEdit_Model : UIModel {
 	public void resetLayer()
 	{
 		int layer = 0;
+		currentLayer = layer;
 		ColonizeShipBehaviour.current.switchLayer (layer);
 	}
 	
 	public void Layer()
 	{
-		// Cycles through layers 0, 1, 2 and back to 0. resetLayer switches to 0 but does not reset
+		// Cycles through layers 0, 1, 2 and back to 0. resetLayer switches to 0 and resets
 		// this counter.
 		currentLayer ++;
 		if(currentLayer > 2)
