@@ -471,7 +471,7 @@ public class DredgerBehaviour : MonoBehaviour
                 else
                 {
                     if (targetOre == null || !targetOre.gameObject.activeSelf
-                        || asteroid.HP <= 0)
+                        || asteroid.HP <= 0 || this.airway.Target != targetOre)
                     {
                         findNextOre();
                     }
