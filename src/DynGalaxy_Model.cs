@@ -23,10 +23,17 @@ public class DynGalaxy_Model : UIModel
 	private static readonly Property<bool> 				_privateInSlgReqProperty 	= new Property<bool>();
 
 	private DynGalaxy_View view;
+
+	private static DynGalaxy_Model current;
 	
 	public DynGalaxy_Model(DynGalaxy_View view)
 	{
 		this.view = view;
+		if(current != null)
+		{
+			GameTcpClient.onReciveData -= new GameTcpClient.OnReciveData(current.OnReciveData);
+		}
+		current = this;
 		GameTcpClient.onReciveData += new GameTcpClient.OnReciveData(OnReciveData);
 
         // Starts out pending, so slgMode ignores taps until reply 1203 arrives.
