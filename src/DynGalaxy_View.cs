@@ -54,7 +54,7 @@ public class DynGalaxy_View : UIInterface
 				return ;
 			}
 			// During safe time the player must confirm first, because attacking goes through
-			// pvpBattle. The empty-fleet check below is skipped on that path.
+			// pvpBattle. pvpBattle repeats the empty-fleet check below on that path.
 			if(Player.player.safeTimeEvent != null)
 			{
 				UIManager.popDialog("attck_alert",null,pvpBattle);
@@ -96,6 +96,7 @@ public class DynGalaxy_View : UIInterface
 	{
 		Slg_View.instance.slgMapRoot.SetActive (true);
 		Slg_View.instance.mapBehaviour.sendMapUnitsReq ();
+		waiteSec = 0;
 		StartCoroutine (waiteMapLoadOver ());
 	}
 
@@ -103,7 +104,7 @@ public class DynGalaxy_View : UIInterface
 
 	/// <summary>
 	/// Polls once per second. Since waiteSec starts at 0 and only counts up, it gives up after
-	/// about 6 seconds. The counter is never reset, so a later try has less time.
+	/// about 6 seconds. The counter is reset before each load, so every try has the same time.
 	/// </summary>
 	IEnumerator waiteMapLoadOver()
 	{		
@@ -137,6 +138,11 @@ public class DynGalaxy_View : UIInterface
 
 	void pvpBattle()
 	{
+		if(Player.player.getBattleFleet().getFleetsShipCount() == 0)
+		{
+			UIManager.popWarning("no_battle_fleets");
+			return ;
+		}
 		BattleScene.pvpRequest();
 		enterBattle();
 	}
@@ -148,8 +154,8 @@ public class DynGalaxy_View : UIInterface
 	}
 
 	/// <summary>
-	/// Ticks every second until the countdown ends. After that it shows "..." while a request is
-	/// pending, or otherwise adds one to slgBattleTime once and stops.
+	/// Ticks every second while shown. After the countdown ends it shows "..." while a request is
+	/// pending, or otherwise adds one to slgBattleTime each tick.
 	/// </summary>
 	IEnumerator refreshTimeEvent()
 	{
@@ -171,7 +177,6 @@ public class DynGalaxy_View : UIInterface
 					DynGalaxy_Model.slgBattleTime ++;
 					model.SlgTimeRemain = Player.getRemainTime(DynGalaxy_Model.slgBattleTime);
 				}
-				break;
 			}
 		}
 	}
