@@ -315,7 +315,7 @@ public class E_AbilityButton : Context, IComparable<E_AbilityButton>
     }
 
     /// <summary>
-    /// Never returns 0, so equal stages give an order that depends on the sort.
+    /// Orders by the advance level needed; equal stages compare as 0.
     /// </summary>
     public int CompareTo(E_AbilityButton other)
     {
@@ -323,6 +323,10 @@ public class E_AbilityButton : Context, IComparable<E_AbilityButton>
         {
             return -1;
         }
-        return 1;
+        if (ab.needAdvanceLevel > other.ab.needAdvanceLevel)
+        {
+            return 1;
+        }
+        return 0;
     }
 }
