@@ -562,11 +562,11 @@ public class Evolve_Model : UIModel
         if(selectTurret == null)
         {
             selectTurret = TurretList.GetItem(0);
-            selectTurret.Toggle = true;
+            if (selectTurret != null) selectTurret.Toggle = true;
         }
         view.switchList(1);
         refreshAbilityList();
-        refreshTotalPoints(selectTurret.turret.AdvanceLevel);
+        if (selectTurret != null) refreshTotalPoints(selectTurret.turret.AdvanceLevel);
     }
     /// <summary>
     /// 刷新科技等级
@@ -589,6 +589,7 @@ public class Evolve_Model : UIModel
         // labels and loads the current and next-stage models.
         AbilityList.Clear();
         List<E_AbilityButton> listAll = new List<E_AbilityButton>();
+        int? nowLevel = null;
         switch (ClassIndex)
         {
             case 1://飞机
@@ -600,7 +601,7 @@ public class Evolve_Model : UIModel
                         buti1.IsUnlock = buti1.ab.needAdvanceLevel <= selectShip.ship.advanceLevel;
                         listAll.Add(buti1);
                     }
-                    refreshTotalPoints(selectShip.ship.advanceLevel);
+                    nowLevel = selectShip.ship.advanceLevel;
                     refreshLevelName(selectShip.ship.advanceLevel, selectShip.ship.advanceLevel+1);
                     // The next model path adds "_0" and the next stage clamped to 1..5, e.g. stage
                     // 2 gives path + "_03".
@@ -616,7 +617,7 @@ public class Evolve_Model : UIModel
                         buti1.IsUnlock = buti1.ab.needAdvanceLevel <= selectColonize.colonize.advanceLevel;
                         listAll.Add(buti1);
                     }
-                    refreshTotalPoints(selectColonize.colonize.advanceLevel);
+                    nowLevel = selectColonize.colonize.advanceLevel;
                     refreshLevelName(selectColonize.colonize.advanceLevel, selectColonize.colonize.advanceLevel + 1);
                     view.refreshModel(INDEX_COLONIZE, selectColonize.colonize.getPath(), selectColonize.colonize.path + "_0"+Mathf.Clamp(selectColonize.colonize.advanceLevel + 1, 1, 5).ToString());
                 }
@@ -630,7 +631,7 @@ public class Evolve_Model : UIModel
                         buti1.IsUnlock = buti1.ab.needAdvanceLevel <= selectTurret.turret.advanceLevel;
                         listAll.Add(buti1);
                     }
-                    refreshTotalPoints(selectTurret.turret.advanceLevel);
+                    nowLevel = selectTurret.turret.advanceLevel;
                     refreshLevelName(selectTurret.turret.advanceLevel, selectTurret.turret.advanceLevel + 1);
                     view.refreshModel(INDEX_TURRET, selectTurret.turret.getPath(), selectTurret.turret.path + "_0" + Mathf.Clamp(selectTurret.turret.advanceLevel + 1, 1, 5).ToString());
                 }
@@ -642,5 +643,6 @@ public class Evolve_Model : UIModel
         {
             AbilityList.Add(item);
         }
+        if (nowLevel.HasValue) refreshTotalPoints(nowLevel.Value);
     }
 }
