@@ -85,15 +85,16 @@ public class FormationBehaviour : MonoBehaviour, IComparable<FormationBehaviour>
 
     
     /// <summary>
-    /// Orders instances by ascending bindBldType. It returns -1 only when this value is smaller and
-    /// 1 otherwise, equal values included.
+    /// Orders instances by ascending bindBldType; equal values compare as 0.
     /// </summary>
     public int CompareTo(FormationBehaviour other)
     {
         if (this.bindBldType < other.bindBldType)
             return -1;
-        else
+        else if (this.bindBldType > other.bindBldType)
             return 1;
+        else
+            return 0;
     }
 
     public void saveFormationName(string name)
@@ -124,16 +125,21 @@ public class FormationBehaviour : MonoBehaviour, IComparable<FormationBehaviour>
     }
 
     /// <summary>
-    /// Detaches the tap and fleetsChange handlers added in Start, so those events stop reaching a
-    /// destroyed object.
+    /// Detaches the tap, shipChange, fleetsChange and ship advance handlers added in Awake and
+    /// Start, so those events stop reaching a destroyed object.
     /// </summary>
     void OnDestroy()
     {
         if (tr != null)
             tr.OnGesture -= OnTap;
 
+        Ship.shipAdvanceUpEvent -= HandleShipAdvanceUpEvent;
+
         if (Player.player != null)
+        {
             Player.player.fleetsChange -= refreshFleets;
+            Player.player.shipChange -= this.HandleShipChange;
+        }
     }
 
 
