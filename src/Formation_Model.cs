@@ -490,9 +490,9 @@ public class Formation_Model : UIModel
 		
 		if (shipCanBuild == null) {
 			if(Localization.language=="AR")
-				UIManager.popWarning(shipCanBuild.needLevel.ToString()+" "+Localization.Get("unlock_ship_level"));
+				UIManager.popWarning(Localization.Get("unlock_ship_level"));
 			else
-				UIManager.popWarning(Localization.Get("unlock_ship_level")+shipCanBuild.needLevel.ToString());
+				UIManager.popWarning(Localization.Get("unlock_ship_level"));
 			
 			return;
 		}
@@ -504,7 +504,7 @@ public class Formation_Model : UIModel
 		
 		
 		
-		if (popCurrent >= popCap) {
+		if (popCap - popCurrent < shipCanBuild.needPop) {
 			UIManager.popWarning("not_enough_cap");
 			return;
 		}
