@@ -204,9 +204,12 @@ public class GameSetting_View : UIInterface
 		}
 		lastSelectedLanguage = upSelectedLanguage;
 		
-		lastSelectedLanguage.GetComponentInChildren<UIToggle>().value = true;
-		
-		Localization.language = lastSelectedLanguage.name;
+		if (lastSelectedLanguage != null) {
+			
+			lastSelectedLanguage.GetComponentInChildren<UIToggle>().value = true;
+			
+			Localization.language = lastSelectedLanguage.name;
+		}
 		
 		sendServerLanguage();
 	}
