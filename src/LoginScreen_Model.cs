@@ -206,9 +206,12 @@ public class LoginScreen_Model : Context
 
         // This calls straight into the Android activity through JNI. The activity must expose
         // getPlatForm(String).
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        jo.Call("getPlatForm", langID);
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            jo.Call("getPlatForm", langID);
+        }
     }
 
 	public void checkLoginAD()
