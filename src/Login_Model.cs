@@ -207,8 +207,8 @@ public class Login_Model : UIModel
 	
 	public void StartGame()
 	{
-		// Runs once only. If no FREE station is found, IsCanStart is already true, so a retry does
-		// nothing.
+		// Runs once only. If no FREE station is found, IsCanStart is set back to false, so a retry
+		// runs again.
 		if (IsCanStart == false)
 		{
 			IsCanStart = true;
@@ -218,6 +218,7 @@ public class Login_Model : UIModel
 			if (colonizeStation == null)
 			{
 				UIManager.popWarning("no_free_colonizeShip");
+				IsCanStart = false;
 				return;
 			}
 			
