@@ -76,8 +76,7 @@ public class MailBanner : Context, IComparable<MailBanner>
 	}
 
 	/// <summary>
-	/// Less remaining time sorts first. It never returns 0, so equal leftTime values have no stable
-	/// order.
+	/// Less remaining time sorts first. Equal leftTime values compare as 0.
 	/// </summary>
 	public int CompareTo( MailBanner other )
 	{
@@ -85,7 +84,11 @@ public class MailBanner : Context, IComparable<MailBanner>
 		{
 			return -1;
 		}
-		return 1;
+		if( mail.leftTime > other.mail.leftTime )
+		{
+			return 1;
+		}
+		return 0;
 	}
 
 	public void ReadMail()
