@@ -30,6 +30,7 @@ public class MainScreen_View : UIInterface
 	public GameObject HomePlanet;
 	
 	private MainScreen_Model model;
+	private IEnumerator awardTimeRoutine;
 
 	public MainScreen_View()
 	{
@@ -48,6 +49,12 @@ public class MainScreen_View : UIInterface
 		Store_View.buyScvEvent += HandleBuyScvSuccess;
 		Store_View.refushGoodsEvent += HandleRefushGoods;
     }
+
+	void OnDestroy()
+	{
+		Store_View.buyScvEvent -= HandleBuyScvSuccess;
+		Store_View.refushGoodsEvent -= HandleRefushGoods;
+	}
 
 	void HandleBuyScvSuccess ()
 	{
@@ -93,6 +100,7 @@ public class MainScreen_View : UIInterface
 		// close the gap.
 		if (model.ShowGiftIcon && loginTransfrom != null)
 		{
+			loginTransfrom.parent = null;
 			Destroy(loginTransfrom.gameObject);
 		}
 		giftBox.Reposition();
@@ -177,14 +185,18 @@ public class MainScreen_View : UIInterface
 	
 	public void startRefreshAwardTime()
 	{
-        StartCoroutine(model.refreshAwardTime());
+        awardTimeRoutine = model.refreshAwardTime();
+        StartCoroutine(awardTimeRoutine);
     }
     
 	public void endRefreshAwardTime()
 	{
-		// Passing a newly made enumerator matches nothing already running, so this call has no
-		// effect.
-		StopCoroutine(model.refreshAwardTime());
+		// Stops the enumerator that startRefreshAwardTime started.
+		if (awardTimeRoutine != null)
+		{
+			StopCoroutine(awardTimeRoutine);
+			awardTimeRoutine = null;
+		}
 	}
 	
 	public IEnumerator refreshSafeTime()
