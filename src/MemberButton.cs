@@ -204,14 +204,14 @@ public class MemberButton : Context
     }
 
     /// <summary>
-    /// Toggles this row's box and then closes the one open before; when that was this row, it is
-    /// closed again and the shared reference cleared.
+    /// Toggles this row's box and then closes the one open before; when that was this row and its
+    /// box is now closed, the shared reference is cleared.
     /// </summary>
     public void TitleEdit()
     {
         ShowTitleBox = !ShowTitleBox;
 
-        if (lastSelectMember != null)
+        if (lastSelectMember != null && (lastSelectMember != this || !ShowTitleBox))
             lastSelectMember.CloseTitleBox();
         if (ShowTitleBox)
             lastSelectMember = this;
