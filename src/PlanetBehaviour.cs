@@ -53,8 +53,8 @@ public class PlanetBehaviour : MonoBehaviour
 	}
 
     /// <summary>
-    /// Destroys the wreckage objects but leaves their entries in the list; initSpaceHulk adds new
-    /// entries after them.
+    /// Destroys the wreckage objects and empties the list; initSpaceHulk adds new entries after
+    /// this.
     /// </summary>
     public void clearDebrisList()
     {
@@ -68,6 +68,7 @@ public class PlanetBehaviour : MonoBehaviour
                 Destroy(obj.gameObject);
             }
         }
+        debrisList.Clear();
     }
 
     public void clearDebris(int removeUID)
@@ -266,8 +267,8 @@ public class PlanetBehaviour : MonoBehaviour
 
         playerColonialShip = cs;
 
-        // A handler is added on every load and never removed, so loading twice runs it twice for
-        // each event.
+        // Any earlier subscription is removed first, so the handler runs once for each event.
+        ColonizeStation.colonizeAdvanceUpEvent -= HandleColonizeAdvanceUpEvent;
         ColonizeStation.colonizeAdvanceUpEvent += HandleColonizeAdvanceUpEvent;
 
         initSpaceHulk(colonizeObj.transform);
@@ -310,6 +311,11 @@ public class PlanetBehaviour : MonoBehaviour
         AsteroidFieldInstance.planetAsteroidField.gameObject.SetActive(false);
 
         ColonizeShipBehaviour.current = null;
+    }
+
+    void OnDestroy()
+    {
+        ColonizeStation.colonizeAdvanceUpEvent -= HandleColonizeAdvanceUpEvent;
     }
 
     // Use this for initialization
