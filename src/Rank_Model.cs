@@ -430,10 +430,13 @@ public class RankBanner : Context
         MilitaryRank mr = SampleFactory.miltaryRank.get(rank.rankSid) as MilitaryRank;
         if (mr == null)
         {
-            // Only logs the missing sample id; the next line still reads the icon.
+            // Only logs the missing sample id; the icon is left unset.
             Debug.Log("rank.rankSid=" + rank.rankSid);
         }
-        this.Icon = mr.rankIcon;
+        else
+        {
+            this.Icon = mr.rankIcon;
+        }
         this.Score = rank.score;
         // The float cast keeps the fraction, e.g. 250 of 1000 gives 0.25 instead of integer 0.
         this.ScorePercent = (float)rank.score / rank.scoreMax;
