@@ -102,9 +102,8 @@ public class RefineBehaviour : MonoBehaviour {
         foreach (DredgerBehaviour item in dredgers) {
             if (item == null) { continue; }
 
-            // Matches by substring, so uid 1 also matches "Dredger_12"; getRefineShipObj uses an
-            // exact name match instead.
-            if (item.gameObject.name.Contains(uid.ToString())) {
+            // Matches the exact name, as getRefineShipObj does.
+            if (item.gameObject.name.Equals("Dredger_" + uid)) {
                 return item;
             }
         }
@@ -334,6 +333,7 @@ public class RefineBehaviour : MonoBehaviour {
     public void OnDestroy() {
         if (bldBehaviour != null && bldBehaviour.building != null) {
             ((RefineBuilding)bldBehaviour.building).speedUpChange -= this.speedUpChange;
+            ((RefineBuilding)bldBehaviour.building).resCountChange -= HandleResCountChange;
             Building_Model.buidOverEvent -= buidOverEvent;
         }
         Client.playerLoadedEvent -= HandlePlayerLoaded;
