@@ -112,6 +112,12 @@ public class RefineBuilding_Model : UIModel
 
     public void OnReciveData(short id, ByteBuffer data)
     {
+        // A destroyed view compares equal to null; this model stops listening once its view is gone.
+        if (view == null)
+        {
+            GameTcpClient.onReciveData -= OnReciveData;
+            return;
+        }
         // Message 1054 is the speed-up reply; the coin balance comes first on success and last on
         // failure.
         if (id == 1054)
