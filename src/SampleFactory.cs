@@ -123,9 +123,8 @@ public class SampleFactory : MonoBehaviour
         // source folders inside the editor.
         fileName = Application.dataPath + SAMPLE_FOLDER + fileName;
 
-        // OpenOrCreate does not truncate, so if the new XML is shorter than the old file, the old
-        // trailing bytes stay behind it.
-        using (System.IO.FileStream stream = new System.IO.FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+        // Create truncates an existing file, so only the new XML remains in it.
+        using (System.IO.FileStream stream = new System.IO.FileStream(fileName, FileMode.Create, FileAccess.ReadWrite))
         {
             XmlSerializer x = new XmlSerializer(obj.GetType());
             x.Serialize(stream, obj);
