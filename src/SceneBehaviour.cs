@@ -16,19 +16,19 @@ public class SceneBehaviour : SGT_MonoBehaviour
     void Start()
     {
         loadFile();
-        if (null != stars)
+        if (null != stars && Application.platform != RuntimePlatform.Android)
         {
             initScene();
         }
     }
     /// <summary>
-    /// Same sequence as Start. On Android the list is filled by a coroutine, so it is usually still
-    /// null at the check and initScene is skipped.
+    /// Same sequence as Start. On Android the list is filled by a coroutine, which calls initScene
+    /// once the file has been read.
     /// </summary>
     private void load()
     {
         loadFile();
-        if (null != stars)
+        if (null != stars && Application.platform != RuntimePlatform.Android)
         {
             initScene();
         }
@@ -112,6 +112,10 @@ public class SceneBehaviour : SGT_MonoBehaviour
             MemoryStream ms = new MemoryStream(www.bytes);
             BinaryFormatter bf = new BinaryFormatter();
             stars = (List<Star>)(bf.Deserialize(ms));
+            if (null != stars)
+            {
+                initScene();
+            }
         }
     }
 }
