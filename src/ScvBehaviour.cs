@@ -10,6 +10,7 @@ public class ScvBehaviour : MonoBehaviour
     public float suspendHight = 0.01f;
     public float suspendSpeed = 0.01f;
     int state = 0;
+    float baseY;
 
     public int State
     {
@@ -31,6 +32,7 @@ public class ScvBehaviour : MonoBehaviour
     void Start()
     {
         scvAni = GetComponent<Animator>();
+        baseY = transform.position.y;
         if (scvAni)
         {
             // Takes the starting state from the Animator rather than keeping the field default of
@@ -68,8 +70,8 @@ public class ScvBehaviour : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Y bounces between 0 and suspendHight in world space, overriding any other vertical
-        // motion. Any world Y the object had is lost.
-        transform.position = new Vector3(transform.position.x, Mathf.PingPong(Time.time * suspendSpeed, suspendHight), transform.position.z);
+        // Y bounces between the starting world Y and that plus suspendHight, overriding any other vertical
+        // motion.
+        transform.position = new Vector3(transform.position.x, baseY + Mathf.PingPong(Time.time * suspendSpeed, suspendHight), transform.position.z);
     }
 }
