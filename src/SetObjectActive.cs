@@ -1,5 +1,6 @@
 using TorleVan.Trigger;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using TorleVan.UI;
 
 [System.Serializable]
@@ -17,10 +18,13 @@ public class SetObjectActive : Action
 	{
 		if (!string.IsNullOrEmpty (ObjectPath)) {
 			GameObject go = GameObject.Find(ObjectPath);
+			if(go == null){
+				go = FindIncludingInactive(ObjectPath);
+			}
 			if(go != null){
 				go.SetActive(isActive);
 
-				DUIAdapter[] duiArray = go.GetComponentsInChildren<DUIAdapter>();
+				DUIAdapter[] duiArray = go.GetComponentsInChildren<DUIAdapter>(!isActive);
 				if(duiArray != null){
 					foreach(DUIAdapter dui in duiArray){
 						dui.IsVisiable = isActive;
@@ -31,5 +35,19 @@ public class SetObjectActive : Action
 			// empty.
 			base.action();
 		}
+	}
+
+	private static GameObject FindIncludingInactive(string path)
+	{
+		string trimmed = path.TrimStart('/');
+		int slash = trimmed.IndexOf('/');
+		string rootName = slash < 0 ? trimmed : trimmed.Substring(0, slash);
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects()) {
+			if (root.name != rootName) continue;
+			if (slash < 0) return root;
+			Transform t = root.transform.Find(trimmed.Substring(slash + 1));
+			if (t != null) return t.gameObject;
+		}
+		return null;
 	}
 }
