@@ -217,15 +217,16 @@ public class Ship : Sample, IComparable<Ship>
     }
 
     /// <summary>
-    /// Orders by ascending sid. Any sid not smaller than the other's, equal ones included, yields
-    /// 1.
+    /// Orders by ascending sid. Equal sids yield 0.
     /// </summary>
     public int CompareTo(Ship other)
     {
         if (sid < other.sid)
             return -1;
-        else
+        else if (sid > other.sid)
             return 1;
+        else
+            return 0;
     }
 
 
