@@ -500,9 +500,14 @@ public class ShipBehaviour : MonoBehaviour
                 if (we.checkOver())
                 {
                     Debug.Log("--checkEffect-- over=we.sid=" + we.sid + ",we.type=" + we.type);
-                    // Bits are cleared by subtraction, so an effect type must have been added
-                    // exactly once before it expires.
-                    ship.buffState -= we.type;
+                    // Bits are cleared by subtraction, and only when no other live effect of the
+                    // same type remains, matching the single OR made when the type was added.
+                    bool sharedType = false;
+                    foreach (WeaponEffect other in buffMap.Values)
+                    {
+                        if (other != we && other.type == we.type && !empties.Contains(other.sid)) sharedType = true;
+                    }
+                    if (!sharedType) ship.buffState -= we.type;
                     empties.Add(we.sid);
                     Destroy(we.effectObj);
                 }
@@ -1290,7 +1295,7 @@ public class ShipBehaviour : MonoBehaviour
 
         // The colonize ship becomes the target when no defender qualifies or when it is closer
         // than the best defender. The result can be null when no colonize ship exists.
-        if (nearestTarget == null || distanceToColonize() < near)
+        if (nearestTarget == null || (BattleSceneBehaviour.ColonizeShip != null && distanceToColonize() < near))
         {
             if (BattleSceneBehaviour.ColonizeShip != null && BattleSceneBehaviour.ColonizeShip.gameObject != null)
             {
@@ -1580,6 +1585,9 @@ public class ShipBehaviour : MonoBehaviour
             // this call.
             UnityEngine.Object.Destroy(hpTag.uiObj);
         }
+        if (shipRangeMark != null) UnityEngine.Object.Destroy(shipRangeMark);
+        if (shipAlertMark != null) UnityEngine.Object.Destroy(shipAlertMark);
+        if (Player.player != null) Player.player.shipsChange -= HandleShipsChange;
     }
     public void useAmmo(short weaponSid)
     {
