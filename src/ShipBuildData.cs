@@ -4,8 +4,7 @@ using EZData;
 using System.Collections.Generic;
 
 /// <summary>
-/// Orders build queue entries by timeOrder; a null sorts first, and equal orders return 1 rather
-/// than 0.
+/// Orders build queue entries by timeOrder; a null sorts first, and equal orders return 0.
 /// </summary>
 public class ShipBuildDataComparer : IComparer<ShipBuildData>
 {
@@ -15,15 +14,19 @@ public class ShipBuildDataComparer : IComparer<ShipBuildData>
     {
         if (x == null)
         {
-            return -1;
+            return y == null ? 0 : -1;
         }
         if (y == null)
         {
             return 1;
         }
-        // Ties return 1 in both directions, so two entries with the same timeOrder never compare
-        // as equal and their relative order after a sort is not fixed.
-        if (x.timeOrder >= y.timeOrder)
+        // Entries with the same timeOrder compare as equal; their relative order after an
+        // unstable sort is not fixed.
+        if (x.timeOrder == y.timeOrder)
+        {
+            return 0;
+        }
+        if (x.timeOrder > y.timeOrder)
         {
             return 1;
         }
