@@ -695,14 +695,15 @@ public class ShipEdit_Model : UIModel
         {
             // Records the bought skin in SkinOwned, where Dictionary.Add throws if the sid is
             // already present. It then updates the button through unlockSkin and applies the skin
-            // through lastSelectedSkin, the entry last selected in the list.
+            // through lastSelectedSkin when that entry is still the bought skin.
             if (data.readBool())
             {
                 Player.player.Coin = data.readInt();
                 short cms = data.readShort();
                 Player.player.SkinOwned.Add(cms, SampleFactory.colonizeSkinSample.getInstance(cms) as ColonizeSkin);
                 unlockSkin(cms);
-                lastSelectedSkin.setSkin();
+                if (lastSelectedSkin != null && lastSelectedSkin.skin.sid == cms)
+                    lastSelectedSkin.setSkin();
             }
             else
             {
