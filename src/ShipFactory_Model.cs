@@ -16,6 +16,7 @@ using TorleVan.Net;
                 public byte piplineIndex;
                 private static ShipFactory_View view;
                 private ShipFactoryPipeline pipeline;
+                private int pendingResearchMetal;
                 public static ShipButton lastSelected;
                 #region properties
                 /// <summary>
@@ -446,6 +447,11 @@ using TorleVan.Net;
                         set
                         {
                                 this.shipyad = value;
+                                if (this.pipeline != null)
+                                {
+                                        this.pipeline.removeBuildDataEvent -= removeShipBuildData;
+                                        this.pipeline.addBuildDataEvent -= addShipBuildData;
+                                }
                                 this.pipeline = Player.player.Pipelines[shipyad.type];
                                 this.pipeline.removeBuildDataEvent += removeShipBuildData;
                                 this.pipeline.addBuildDataEvent += addShipBuildData;
@@ -508,13 +514,15 @@ using TorleVan.Net;
 						}
                         Debug.Log("----UpgradeShip----");
                         // Metal is taken off locally as soon as the request is sent. The value the
-                        // server sends back in its research reply overwrites it.
+                        // server sends back in its research reply overwrites it, and a refused
+                        // request gives the metal back.
                         if (Player.player.Metal < UpNeedMetal)
                        {
 							   StatusBar_Model.popCoinBuyRes(0, UpNeedMetal - Player.player.Metal);
                                return;
                        }
                        Player.player.Metal -= UpNeedMetal;
+                       pendingResearchMetal = UpNeedMetal;
 					   SoundKit.playSound("button_research");
                         ByteBuffer sbf = new ByteBuffer();
                         sbf.writeShort(3008);
@@ -727,6 +735,7 @@ using TorleVan.Net;
                                                 if (data.BuildCount <= 0)
                                                 {
                                                         sfp.removeShipBuildData(data);
+                                                        i--;
                                                 }
                                                 else {
                                                         data.Shipicon = Player.player.Ships[data.shipType].buildIconPath;
@@ -1120,11 +1129,14 @@ using TorleVan.Net;
                                                 }
                                         }
                                         Player.player.Metal = data.readInt();
+                                        pendingResearchMetal = 0;
                                 }
                                 else
                                 {
                                         string errorCode = data.readUTF(false);
                                         UIManager.popWarning(errorCode);
+                                        Player.player.Metal += pendingResearchMetal;
+                                        pendingResearchMetal = 0;
                                 }
 
                         }
