@@ -22,6 +22,8 @@ public class ShipFactory_View : UIInterface
 
     public static int selectIndex = 0;
 
+    Coroutine refreshShowRoutine;
+
     void Awake()
     {
         current = this;
@@ -48,8 +50,8 @@ public class ShipFactory_View : UIInterface
 
     void OnEnable()
     {
-        startAllPipelines(Player.player.Pipelines);
         StartCoroutine(refreshShipUpEvent());
+        startAllPipelines(Player.player.Pipelines);
     }
 
     IEnumerator refreshShipUpEvent()
@@ -116,6 +118,11 @@ public class ShipFactory_View : UIInterface
                 item.refreshShipModel(null);
                 StartCoroutine(item.shipBuildTimer());
             }
+            StartCoroutine(refreshShipUpEvent());
+            if (refreshShowRoutine != null)
+            {
+                refreshShowRoutine = StartCoroutine(refreshShow());
+            }
         }
     }
 
@@ -161,15 +168,15 @@ public class ShipFactory_View : UIInterface
 
     public override void show()
     {
-        // Only two factory toggles exist; any index of 2 or more leaves both off.
-        model.FacOneToggle = (selectIndex == 0) ? true : false;
-        model.FacTwoToggle = (selectIndex == 1) ? true : false;
         SoundKit.playSound("ad_shipyad");
 
         ShipFactory_Model.MaxShipCap = Player.player.getMaxShipCap();
         ShipFactory_Model.ShipCap = Player.player.getCurrentShipCap();
 
         initAllShipyads();
+        // Only two factory toggles exist; any index of 2 or more leaves both off.
+        model.FacOneToggle = (selectIndex == 0) ? true : false;
+        model.FacTwoToggle = (selectIndex == 1) ? true : false;
         TBOrbit.mainOrbit.IsLockCamera = true;
         TBOrbit.mainOrbit.useRecoverView = false;
         // Runs after initAllShipyads so pipelines already point at their factories.
@@ -177,15 +184,18 @@ public class ShipFactory_View : UIInterface
         model.refreshAllShipButtons();
         shipStage.gameObject.SetActive(true);
         base.show();
-        StartCoroutine(refreshShow());
+        refreshShowRoutine = StartCoroutine(refreshShow());
     }
 
     public override void hide()
     {
         shipStage.gameObject.SetActive(false);
-        // A new iterator is passed here, so the loop started in show keeps running until the
-        // object is disabled.
-        StopCoroutine(refreshShow());
+        // Stops the loop started in show.
+        if (refreshShowRoutine != null)
+        {
+            StopCoroutine(refreshShowRoutine);
+            refreshShowRoutine = null;
+        }
         base.hide();
     }
 
