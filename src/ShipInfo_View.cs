@@ -9,6 +9,7 @@ public class ShipInfo_View : UIInterface {
     public Transform stage;
     private GameObject shipObject;
     private byte shipType;
+    private byte shownShipType;
     public float offset;
     public byte SelectShip
     {
@@ -48,7 +49,7 @@ public class ShipInfo_View : UIInterface {
         Ship ship = Player.player.Ships[shipType];
         if (shipObject != null)
         {
-            ResourcesLoader.returnObjectByName(ship.path, shipObject);
+            ResourcesLoader.returnObjectByName(Player.player.Ships[shownShipType].path, shipObject);
         }
 
         Vector3 pos = Vector3.zero;
@@ -59,6 +60,7 @@ public class ShipInfo_View : UIInterface {
             r = shipObject.transform.rotation;
         }
         shipObject = ResourcesLoader.rentObject(ship.path, pos, r);
+        shownShipType = shipType;
 
         // The collider is disabled and the layer set so the preview is not hit by clicks and only
         // the UI 3D camera draws it.
