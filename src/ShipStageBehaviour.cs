@@ -70,7 +70,7 @@ public class ShipStageBehaviour : MonoBehaviour
 			camera.openSmooth = true;
 			// Camera distance is twice the mesh depth times the x scale. A mesh 3 deep at scale 1
 			// gives 6. The root object needs a MeshFilter.
-			camera.IdealDistance = 2.0f * model.GetComponent<MeshFilter> ().mesh.bounds.size.z * model.transform.localScale.x;
+			camera.IdealDistance = 2.0f * model.GetComponent<MeshFilter> ().sharedMesh.bounds.size.z * model.transform.localScale.x;
 			camera.Target = model.transform;
 		}
 		else

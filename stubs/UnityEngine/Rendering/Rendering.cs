@@ -134,6 +134,7 @@ namespace UnityEngine
     {
         Mesh m_mesh;
         public Mesh mesh { get => m_mesh ?? (m_mesh = new Mesh()); set => m_mesh = value; }
+        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public class Skybox : Behaviour
