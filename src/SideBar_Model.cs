@@ -28,8 +28,16 @@ public class SideBar_Model : UIModel {
             buildLocation = value;
         }
     }
+    private static SideBar_Model current;
     public SideBar_Model(SideBar_View view)
     {
+        if (current != null)
+        {
+            Building_Model.buidStartEvent -= current.buidEvent;
+            Building_Model.buildCancelEvent -= current.buildCancelEvent;
+            Building_Model.buidOverEvent -= current.buidOverEvent;
+        }
+        current = this;
         this.view = view;
         init();
         if (Player.player != null)
