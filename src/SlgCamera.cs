@@ -115,7 +115,7 @@ public class SlgCamera : MonoBehaviour
 
     public Vector3 ConstrainToMoveArea(Vector3 p)
     {
-        if (moveArea)
+        if (limitMap && moveArea)
         {
             Vector3 min = moveArea.bounds.min;
             Vector3 max = moveArea.bounds.max;
