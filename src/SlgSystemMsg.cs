@@ -49,8 +49,9 @@ public class SlgSystemMsg : EZData.Context, IComparable<SlgSystemMsg> {
         if (this.leftTime < other.leftTime) {
             return 1;
         }
-        else {
+        else if (this.leftTime > other.leftTime) {
             return -1;
         }
+        return 0;
     }
 }
