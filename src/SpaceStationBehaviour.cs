@@ -68,6 +68,11 @@ public class SpaceStationBehaviour : MonoBehaviour
         Building_Model.buidOverEvent += new Building_Model.BuildOverEvent(buidOverEvent);
     }
 
+    void OnDestroy()
+    {
+        Building_Model.buidOverEvent -= new Building_Model.BuildOverEvent(buidOverEvent);
+    }
+
     void buidOverEvent(Building bld)
     {
         if (bld.type == Building.BLD_COMMAND_CENTER)
@@ -158,6 +163,8 @@ public class SpaceStationBehaviour : MonoBehaviour
             // and no ship is held yet. It uses the station in FREE state and is parented to the
             // port.
             freeColonialShip = initColonizeShipPort(Player.player.getColonizeStationByState(ColonizeStation.State.FREE));
+            if (freeColonialShip == null)
+                return;
             freeColonialShip.transform.parent = colonizeShipPort.transform;
             //任何未完成的母舰任务 都不会显示母舰
             if (Player.player.Missions.ContainsKey(51) && (int)Player.player.Missions[51].State == 0)
