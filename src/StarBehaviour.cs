@@ -78,8 +78,11 @@ public class StarBehaviour : SGT_MonoBehaviour
             HandleFieldStarRefresh(starContext);
         }
 
-        // Player.player is dereferenced here without a null check, unlike the check above.
-        Player.player.fieldStarRefresh += HandleFieldStarRefresh;
+        // Subscribes only when a player is loaded, like the check above.
+        if (Player.player != null)
+        {
+            Player.player.fieldStarRefresh += HandleFieldStarRefresh;
+        }
     }
 
     IEnumerator refreshTimeLabel()
@@ -191,13 +194,13 @@ public class StarBehaviour : SGT_MonoBehaviour
         {
             FieldStar fstar = Player.player.fieldStars[sid];
             TagReoccupy.SetActive(fstar.reoccupy);
-            // Links are drawn only for stars that are not marked reoccupy. Each call adds new link
-            // objects without removing old ones.
+            // Links are drawn only for stars that are not marked reoccupy. Each call adds only the
+            // link objects that are still missing.
             if (!fstar.reoccupy && linkStars != null)
             {
                 foreach (Transform endStar in linkStars)
                 {
-                    if (endStar == null)
+                    if (endStar == null || transform.Find(endStar.name) != null)
                     {
                         continue;
                     }
@@ -241,9 +244,9 @@ public class StarBehaviour : SGT_MonoBehaviour
             float dis = Mathf.Abs(StarMapBehaviour.starmapCamera.transform.DistanceTo(transform.position));
             if (!toggle.value)
             {
-                // Fades with distance: at 500 units the alpha is 0.75. Beyond 2000 the absolute
-                // value makes it rise again.
-                level.alpha = starName.alpha = Mathf.Abs(maxDis - dis) / maxDis;
+                // Fades with distance: at 500 units the alpha is 0.75. Beyond 2000 it stays at
+                // zero.
+                level.alpha = starName.alpha = Mathf.Clamp01((maxDis - dis) / maxDis);
 
                 starName.fontSize = (int)(fontSize * level.alpha);
             }
