@@ -38,6 +38,7 @@ public class StarStringBehaviour : MonoBehaviour
       }
       else
       {
+        lineRender.SetVertexCount(2);
         lineRender.SetPosition(0, start);
         lineRender.SetPosition(1, end);
       }
