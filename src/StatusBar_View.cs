@@ -77,6 +77,7 @@ public class StatusBar_View : UIInterface
                 else
                 {
                     model.ScvList.Remove(sb);
+                    i--;
                 }
             }
             // Hiding happens in the same pass that removed the last entry, so the list never waits
@@ -109,9 +110,9 @@ public class StatusBar_View : UIInterface
         if (Player.player != null &&  Player.player.Buildings.ContainsKey(Building.BLD_COMMAND_CENTER))
         {
 
-            // The starting value is the ratio of current time to deadline. For example, at 30 s
-            // with a deadline of 90 s it gives 0.33.
-            model.EnergyIncrPercent = Time.realtimeSinceStartup/nextEnergyIncrTime;
+            // The starting value is the elapsed fraction of the minute before the deadline. For
+            // example, at 60 s with a deadline of 90 s it gives 0.5.
+            model.EnergyIncrPercent = Mathf.Clamp01(1f - (nextEnergyIncrTime - Time.realtimeSinceStartup) / 60f);
 
             centerBuilding = (CenterBuilding) Player.player.Buildings[Building.BLD_COMMAND_CENTER];
          
@@ -126,8 +127,8 @@ public class StatusBar_View : UIInterface
 		if (centerBuilding != null) {
               if (Player.player.Energy < centerBuilding.energyCap) {
                   
-                  // sec counts loop ticks since the last refill. After 30 ticks the bar shows 0.5.
-                  model.EnergyIncrPercent = sec / 60f;
+                  // The bar shows the elapsed fraction of the minute before the deadline, 30 s before it shows 0.5.
+                  model.EnergyIncrPercent = Mathf.Clamp01(1f - (nextEnergyIncrTime - Time.realtimeSinceStartup) / 60f);
                   if (Time.realtimeSinceStartup >= nextEnergyIncrTime) {
                       
                       Player.player.Energy += centerBuilding.proEnergy;
