@@ -222,13 +222,13 @@ public class Store_Model:UIModel
         }
     }
     /// <summary>
-    /// Shared by every reSend coroutine of this model; OnReciveData sets it when a 1011 reply
-    /// arrives.
+    /// Shared by every reSend coroutine of this model; OnReciveData sets it when a 1011, 1188,
+    /// 2056 or 2058 reply arrives.
     /// </summary>
     bool isPaymentSuccess = false;
     /// <summary>
-    /// Sends the same buffer every second until isPaymentSuccess is true. Only a 1011 reply sets
-    /// it, so any other reply leaves the loop running. Each new coroutine resets the flag, and all
+    /// Sends the same buffer every second until isPaymentSuccess is true. Only a 1011, 1188, 2056
+    /// or 2058 reply sets it, so any other reply leaves the loop running. Each new coroutine resets the flag, and all
     /// coroutines share this one field.
     /// </summary>
     IEnumerator reSend(ByteBuffer paymentData)
@@ -397,6 +397,7 @@ public class Store_Model:UIModel
         if (id == 1188)
         {
             bool isSucess = data.readBool();
+            isPaymentSuccess = true;
             Debug.Log("STORE_BUY_SCV_RSP suc=" + isSucess);
             // The cached order is deleted before success is checked, so a rejected order is also
             // dropped from the cache and is not replayed.
@@ -440,6 +441,7 @@ public class Store_Model:UIModel
         if (id == 2056)
         {
             bool isSucess = data.readBool();
+            isPaymentSuccess = true;
             string backPid = data.readUTF(false);
             StoreManager.instance.deleteCachePurchaseOrder(backPid);
             if (isSucess)
@@ -450,8 +452,9 @@ public class Store_Model:UIModel
                 StoreItemData buyItem = getBuyItem(productId);                
                  
                 string popMsg = Localization.Get("buy_mooncard_sucess");
-                // This dereferences buyItem without a null check.
-                popMsg = popMsg.Replace("%C%", Localization.Get(buyItem.item.name));
+                // The item name is filled in only when the item is found in the tabs.
+                if (buyItem != null)
+                    popMsg = popMsg.Replace("%C%", Localization.Get(buyItem.item.name));
                 UIManager.popDialog(popMsg);
             }
             else
@@ -463,6 +466,7 @@ public class Store_Model:UIModel
         if (id == 2058)
         {
             bool isSucess = data.readBool();
+            isPaymentSuccess = true;
             string backPid = data.readUTF(false);
             StoreManager.instance.deleteCachePurchaseOrder(backPid);
             if (isSucess)
@@ -541,7 +545,8 @@ public class Store_Model:UIModel
                 switchStore(CurrentIndex);
                 string popMsg = Localization.Get("buy_coin_sucess");
                 // %C% in the localized text is replaced by the item's buyValue.
-                popMsg = popMsg.Replace("%C%", buyItem.item.buyValue.ToString());
+                if (buyItem != null)
+                    popMsg = popMsg.Replace("%C%", buyItem.item.buyValue.ToString());
                 UIManager.popDialog(popMsg);
             }
             else
