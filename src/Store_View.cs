@@ -38,6 +38,11 @@ public class Store_View : UIInterface
 		model.reSendCachePurchaseOrder();
 	}
 
+	void OnDestroy ()
+	{
+		Client.playerLoadedEvent-=HandlePlayerLoaded;
+	}
+
 	void HandlePlayerLoaded (Player player)
 	{
 		if(Application.loadedLevelName.Equals(Scene.HOME))
