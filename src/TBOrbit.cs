@@ -458,7 +458,7 @@ public class TBOrbit : SGT_MonoBehaviour {
 			Vector3 min = area.bounds.min;
 			Vector3 max = area.bounds.max;
 
-			float currentFOV = (float) Mathf.Tan( UnityEngine.Camera.main.fieldOfView) * distance;
+			float currentFOV = (float) Mathf.Tan( UnityEngine.Camera.main.fieldOfView * Mathf.Deg2Rad) * distance;
 
 			p.x = Mathf.Clamp( p.x , min.x + currentFOV , max.x - currentFOV);
 			p.z = Mathf.Clamp( p.z , min.z + currentFOV , max.z - currentFOV);
