@@ -140,7 +140,7 @@ public class TechStageBehaviour : MonoBehaviour
                 camera_L.openSmooth = true;
                 // Camera distance is twice the mesh bounds diagonal times the model's x scale; a
                 // diagonal of 5 gives a distance of 10. Requires a MeshFilter on the root object.
-                camera_L.IdealDistance = 2.0f * model_l.GetComponent<MeshFilter>().mesh.bounds.size.magnitude * model_l.transform.localScale.x;
+                camera_L.IdealDistance = 2.0f * model_l.GetComponent<MeshFilter>().sharedMesh.bounds.size.magnitude * model_l.transform.localScale.x;
                 camera_L.Target = model_l.transform;
             }
             else
@@ -263,7 +263,7 @@ public class TechStageBehaviour : MonoBehaviour
                 camera_L.openSmooth = true;
                 // Mother ships are framed at one times the bounds diagonal, closer than fighters,
                 // which use two times.
-                camera_L.IdealDistance = model_l.GetComponent<MeshFilter>().mesh.bounds.size.magnitude * model_l.transform.localScale.x;
+                camera_L.IdealDistance = model_l.GetComponent<MeshFilter>().sharedMesh.bounds.size.magnitude * model_l.transform.localScale.x;
                 camera_L.Target = model_l.transform;
             }
             else
