@@ -206,7 +206,7 @@ namespace TorleVan.Camera{
             {
                 recoverView(orbit, TBOrbit.locations[string.IsNullOrEmpty(clonePersetName)?gameObject.name:clonePersetName]);
             }
-            else if (this.useLastView)
+            else if (this.useLastView && (this.state.init || TBOrbit.locations.ContainsKey(string.IsNullOrEmpty(clonePersetName) ? gameObject.name : clonePersetName)))
             {
                 // On a first visit with no saved state, the preset is used if one exists;
                 // otherwise the saved state is restored.
