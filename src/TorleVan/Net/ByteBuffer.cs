@@ -223,11 +223,11 @@ namespace TorleVan.Net
 
         public long readLong()
         {
-            return reader.ReadInt32();
+            return reader.ReadInt64();
         }
         public ulong readLong_()
         {
-            return reader.ReadUInt32();
+            return reader.ReadUInt64();
         }
 
         public string readUTF(bool state = false)
