@@ -70,7 +70,9 @@ namespace TorleVan.Trigger
 			t.actions = new List<Action>();
 			
 			foreach(Event ev in events){
-				t.events.Add((Event)ev.Clone());
+				Event ce = (Event)ev.Clone();
+				ce.triggedEvent -= new Event.TriggedEvent (checkCondition);
+				t.events.Add(ce);
 			}
 			
 			foreach(Condition co in conditions){
