@@ -59,7 +59,7 @@ public class TurretBaseBehaviour : MonoBehaviour
     {
         if (turretObj != null)
         {
-            TorleVan.ResourcesLoader.returnObjectByName(turret.path, turretObj);
+            TorleVan.ResourcesLoader.returnObjectByName(this.turret.path, turretObj);
         }
         if (installTag != null)
         {
@@ -98,9 +98,9 @@ public class TurretBaseBehaviour : MonoBehaviour
     {
         if (turret == null)
             return null;
-        this.turret = turret;
         turret.reset();
         removeTurret();
+        this.turret = turret;
         turretBehaviour = installTurret(turret);
         return turretBehaviour;
     }
