@@ -42,8 +42,9 @@ public class TurretFactory_View : UIInterface {
             SkyBoxBehaviour.setSkybox(3);
             model.MaskState = false;
             TurretFactory_Model.refreshPopinfo(ColonizeShipBehaviour.current.colonizeStation);
-            // Handlers are added each time placement opens and never removed here, so repeated
-            // opens add duplicates.
+            // Handlers are added each time placement opens and removed when it closes.
+            ColonizeStation.installTurretEvent -= HandleInstallTurret;
+            ColonizeStation.unInstallTurretEvent -= HandleUnInstallTurret;
             ColonizeStation.installTurretEvent += HandleInstallTurret;
             ColonizeStation.unInstallTurretEvent += HandleUnInstallTurret;
             TBOrbit.mainOrbit.IsLockCamera = true;
@@ -65,6 +66,8 @@ public class TurretFactory_View : UIInterface {
             TBOrbit.mainOrbit.minDistance = view_min_bak;
             TBOrbit.mainOrbit.maxDistance = view_max_bak;
 
+            ColonizeStation.installTurretEvent -= HandleInstallTurret;
+            ColonizeStation.unInstallTurretEvent -= HandleUnInstallTurret;
             turretStage.SetActive(true);
             TBOrbit.mainOrbit.IsLockCamera = false;
             showAllTurretBaseTag(false);
@@ -173,14 +176,20 @@ public class TurretFactory_View : UIInterface {
         setupViewMode(SetupMode);
         base.show();
 
-        StartCoroutine(model.refreshUpProgress());
+        _refreshCoroutine = StartCoroutine(model.refreshUpProgress());
     }
+
+    private Coroutine _refreshCoroutine;
 
     public override void hide()
     {
         turretStage.SetActive(false);
-        // Gets a new enumerator, so StopCoroutine may not stop the one started in show.
-        StopCoroutine(model.refreshUpProgress());
+        // Stops the coroutine started in show.
+        if (_refreshCoroutine != null)
+        {
+            StopCoroutine(_refreshCoroutine);
+            _refreshCoroutine = null;
+        }
         base.hide();
     }
 
