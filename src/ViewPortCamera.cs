@@ -40,7 +40,7 @@ public class ViewPortCamera : MonoBehaviour
         idealPosition = target.position - distance * transform.forward;
         // The blend factor is Time.deltaTime * followSpeed, about 1/60 at 60 fps with followSpeed
         // 1, so only a small part of the gap closes each frame.
-        idealPosition = Vector3.Slerp(transform.position, idealPosition, Time.deltaTime * followSpeed);
+        idealPosition = Vector3.Lerp(transform.position, idealPosition, Time.deltaTime * followSpeed);
         transform.position = idealPosition;
     }
 }
