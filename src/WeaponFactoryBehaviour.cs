@@ -26,6 +26,11 @@ public class WeaponFactoryBehaviour : MonoBehaviour
         Building_Model.buidOverEvent += new Building_Model.BuildOverEvent(buildOverEvent);
     }
 
+    void OnDestroy()
+    {
+        Building_Model.buidOverEvent -= new Building_Model.BuildOverEvent(buildOverEvent);
+    }
+
     void buildOverEvent(Building newBld)
     {
         if (newBld.GetType().Equals(typeof(FlagshipBuilding)) && Player.player != null && Player.player.UseFlagShipType != 0)
@@ -39,6 +44,7 @@ public class WeaponFactoryBehaviour : MonoBehaviour
         if (flagShipModel != null)
         {
             TorleVan.ResourcesLoader.returnObjectByName(modelPath, flagShipModel);
+            flagShipModel = null;
         }
         // A null ship only releases the current model.
         if (ship == null)
