@@ -26,11 +26,12 @@ public class WhenBuildShip : Event
 	}
 	
 	/// <summary>
-	/// Hooks every pipeline in the new set, including ones already hooked.
+	/// Hooks every pipeline in the new set, each only once.
 	/// </summary>
 	private void HandlePipelinesChange (System.Collections.Generic.Dictionary<byte, ShipFactoryPipeline> pipelines)
 	{
 		foreach(ShipFactoryPipeline pipeline in pipelines.Values){
+			pipeline.addBuildDataEvent -= HandleAddBuildData;
 			pipeline.addBuildDataEvent += HandleAddBuildData;
 		}
 
