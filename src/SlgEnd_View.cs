@@ -25,6 +25,7 @@ public class SlgEnd_View : UIInterface {
     {
         if (!b&&winMaster!=null)
         {
+            winMaster.transform.parent = null;
             UnityEngine.Object.Destroy(winMaster.gameObject);
         }
         boxGrid.Reposition();
