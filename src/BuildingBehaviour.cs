@@ -71,7 +71,7 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
     }
     
     /// <summary>
-    /// Orders by building type only; equal types never return 0, so a sort sees them as unequal.
+    /// Orders by building type only; equal types compare as 0.
     /// </summary>
     public int CompareTo(BuildingBehaviour other)
     {
@@ -79,10 +79,11 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
         {
             return -1;
         }
-        else
+        else if (building.type > other.building.type)
         {
             return 1;
         }
+        return 0;
     }
 
     /// <summary>
