@@ -97,9 +97,10 @@ public class SlgChatMsg : EZData.Context, IComparable<SlgChatMsg> {
     public int CompareTo(SlgChatMsg other) {
         if (this.leftTime < other.leftTime) {
             return -1;
-        } else {
+        } else if (this.leftTime > other.leftTime) {
             return 1;
         }
+        return 0;
     }
 
     /// <summary>
