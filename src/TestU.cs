@@ -7,8 +7,8 @@ public class TestU : MonoBehaviour {
     public float m = 2.5f;
 	// Use this for initialization
 	void Start () {
-        // Same squared-size radius as AircraftAI, so the logged U matches its repulsion values.
-        selfRadius = gameObject.GetComponent<Collider>().bounds.size.sqrMagnitude / 2;
+        // Same radius as AircraftAI, so the logged U matches its repulsion values.
+        selfRadius = gameObject.GetComponent<Collider>().bounds.size.magnitude / 2;
 
     }
 	
