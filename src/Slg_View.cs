@@ -239,6 +239,11 @@ public class Slg_View : UIInterface
         }
 	}
 
+    void OnDestroy()
+    {
+        TorleVan.Net.Client.playerLoadedEvent -= HandlePlayerLoaded;
+    }
+
     /// <summary>
     /// When the player reloads while this screen is showing, the client leaves the planet view and
     /// the map, tells the server, and returns to battle mode.
