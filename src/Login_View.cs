@@ -113,6 +113,11 @@ public class Login_View : UIInterface
         Client.playerLoadedEvent += HandlePlayerLoaded;
     }
 
+    void OnDestroy()
+    {
+        Client.playerLoadedEvent -= HandlePlayerLoaded;
+    }
+
     void HandlePlayerLoaded(Player player)
     {
         if (LOGIN_COUNT >= 1)
