@@ -40,6 +40,10 @@ public class ColonizeShip_View : UIInterface {
 		ColonizeShip_View.setCollectBarActive( false );
 	}
 
+	void OnDestroy(){
+		TorleVan.Net.Client.playerLoadedEvent -= HandlePlayerLoaded;
+	}
+
 	void HandlePlayerLoaded (Player player)
 	{
 		model.resetCollectState( );
