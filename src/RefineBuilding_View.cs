@@ -37,20 +37,20 @@ public class RefineBuilding_View : UIInterface
 		_cacheEvent = bld.SpeedupEvent;
 		// A speed-up is shown as running whenever the building already holds an event.
 		model.InSpeedUp = _cacheEvent != null;
-		StartCoroutine (refresh ());
+		refreshRoutine = StartCoroutine (refresh ());
 		base.show();
     }
     public override void hide() 
     {
         model.closeRefineShipCamera();
 		_cacheEvent = null;
-		// A new enumerator is passed here, so the loop started in show keeps running until
-		// OnDisable stops all coroutines.
-		StopCoroutine (refresh());
+		if (refreshRoutine != null)
+			StopCoroutine (refreshRoutine);
 		base.hide();
     }
 
 	public RefineSpeedUpEvent _cacheEvent = null;
+	Coroutine refreshRoutine;
 	IEnumerator refresh()
 	{
 		while(true){
