@@ -235,6 +235,13 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => BattleScene.sceneState == BattleScene.BattleState.BATTLE_READY));
             Assert.Equal(9, Player.player.SlgEnergy);
             Assert.Equal(Player.player.UserId, halo.members.First(m => m.player.roleName == "Rigel").lockedBy);
+
+            // The map's music, paused while the battle readies, plays again once the player backs out to the map.
+            AudioSource music = BGMManager.bgmMap["mainBGM"].audioSrc;
+            Assert.True(Harness.RunUntil(() => !music.isPlaying));
+            Screens.Press("back");
+            Assert.Equal(UiTag.SLG, UIManager.current.currentTag);
+            Assert.True(music.isPlaying);
         }
 
         // G7: an invitation into Blue Halo's alliance declined with the dialog's cancel stays declined;
