@@ -150,6 +150,13 @@ namespace Game.Tests
             Screens.Press("buttons.1");
             Screens.Press("UpgradeShip");
             Assert.True(Harness.RunUntil(() => me.research.ContainsKey(4) && Player.player.TechUpgradeEvents.ContainsKey(4)));
+            // The client's timer ends first and offers the research again: the server refuses it and the metal comes back.
+            Pass(91);
+            Assert.True(Harness.RunUntil(() => Harness.Shown("InUpgrade") == "False" && Player.player.TechUpgradeEvents.ContainsKey(4)));
+            int metal = Player.player.Metal;
+            Screens.Press("UpgradeShip");
+            Assert.True(Warned("The research is under way."));
+            Assert.Equal(metal, Player.player.Metal);
             me.research[4].time.end = DateTime.UtcNow;
             Pass(91);
             Assert.True(Harness.RunUntil(() => Player.player.Ships[4].sid == 402 && me.ships[4].sid == 402));
