@@ -167,6 +167,7 @@ namespace Game.Tests
         public void EvolveRaisesAShipATurretAndAStationAbilityForMerit()
         {
             server = LoginTests.StartGameAndServer();
+            server.world.Player("guest-returning").buildings[70].upgrade = new Countdown(60, 120);
             PlayerState me = Harness.EnterMainScreen(server);
             Enter("bld_tech", UiTag.Tech);
             Assert.Equal("2", Harness.Shown("AbilityList"));
@@ -175,6 +176,11 @@ namespace Game.Tests
             Screens.Press("AbilityList.0.UpAbility");
             Assert.True(Harness.RunUntil(() => Player.player.CorpsMerit == 400 && Player.player.Ships[3].getAbility(1).level == 2));
             Assert.Equal(new short[] { 12 }, me.ships[3].abilities);
+            // A shipyard finishing its upgrade rebuilds the ability list; the points still add up its levels.
+            me.buildings[70].upgrade.end = DateTime.UtcNow;
+            Pass(64);
+            Assert.True(Harness.RunUntil(() => Player.player.Buildings[70].Level == 2));
+            Assert.Equal("3/10", Harness.Shown("TotalPoints"));
 
             Screens.Press("switchTurretTech");
             Screens.Press("AbilityList.0.UpAbility");
