@@ -147,6 +147,23 @@ namespace Game.Tests
             Assert.Equal(812, me.stations[0].sid);
             Assert.Equal(0, Player.player.ScvCount);
         }
+
+        // An upgrade whose time ran out before the editor was opened: the ship, shown again, is no
+        // longer upgrading.
+        [Fact]
+        public void ColonizeShipUpgradeOverAtLoginIsNoLongerInProgress()
+        {
+            PlayerState me = Home(p => { p.stations[0].upgrade = new Countdown(0, 120); p.scvCount = 1; });
+            Assert.True(Harness.RunUntil(() => me.stations[0].upgrade == null));
+            OpenColony();
+            Screens.Press("ChangeNext");
+            Assert.True(Harness.RunUntil(() => ColonizeShipBehaviour.current != null && Ship().uid == me.stations[1].uid));
+            Screens.Press("ChangePre");
+            Assert.True(Harness.RunUntil(() => ColonizeShipBehaviour.current != null && Ship().uid == me.stations[0].uid));
+            Assert.Null(Ship().colonizeUpgradeEvent);
+            Screens.Press("ShipEdit");
+            Assert.Equal("False", Harness.Shown("InUpgrade"));
+        }
         // C3: the skins: the sale list (3018/17), buying one for coins (3018/16), which then is put on
         // the ship (3012/21), and putting the standard hull back on.
         [Fact]
