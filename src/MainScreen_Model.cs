@@ -1090,12 +1090,12 @@ public class MainScreen_Model : UIModel
 													else
 													{
 														SoundKit.playSound("newMsg");
-														string cname = data.readUTF(false);
-														string cmsg = data.readUTF(false);
-														short level = data.readShort();
-														int pu = data.readInt();
-														string crand = data.readUTF(false);
-														ChatMsg item = new ChatMsg(1, level, cname, cmsg, pu, crand);
+														string userId = data.readUTF(false);
+														string roleName = data.readUTF(false);
+														short titleSid = data.readShort();
+														int secondsAgo = data.readInt();
+														string text = data.readUTF(false);
+														ChatMsg chatMsg = new ChatMsg(1, titleSid, userId, roleName, secondsAgo, text);
 														// The main list is newest-first and trims its tail.
 														// The Slg list is oldest-first and trims its head.
 														// Both stop near 31 to 32 entries.
@@ -1103,43 +1103,43 @@ public class MainScreen_Model : UIModel
 														{
 															this._privateChatList.Remove(this._privateChatList.Count - 1);
 														}
-														this._privateChatList.Insert(0, item);
+														this._privateChatList.Insert(0, chatMsg);
 														// The rolling strip shows the fifth field, which is
 														// the one ChatMsg and SlgChatMsg take last.
-														this.LastMsg = crand;
-														SlgChatMsg item2 = new SlgChatMsg(level, cname, cmsg, pu, crand);
+														this.LastMsg = text;
+														SlgChatMsg slgChatMsg = new SlgChatMsg(titleSid, userId, roleName, secondsAgo, text);
 														if (Slg_Model.CorpsChatList.Count > 30)
 														{
 															Slg_Model.CorpsChatList.Remove(0);
 														}
-														Slg_Model.CorpsChatList.Add(item2);
+														Slg_Model.CorpsChatList.Add(slgChatMsg);
 													}
 												}
 												else
 												{
 													SoundKit.playSound("newMsg");
-													string msg = data.readUTF(false);
-													string uid = data.readUTF(false);
-													short lv = data.readShort();
-													int num2 = data.readInt();
+													string userId = data.readUTF(false);
+													string roleName = data.readUTF(false);
+													short level = data.readShort();
+													int secondsAgo = data.readInt();
 													string text = data.readUTF(false);
 													string corpsId = data.readUTF(false);
-													ChatMsg item3 = new ChatMsg(0, lv, msg, uid, num2, text);
+													ChatMsg chatMsg = new ChatMsg(0, level, userId, roleName, secondsAgo, text);
 													if (this._privateLanguageChatList.Count > 30)
 													{
 														this._privateLanguageChatList.Remove(this._privateLanguageChatList.Count - 1);
 													}
-													this._privateLanguageChatList.Insert(0, item3);
+													this._privateLanguageChatList.Insert(0, chatMsg);
 													this.LastMsg = text;
-													SlgChatMsg slgChatMsg = new SlgChatMsg(corpsId, msg, uid, num2, text);
+													SlgChatMsg slgChatMsg = new SlgChatMsg(corpsId, userId, roleName, secondsAgo, text);
 													// The corps icon fields are present only when
 													// corpsId is not blank. They must be read here so
 													// the packet stays aligned.
 													if (!string.IsNullOrEmpty(corpsId.Trim()))
 													{
-														byte pos = data.readByte_();
-														int lversion = data.readInt();
-														slgChatMsg.refreshCorpsIcon(pos, lversion);
+														byte corpsIconIndex = data.readByte_();
+														int color = data.readInt();
+														slgChatMsg.refreshCorpsIcon(corpsIconIndex, color);
 													}
 													if (Slg_Model.LanguageChatList.Count > 30)
 													{
@@ -1151,88 +1151,88 @@ public class MainScreen_Model : UIModel
 											else
 											{
 												SoundKit.playSound("newMsg");
-												string msg2 = data.readUTF(false);
-												string uid2 = data.readUTF(false);
-												short lv2 = data.readShort();
-												int num3 = data.readInt();
-												string text2 = data.readUTF(false);
-												string corpsId2 = data.readUTF(false);
-												ChatMsg item4 = new ChatMsg(0, lv2, msg2, uid2, num3, text2);
+												string userId = data.readUTF(false);
+												string roleName = data.readUTF(false);
+												short level = data.readShort();
+												int secondsAgo = data.readInt();
+												string text = data.readUTF(false);
+												string corpsId = data.readUTF(false);
+												ChatMsg chatMsg = new ChatMsg(0, level, userId, roleName, secondsAgo, text);
 												if (this._privateGlobalChatList.Count > 30)
 												{
 													this._privateGlobalChatList.Remove(this._privateGlobalChatList.Count - 1);
 												}
-												this._privateGlobalChatList.Insert(0, item4);
-												this.LastMsg = text2;
-												SlgChatMsg slgChatMsg2 = new SlgChatMsg(corpsId2, msg2, uid2, num3, text2);
-												if (!string.IsNullOrEmpty(corpsId2.Trim()))
+												this._privateGlobalChatList.Insert(0, chatMsg);
+												this.LastMsg = text;
+												SlgChatMsg slgChatMsg = new SlgChatMsg(corpsId, userId, roleName, secondsAgo, text);
+												if (!string.IsNullOrEmpty(corpsId.Trim()))
 												{
-													byte pos2 = data.readByte_();
-													int lversion2 = data.readInt();
-													slgChatMsg2.refreshCorpsIcon(pos2, lversion2);
+													byte corpsIconIndex = data.readByte_();
+													int color = data.readInt();
+													slgChatMsg.refreshCorpsIcon(corpsIconIndex, color);
 												}
 												if (Slg_Model.GlobalChatList.Count > 30)
 												{
 													Slg_Model.GlobalChatList.Remove(0);
 												}
-												Slg_Model.GlobalChatList.Add(slgChatMsg2);
+												Slg_Model.GlobalChatList.Add(slgChatMsg);
 											}
 										}
 										else
 										{
-											byte b = data.readByte_();
+											byte count = data.readByte_();
 											// The history replaces the main list, but the Slg list
 											// is only added to. Inserting at the front turns the
 											// main list's order around for the Slg list.
 											this._privateLanguageChatList.Clear();
 											int i = 0;
-											while (i < (int)b)
+											while (i < (int)count)
 											{
-												string msg3 = data.readUTF(false);
-												string uid3 = data.readUTF(false);
-												short lv3 = data.readShort();
-												int num4 = data.readInt();
-												string text3 = data.readUTF(false);
-												string corpsId3 = data.readUTF(false);
-												ChatMsg item5 = new ChatMsg(0, lv3, msg3, uid3, num4, text3);
-												this._privateLanguageChatList.Add(item5);
-												SlgChatMsg slgChatMsg3 = new SlgChatMsg(corpsId3, msg3, uid3, num4, text3);
-												if (!string.IsNullOrEmpty(corpsId3.Trim()))
+												string userId = data.readUTF(false);
+												string roleName = data.readUTF(false);
+												short level = data.readShort();
+												int secondsAgo = data.readInt();
+												string text = data.readUTF(false);
+												string corpsId = data.readUTF(false);
+												ChatMsg chatMsg = new ChatMsg(0, level, userId, roleName, secondsAgo, text);
+												this._privateLanguageChatList.Add(chatMsg);
+												SlgChatMsg slgChatMsg = new SlgChatMsg(corpsId, userId, roleName, secondsAgo, text);
+												if (!string.IsNullOrEmpty(corpsId.Trim()))
 												{
-													byte pos3 = data.readByte_();
-													int lversion3 = data.readInt();
-													slgChatMsg3.refreshCorpsIcon(pos3, lversion3);
+													byte corpsIconIndex = data.readByte_();
+													int color = data.readInt();
+													slgChatMsg.refreshCorpsIcon(corpsIconIndex, color);
 												}
-												Slg_Model.LanguageChatList.Insert(0, slgChatMsg3);
+												Slg_Model.LanguageChatList.Insert(0, slgChatMsg);
 												i++;
 											}
 										}
 									}
 									else
 									{
-										byte b2 = data.readByte_();
+										byte count = data.readByte_();
 										this._privateGlobalChatList.Clear();
 										int j = 0;
-										while (j < (int)b2)
+										while (j < (int)count)
 										{
-											string msg4 = data.readUTF(false);
-											string uid4 = data.readUTF(false);
-											short lv4 = data.readShort();
-											int num5 = data.readInt();
-											string text4 = data.readUTF(false);
-											string corpsId4 = data.readUTF(false);
-											ChatMsg item6 = new ChatMsg(0, lv4, msg4, uid4, num5, text4);
-											this._privateGlobalChatList.Add(item6);
-											SlgChatMsg slgChatMsg4 = new SlgChatMsg(corpsId4, msg4, uid4, num5, text4);
+											string userId = data.readUTF(false);
+											string roleName = data.readUTF(false);
+											short level = data.readShort();
+											int secondsAgo = data.readInt();
+											string text = data.readUTF(false);
+											string corpsId = data.readUTF(false);
+											ChatMsg chatMsg = new ChatMsg(0, level, userId, roleName, secondsAgo, text);
+											this._privateGlobalChatList.Add(chatMsg);
+											SlgChatMsg slgChatMsg = new SlgChatMsg(corpsId, userId, roleName, secondsAgo, text);
 											// The entry is inserted before its icon is refreshed.
 											// Its icon bytes still have to be read before the next
 											// entry.
-											Slg_Model.GlobalChatList.Insert(0, slgChatMsg4);
-											if (!string.IsNullOrEmpty(corpsId4.Trim()))
+											Slg_Model.GlobalChatList.Insert(0, slgChatMsg);
+											if (!string.IsNullOrEmpty(corpsId.Trim()))
 											{
-												byte pos4 = data.readByte_();
-												int lversion4 = data.readInt();
-												slgChatMsg4.refreshCorpsIcon(pos4, lversion4);
+												byte corpsIconIndex = data.readByte_();
+												int color = data.readInt();
+												slgChatMsg.refreshCorpsIcon(corpsIconIndex, color);
 											}
 											j++;
 										}
@@ -1240,48 +1240,48 @@ public class MainScreen_Model : UIModel
 								}
 								else
 								{
-									byte b3 = data.readByte_();
+									byte count = data.readByte_();
 									this._privateChatList.Clear();
 									int k = 0;
-									while (k < (int)b3)
+									while (k < (int)count)
 									{
-										string msg5 = data.readUTF(false);
-										string uid5 = data.readUTF(false);
-										short lv5 = data.readShort();
-										int num6 = data.readInt();
-										string text5 = data.readUTF(false);
-										ChatMsg item7 = new ChatMsg(1, lv5, msg5, uid5, num6, text5);
-										this._privateChatList.Add(item7);
-										SlgChatMsg item8 = new SlgChatMsg(lv5, msg5, uid5, num6, text5);
-										Slg_Model.CorpsChatList.Insert(0, item8);
+										string userId = data.readUTF(false);
+										string roleName = data.readUTF(false);
+										short titleSid = data.readShort();
+										int secondsAgo = data.readInt();
+										string text = data.readUTF(false);
+										ChatMsg chatMsg = new ChatMsg(1, titleSid, userId, roleName, secondsAgo, text);
+										this._privateChatList.Add(chatMsg);
+										SlgChatMsg slgChatMsg = new SlgChatMsg(titleSid, userId, roleName, secondsAgo, text);
+										Slg_Model.CorpsChatList.Insert(0, slgChatMsg);
 										k++;
 									}
 								}
 							}
 							else
 							{
-								int num7 = data.readInt();
-								ColonizeStation colonizeStationByUID = Player.player.getColonizeStationByUID(num7);
+								int stationUid = data.readInt();
+								ColonizeStation colonizeStationByUID = Player.player.getColonizeStationByUID(stationUid);
 								if (colonizeStationByUID != null)
 								{
-									byte b4 = data.readByte_();
-									for (int l = 0; l < (int)b4; l++)
+									byte count = data.readByte_();
+									for (int l = 0; l < (int)count; l++)
 									{
 										byte key = data.readByte_();
-										int num8 = data.readInt();
+										int resCount = data.readInt();
 										// Keys not in the station are skipped, but their count is
 										// still read so the packet stays in step. A matching key
 										// is assumed to be a RefineBuilding.
 										if (colonizeStationByUID.buildings.ContainsKey(key))
 										{
-											((RefineBuilding)colonizeStationByUID.buildings[key]).ResCount = num8;
+											((RefineBuilding)colonizeStationByUID.buildings[key]).ResCount = resCount;
 										}
 									}
 									MainScreen_Model.refreshCollectTag();
 								}
 								else
 								{
-									UIManager.popWarning("Colonizeship UID Erro=" + num7);
+									UIManager.popWarning("Colonizeship UID Erro=" + stationUid);
 								}
 							}
 						}
@@ -1339,13 +1339,13 @@ public class MainScreen_Model : UIModel
 			}
 			else
 			{
-				byte b5 = data.readByte_();
-				for (int m = 0; m < (int)b5; m++)
+				byte count = data.readByte_();
+				for (int m = 0; m < (int)count; m++)
 				{
 					string icon = data.readUTF(false);
-					string msg6 = data.readUTF(false);
+					string text = data.readUTF(false);
 					// A blank icon is passed as empty, and MessageData then uses its default icon.
-					MainScreen_Model.addMessage(string.IsNullOrEmpty(icon) ? string.Empty : icon, msg6, null);
+					MainScreen_Model.addMessage(string.IsNullOrEmpty(icon) ? string.Empty : icon, text, null);
 				}
 			}
 		}
