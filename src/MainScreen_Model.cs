@@ -740,10 +740,10 @@ public class MainScreen_Model : UIModel
 	/// </summary>
 	public void refreshLoginGift(byte count, bool state = true)
 	{
-		this.DayIndex = (int)count;
+		this.DayIndex = count;
 		string text = Localization.Get("MainScreen_days", true);
 		this.DayLabel = text.Replace("#day#", count.ToString());
-		int num = (int)(count - 1);
+		int num = count - 1;
 		for (int i = 0; i < this.GiftList.Count; i++)
 		{
 			if (i < num)
@@ -1042,7 +1042,7 @@ public class MainScreen_Model : UIModel
 																	Player.player.Coin = data.readInt();
 																	Player.player.CorpsMerit = data.readInt();
 																	SoundKit.playSound("ucoin_add");
-																	this.refreshMonthCardGift((int)num);
+																	this.refreshMonthCardGift(num);
 																}
 																else
 																{
@@ -1068,7 +1068,7 @@ public class MainScreen_Model : UIModel
 															{
 																SlgEnd_Model.MasterName = data.readUTF(false);
 																SlgEnd_Model.CorpsStar = data.readShort();
-																SlgEnd_Model.CorpsIcon = Corps.CorpsIcons[(int)data.readByte_()];
+																SlgEnd_Model.CorpsIcon = Corps.CorpsIcons[data.readByte_()];
 																SlgEnd_Model.CorpsColor = NGUIMath.DecimalToHex32(data.readInt());
 															}
 															SlgEnd_Model.AddMerit = data.readInt();
@@ -1186,7 +1186,7 @@ public class MainScreen_Model : UIModel
 											// main list's order around for the Slg list.
 											this._privateLanguageChatList.Clear();
 											int i = 0;
-											while (i < (int)count)
+											while (i < count)
 											{
 												string userId = data.readUTF(false);
 												string roleName = data.readUTF(false);
@@ -1213,7 +1213,7 @@ public class MainScreen_Model : UIModel
 										byte count = data.readByte_();
 										this._privateGlobalChatList.Clear();
 										int j = 0;
-										while (j < (int)count)
+										while (j < count)
 										{
 											string userId = data.readUTF(false);
 											string roleName = data.readUTF(false);
@@ -1243,7 +1243,7 @@ public class MainScreen_Model : UIModel
 									byte count = data.readByte_();
 									this._privateChatList.Clear();
 									int k = 0;
-									while (k < (int)count)
+									while (k < count)
 									{
 										string userId = data.readUTF(false);
 										string roleName = data.readUTF(false);
@@ -1265,7 +1265,7 @@ public class MainScreen_Model : UIModel
 								if (colonizeStationByUID != null)
 								{
 									byte count = data.readByte_();
-									for (int l = 0; l < (int)count; l++)
+									for (int l = 0; l < count; l++)
 									{
 										byte key = data.readByte_();
 										int resCount = data.readInt();
@@ -1307,7 +1307,7 @@ public class MainScreen_Model : UIModel
 							Player.player.Metal = data.readInt();
 							Player.player.Coin = data.readInt();
 							// The server's day byte is 1-based, so it is shifted to a slot index.
-							this.GiftList.GetItem((int)(data.readByte_() - 1)).IsGet = true;
+							this.GiftList.GetItem(data.readByte_() - 1).IsGet = true;
 							SoundKit.playSound("ucoin_add");
 						}
 						else
@@ -1340,7 +1340,7 @@ public class MainScreen_Model : UIModel
 			else
 			{
 				byte count = data.readByte_();
-				for (int m = 0; m < (int)count; m++)
+				for (int m = 0; m < count; m++)
 				{
 					string icon = data.readUTF(false);
 					string text = data.readUTF(false);
@@ -1352,7 +1352,7 @@ public class MainScreen_Model : UIModel
 		else
 		{
 			// The alliance cap is read as a single byte, so it ranges from 0 to 255.
-			Slg_Model.MAX_ALLIACE_COUNT = (int)data.readByte();
+			Slg_Model.MAX_ALLIACE_COUNT = data.readByte();
 			GameSetting_Model.OpenGift = data.readBool();
 		}
 	}
