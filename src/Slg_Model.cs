@@ -1424,13 +1424,13 @@ public class Slg_Model : UIModel
                 {
                     string user = data.readUTF(false);
                     string content = data.readUTF(false);
-                    byte chanel = data.readByte_();
-                    int ttReal = data.readInt();
-                    string colorType = data.readUTF(false);
-                    int colorInt = data.readInt();
-                    string flag = data.readUTF(false);
+                    byte corpsIconIndex = data.readByte_();
+                    int secondsAgo = data.readInt();
+                    string roleName = data.readUTF(false);
+                    int color = data.readInt();
+                    string corpsName = data.readUTF(false);
 
-                    SlgChatMsg msg = new SlgChatMsg(user, colorType, flag, chanel, colorInt, ttReal, content);
+                    SlgChatMsg msg = new SlgChatMsg(user, roleName, corpsName, corpsIconIndex, color, secondsAgo, content);
                     list.Add(msg);
                 }
                 // Sorting uses SlgChatMsg's own comparison, so it must implement IComparable. The
@@ -1449,13 +1449,13 @@ public class Slg_Model : UIModel
             string content = data.readUTF(false);
             // The fields are read in the same order as in a list item, minus the count. The sound
             // plays both before and after the message is added.
-            byte chanel = data.readByte_();
-            int ttReal = data.readInt();
-            string colorType = data.readUTF(false);
-            int colorInt = data.readInt();
-            string flag = data.readUTF(false);
+            byte corpsIconIndex = data.readByte_();
+            int secondsAgo = data.readInt();
+            string roleName = data.readUTF(false);
+            int color = data.readInt();
+            string corpsName = data.readUTF(false);
 
-            SlgChatMsg msg = new SlgChatMsg(user, colorType, flag, chanel, colorInt, ttReal, content);
+            SlgChatMsg msg = new SlgChatMsg(user, roleName, corpsName, corpsIconIndex, color, secondsAgo, content);
             ChatList.Add(msg);
             SoundKit.playSound("newMsg");
         }
