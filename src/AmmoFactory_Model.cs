@@ -765,7 +765,7 @@ public class AmmoFactory_Model : UIModel
 		InRepair = false;
 		flagShipList[flagShipIndex].repairEvent = null;
         ByteBuffer data = new ByteBuffer();
-        data.writeShort(3009);//flagship
+        data.writeShort(MessageId.MODULE);//flagship
         data.writeByte_(23);
         data.writeByte_(flagShipList[flagShipIndex].type);
         GameTcpClient.Send(data);

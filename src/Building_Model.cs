@@ -230,13 +230,13 @@ public class Building_Model : TorleVan.UI.UIModel {
 		// home and colony requests.
 		if (building.buildLocation == 1) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
-			bb.writeShort (3009);
+			bb.writeShort (TorleVan.Net.MessageId.MODULE);
 			bb.writeByte_ ((byte)4); //立即完成建造/升级
 			bb.writeByte_ (building.type);
 			TorleVan.Net.GameTcpClient.Send (bb);
 		} else if (building.buildLocation == 2) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
-			bb.writeShort (3009);
+			bb.writeShort (TorleVan.Net.MessageId.MODULE);
 			bb.writeByte_ ((byte)26);
 			bb.writeInt (ColonizeShipBehaviour.current.colonizeStation.uid);
 			bb.writeByte_ (building.type);
@@ -249,13 +249,13 @@ public class Building_Model : TorleVan.UI.UIModel {
 		// Mirrors sendFinishNow with the cancel sub-codes 9 and 25.
 		if (bld.buildLocation == 1) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
-			bb.writeShort (3009);
+			bb.writeShort (TorleVan.Net.MessageId.MODULE);
 			bb.writeByte_ ((byte)9); //取消建筑
 			bb.writeByte_ (bld.type); //目标建筑
 			TorleVan.Net.GameTcpClient.Send (bb);
 		}else if (bld.buildLocation == 2) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
-			bb.writeShort (3009);
+			bb.writeShort (TorleVan.Net.MessageId.MODULE);
 			bb.writeByte_ ((byte)25); //取消建筑
 			bb.writeInt (ColonizeShipBehaviour.current.colonizeStation.uid);
 			bb.writeByte_ (Building_Model.CurrentBuilding.type); //目标建筑

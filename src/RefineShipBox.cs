@@ -381,7 +381,7 @@ public class RefineShipBox : EZData.Context
 	public void FinishNow()
 	{
 		ByteBuffer mBuffer = new ByteBuffer();
-		mBuffer.writeShort(3009);
+		mBuffer.writeShort(MessageId.MODULE);
 		mBuffer.writeByte_(29);
 		mBuffer.writeInt(ColonizeShipBehaviour.current.colonizeStation.uid);
 		mBuffer.writeByte_(Building_Model.CurrentBuilding.type);

@@ -966,7 +966,7 @@ public class ShipEdit_Model : UIModel
 	void sendCancel()
 	{
         ByteBuffer data = new ByteBuffer();
-		data.writeShort(3009);
+		data.writeShort(MessageId.MODULE);
 		data.writeByte_(22);
 		data.writeInt(ColonizeShipBehaviour.current.colonizeStation.uid);
 		GameTcpClient.Send(data);
@@ -976,7 +976,7 @@ public class ShipEdit_Model : UIModel
 	{
 		UnityEngine.Debug.Log("发送殖民舰立刻完成升级请求：UID="+shipUid);
         ByteBuffer data = new ByteBuffer();
-		data.writeShort(3009);
+		data.writeShort(MessageId.MODULE);
 		data.writeByte_(20);
 		data.writeInt(shipUid);
 		GameTcpClient.Send(data);

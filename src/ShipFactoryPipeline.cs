@@ -298,7 +298,7 @@ public class ShipFactoryPipeline
 
 
         ByteBuffer data = new ByteBuffer();
-        data.writeShort(3009);
+        data.writeShort(MessageId.MODULE);
         data.writeByte_(1);
         data.writeByte_(index);
         data.writeByte_(shipType);

@@ -549,7 +549,7 @@ using TorleVan.Net;
                        Player.player.TechUpgradeEvents.Remove(ShipFactory_View.CurrentUpTech.techType);
 
                        ByteBuffer sbf = new ByteBuffer();
-                       sbf.writeShort(3009);
+                       sbf.writeShort(MessageId.MODULE);
                        sbf.writeByte_(11);   //BUILD_TECH_DONE_REQ=11,
                        sbf.writeByte_(ShipFactory_View.CurrentUpTech.techType);
                        GameTcpClient.Send(sbf);
@@ -886,7 +886,7 @@ using TorleVan.Net;
                         ShipCap -= Player.player.Ships[Buildbuttons.SelectedItem.shipType].needPop;
 
                         ByteBuffer sbf = new ByteBuffer();
-                        sbf.writeShort(3009);
+                        sbf.writeShort(MessageId.MODULE);
                         sbf.writeByte_(8);
                         sbf.writeByte_(piplineIndex);
                         sbf.writeByte_(Buildbuttons.SelectedItem.shipType);
@@ -989,7 +989,7 @@ using TorleVan.Net;
                        }
 						SoundKit.playSound("button_finish");
                         ByteBuffer sbf = new ByteBuffer();
-                        sbf.writeShort(3009);
+                        sbf.writeShort(MessageId.MODULE);
                         sbf.writeByte_(2);//#定义 BUILD_FINISH_REQ 2//FINISH_QUEUE 加速队列
                         sbf.writeByte_(piplineIndex);
                         GameTcpClient.Send(sbf);                        
