@@ -176,12 +176,12 @@ public class Ability : Sample
     }
 
     /// <summary>
-    /// Example: level 5 gives 5/20 = 0.25. The float casts keep integer division from truncating it
+    /// Example: level 5 gives 5/20 = 0.25. The float cast keeps integer division from truncating it
     /// to 0.
     /// </summary>
     public float getLevelPercent()
     {
-        return (float)level/(float)Ability.MAX_LEVEL;
+        return (float)level/Ability.MAX_LEVEL;
     }
 	
     public bool isMax()

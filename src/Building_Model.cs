@@ -211,13 +211,13 @@ public class Building_Model : TorleVan.UI.UIModel {
 		if (bld.buildLocation == 1) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (3002);
-			bb.writeByte_ ((byte)3); //升级建筑
+			bb.writeByte_ (3); //升级建筑
 			bb.writeByte_ (bld.type); //建筑类型
 			TorleVan.Net.GameTcpClient.Send (bb);
 		} else if (bld.buildLocation == 2) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (3012);
-			bb.writeByte_ ((byte)10);
+			bb.writeByte_ (10);
 			bb.writeInt (ColonizeShipBehaviour.current.colonizeStation.uid);
 			bb.writeByte_ (Building_Model.CurrentBuilding.type); //建筑类型
 			TorleVan.Net.GameTcpClient.Send (bb);
@@ -231,13 +231,13 @@ public class Building_Model : TorleVan.UI.UIModel {
 		if (building.buildLocation == 1) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (TorleVan.Net.MessageId.MODULE);
-			bb.writeByte_ ((byte)4); //立即完成建造/升级
+			bb.writeByte_ (4); //立即完成建造/升级
 			bb.writeByte_ (building.type);
 			TorleVan.Net.GameTcpClient.Send (bb);
 		} else if (building.buildLocation == 2) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (TorleVan.Net.MessageId.MODULE);
-			bb.writeByte_ ((byte)26);
+			bb.writeByte_ (26);
 			bb.writeInt (ColonizeShipBehaviour.current.colonizeStation.uid);
 			bb.writeByte_ (building.type);
 			TorleVan.Net.GameTcpClient.Send (bb);
@@ -250,13 +250,13 @@ public class Building_Model : TorleVan.UI.UIModel {
 		if (bld.buildLocation == 1) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (TorleVan.Net.MessageId.MODULE);
-			bb.writeByte_ ((byte)9); //取消建筑
+			bb.writeByte_ (9); //取消建筑
 			bb.writeByte_ (bld.type); //目标建筑
 			TorleVan.Net.GameTcpClient.Send (bb);
 		}else if (bld.buildLocation == 2) {
 			TorleVan.Net.ByteBuffer bb = new TorleVan.Net.ByteBuffer ();
 			bb.writeShort (TorleVan.Net.MessageId.MODULE);
-			bb.writeByte_ ((byte)25); //取消建筑
+			bb.writeByte_ (25); //取消建筑
 			bb.writeInt (ColonizeShipBehaviour.current.colonizeStation.uid);
 			bb.writeByte_ (Building_Model.CurrentBuilding.type); //目标建筑
 			TorleVan.Net.GameTcpClient.Send (bb);

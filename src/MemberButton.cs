@@ -145,7 +145,7 @@ public class MemberButton : Context
     public void ReviewPass()
     {
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.AcceptJoin);
         buffer.writeUTF(member.userId);
         buffer.writeBool(true);
@@ -155,7 +155,7 @@ public class MemberButton : Context
     public void ReviewReject()
     {
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.AcceptJoin);
         buffer.writeUTF(member.userId);
         buffer.writeBool(false);
@@ -174,7 +174,7 @@ public class MemberButton : Context
         // the battle screen is shown.
         BattleScene.sceneState = BattleScene.BattleState.BATTLE_REQ;
         ByteBuffer buffer=new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_TASK);
+        buffer.writeShort(MessageID.CTC_TASK);
         buffer.writeByte_((byte)TorleVan.Task.Corps_fightWithMe);
         buffer.writeUTF(member.userId);
         GameTcpClient.Send(buffer);
@@ -197,7 +197,7 @@ public class MemberButton : Context
     private void sendKick()
     {
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.DropMember);
         buffer.writeUTF(member.userId);
         GameTcpClient.Send(buffer);
@@ -240,12 +240,12 @@ public class MemberButton : Context
         ShowTitleBox = false;
 
         ByteBuffer buffer=new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.DutySet);
         buffer.writeUTF(member.userId);
         // Duty 0 clears the title; the same DutySet request uses 2 to make a member an assistant
         // and 1 to hand over leadership.
-        buffer.writeShort((short)0);
+        buffer.writeShort(0);
         GameTcpClient.Send(buffer);
     }
 
@@ -275,10 +275,10 @@ public class MemberButton : Context
     {
         ShowTitleBox = false;
         ByteBuffer buffer=new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.DutySet);
         buffer.writeUTF(member.userId);
-        buffer.writeShort((short)2);
+        buffer.writeShort(2);
         GameTcpClient.Send(buffer);
     }
 
@@ -297,10 +297,10 @@ public class MemberButton : Context
     {
         ShowTitleBox = false;
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CTC_CORPS_REQUEST);
+        buffer.writeShort(MessageID.CTC_CORPS_REQUEST);
         buffer.writeByte_((byte)RequestType.DutySet);
         buffer.writeUTF(member.userId);
-        buffer.writeShort((short)1);
+        buffer.writeShort(1);
         GameTcpClient.Send(buffer);
     }
 }

@@ -222,7 +222,7 @@ public class InvitationBox : EZData.Context
     {
         Slg_Model.removeBox(corpsID);
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CG_CORPS);
+        buffer.writeShort(MessageID.CG_CORPS);
         buffer.writeByte_((int)CorpsType.Corps_ReplyInvite);
         buffer.writeUTF(corpsID);
         buffer.writeBool(true);
@@ -235,7 +235,7 @@ public class InvitationBox : EZData.Context
     private void sendRefuse()
     {
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CG_CORPS);
+        buffer.writeShort(MessageID.CG_CORPS);
         buffer.writeByte_((int)CorpsType.Corps_ReplyInvite);
         buffer.writeUTF(corpsID);
         buffer.writeBool(false);
@@ -402,7 +402,7 @@ public class CorpsTagsBox : EZData.Context {
     public void Close() {
         Slg_Model.removeTagBox(this);
         ByteBuffer buffer = new ByteBuffer();
-        buffer.writeShort((short)MessageID.CG_CORPS);
+        buffer.writeShort(MessageID.CG_CORPS);
         buffer.writeByte_((int)CorpsType.Corps_TourenmentRemoveTag);
         buffer.writeUTF(corpsID);
         GameTcpClient.Send(buffer);
