@@ -168,8 +168,7 @@ public class Ability : Sample
     public Ability getNextAbility()
     {
 		if(nextSid != 0){
-			Ability nextAbility = SampleFactory.abilitySample.getInstance(nextSid) as Ability;
-			return nextAbility;
+			return SampleFactory.abilitySample.getInstance(nextSid) as Ability;
 		}else{
 			return null;
 		}

@@ -34,8 +34,7 @@ public class Fleet
         {
             // A clone is returned so callers can change the ship without touching the fleet's
             // stored copy.
-            Ship obj = ships[shipType].Clone() as Ship;
-            return obj;
+            return ships[shipType].Clone() as Ship;
         }
         Debug.LogWarning("No Ship Found:" + shipType);
         return null;

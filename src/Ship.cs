@@ -412,33 +412,28 @@ public class Ship : Sample, IComparable<Ship>
     public bool isShackle()
     {
         // For example, buffState 5 has bits 1 and 4, so isShackle and isDrag are both true.
-        bool isShackle = ((this.buffState & 1) == 1);
-        return isShackle;
+        return (this.buffState & 1) == 1;
     }
 
     public bool isBurn()
     {
-        bool isShackle = ((this.buffState & 2) == 2);
-        return isShackle;
+        return (this.buffState & 2) == 2;
     }
 
     public bool isDrag()
     {
-        bool isShackle = ((this.buffState & 4) == 4);
-        return isShackle;
+        return (this.buffState & 4) == 4;
     }
 
     public bool isHide()
     {
-        bool isShackle = ((this.buffState & 8) == 8);
-        return isShackle;
+        return (this.buffState & 8) == 8;
     }
 
     public float getWeaponMaxCD()
     {
         // Returns a fixed 0.2 whatever the weapons are. initWeapons stores it in maxWeaponCD.
-        float maxCD = 0.2f;
-        return maxCD;
+        return 0.2f;
     }
 
 

@@ -11,8 +11,7 @@ public class StarStringBehaviour : MonoBehaviour
     GameObject go = ResourcesLoader.loadInstance("StarString", Vector3.zero, Quaternion.identity);
     go.hideFlags = HideFlags.None;
     go.name = "string";
-    StarStringBehaviour script = go.GetComponent<StarStringBehaviour>();
-    return script;
+    return go.GetComponent<StarStringBehaviour>();
   }
 
   public static StarStringBehaviour loadAllianceInstance()
@@ -20,8 +19,7 @@ public class StarStringBehaviour : MonoBehaviour
     GameObject go = ResourcesLoader.loadInstance("AllianceString", Vector3.zero, Quaternion.identity);
     go.hideFlags = HideFlags.None;
     go.name = "string";
-    StarStringBehaviour script = go.GetComponent<StarStringBehaviour>();
-    return script;
+    return go.GetComponent<StarStringBehaviour>();
   }
 
   public void Draw(Vector3 start, Vector3 end, int high, Color color, int angle, float Tiling)
