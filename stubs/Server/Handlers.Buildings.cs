@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the buildings (jobs B1-B5) at home (build or upgrade 3002/3 -> 1013,
+// Stand-in for the game's servers: the buildings at home (build or upgrade 3002/3 -> 1013,
 // timer end 3009/3 -> 1016, finish now 3009/4 -> 1017, cancel 3009/9 -> 1022) and on a colony station
 // (3012/10 -> 1084 or 1083, timer end 3009/27 -> 1086, finish now 3009/26 -> 1087, cancel 3009/25 ->
 // 1085), the exp a finished level gives (1049) and a new shipyard's pipeline (1032), the builder

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the colony stations (issue 9, jobs C1-C8): switch the defending
+// Stand-in for the game's servers: the colony stations: switch the defending
 // colony ship 3012/17 -> 1158; upgrade it 3012/8 -> 1075, cancel 3009/22 -> 1078, finish now 3009/20
 // -> 1076, timer end 3009/21 -> 1077; skins: sale list 3018/17 -> 1229, buy 3018/16 -> 1228, apply
 // 3012/21 -> 1227; turrets: install 3012/1 -> 1037, remove 3012/2 -> 1036, build and upgrade timer
@@ -32,7 +32,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C1: the station chosen defends the home planet, the one that did goes free.
+        // The station chosen defends the home planet, the one that did goes free.
         [Msg(3012, 17)]
         static void ChangeColonize(Session s, ByteBuffer d)
         {
@@ -52,7 +52,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C2: start the upgrade of a colonize ship.
+        // Start the upgrade of a colonize ship.
         [Msg(3012, 8)]
         static void ColonizeUpgrade(Session s, ByteBuffer d)
         {
@@ -155,7 +155,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C3: the skins the store sells (every one that is not a default hull).
+        // The skins the store sells (every one that is not a default hull).
         [Msg(3018, 17)]
         static void SkinSaleList(Session s, ByteBuffer d)
         {
@@ -208,7 +208,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C4: a turret held goes onto a free, unlocked base, if the station's turret CPU allows it.
+        // A turret held goes onto a free, unlocked base, if the station's turret CPU allows it.
         [Msg(3012, 1)]
         static void TurretInstall(Session s, ByteBuffer d)
         {
@@ -290,7 +290,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C5: the defence layout. Ships placed leave the hangar, ships taken back return to it, and
+        // The defence layout. Ships placed leave the hangar, ships taken back return to it, and
         // the station's ship population (popNum and its abilities) caps what defends it.
         static void DefenceReply(Session s, string why)
         {
@@ -411,7 +411,7 @@ namespace Server
             DefenceReply(s, ship == null ? "No such defender." : null);
         }
 
-        // C6: what a refinery holds goes to the player's store, up to its cap.
+        // What a refinery holds goes to the player's store, up to its cap.
         [Msg(3010, 12)]
         static void RefineryCollect(Session s, ByteBuffer d)
         {
@@ -430,7 +430,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C7: a refinery works twice as fast for an hour, for its speedCosts in coins.
+        // A refinery works twice as fast for an hour, for its speedCosts in coins.
         [Msg(3010, 7)]
         static void RefinerySpeedUp(Session s, ByteBuffer d)
         {
@@ -541,7 +541,7 @@ namespace Server
             s.Send(b);
         }
 
-        // C8: a dredger brought in a space hulk: metal by its tons, and coins for the heavier ones.
+        // A dredger brought in a space hulk: metal by its tons, and coins for the heavier ones.
         [Msg(3012, 13)]
         static void CollectHulk(Session s, ByteBuffer d)
         {

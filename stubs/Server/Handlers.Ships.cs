@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the ships (jobs F1-F11). The shipyard: queue a build 3003/1 -> 1004,
+// Stand-in for the game's servers: the ships. The shipyard: queue a build 3003/1 -> 1004,
 // a ship done 3009/1 -> 1014, finish the queue now 3009/2 -> 1015, cancel 3009/8 -> 1021. Ship tech:
 // research 3008/1 -> 1066, its timer end 3009/10 -> 1018, finish now 3009/11 -> 1019. Evolve (an
 // ability raised for merit): a ship type 3003/10 -> 1200, a turret type 3011/5 -> 1201, a colony

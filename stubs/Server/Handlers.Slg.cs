@@ -110,7 +110,7 @@ namespace Server
             lock (server.sessions) return server.sessions.Where(x => x.isGame && x.player != null).ToList();
         }
 
-        // G3. Enter the map -> 1204 (size), 1232 (every corps sector as the player's corps sees it), then the
+        // Enter the map -> 1204 (size), 1232 (every corps sector as the player's corps sees it), then the
         // lines (1209), the SLG energy (1250) and the corps' tags (1265).
         [Msg(3022, 2)]
         static void SlgMap(Session s, ByteBuffer d)
@@ -237,7 +237,7 @@ namespace Server
             return Math.Max(5, Math.Min(95, 50 + 10 * (up(a) - up(b))));
         }
 
-        // G4. The attack box of a corps tapped on the map (Guild.SLG_GET_ATTACK_STATUS) -> SLG_CORPS_HP_UPDATE
+        // The attack box of a corps tapped on the map (Guild.SLG_GET_ATTACK_STATUS) -> SLG_CORPS_HP_UPDATE
         // (its stations' hp), SLG_ATK_PERCENT (the planets' attack, armour and energy bonuses, the share of
         // its stations down and of its hp lost, the chance to win in %).
         [Msg((short)NetTag.SLG, Guild.SLG_GET_ATTACK_STATUS)]
@@ -276,7 +276,7 @@ namespace Server
             s.Send(b);
         }
 
-        // G5. 1217 to everyone else on the map: a string (or attack) line from one corps to another, added
+        // 1217 to everyone else on the map: a string (or attack) line from one corps to another, added
         // (change > 0) or taken away (change < 0).
         static void StringChange(Session s, CorpsState from, CorpsState to, bool isString, sbyte change)
         {
@@ -343,7 +343,7 @@ namespace Server
             mine.stringBuild = null;
         }
 
-        // G6. A corps' stations round its planet (3022/4) -> SLG_CLEAR_CORPS_DATA: locked, user, name,
+        // A corps' stations round its planet (3022/4) -> SLG_CLEAR_CORPS_DATA: locked, user, name,
         // colony station, place, hp. The player watches that planet until 3022/10 or 3022/9.
         [Msg(3022, 4)]
         static void CorpsStations(Session s, ByteBuffer d)
@@ -444,7 +444,7 @@ namespace Server
             if (m.hp == 0) SlgSystem(s, Mine(s), p.roleName + " has destroyed the station of " + m.player.roleName + ".");
         }
 
-        // G7. The SLG tabs: the corps' members with their battles (Guild.SLG_COMMAND_MEMBER_LIST) ->
+        // The SLG tabs: the corps' members with their battles (Guild.SLG_COMMAND_MEMBER_LIST) ->
         // SLG_UPDATE_CORPS_MEMBERS_DATA.
         [Msg((short)NetTag.SLG, Guild.SLG_COMMAND_MEMBER_LIST)]
         static void SlgMembers(Session s, ByteBuffer d)
@@ -634,7 +634,7 @@ namespace Server
             if (error == null) SlgSend(s, TagsReply(mine), p => p.corps == mine);
         }
 
-        // G8. The SLG chat: a line as GET_CHAT_MSG_SC and the list read it (user id, text, corps badge,
+        // The SLG chat: a line as GET_CHAT_MSG_SC and the list read it (user id, text, corps badge,
         // seconds ago, the sender's name, corps colour, corps name).
         static void WriteSlgLine(ByteBuffer b, SlgLine l)
         {
@@ -721,7 +721,7 @@ namespace Server
             s.Send(b);
         }
 
-        // G9. The season's end (push 1211): the alliance holding the most stations wins; each corps
+        // The season's end (push 1211): the alliance holding the most stations wins; each corps
         // member online gets the result and a merit award to claim -> 1211.
         static string PushSeasonEnd(ServerHost server, string[] a)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: what they keep for the buildings (jobs B1-B5, M2, M4, M5): the
+// Stand-in for the game's servers: what they keep for the buildings: the
 // upgrade under way on a colony refinery, the builder robots busy, the store caps, and the exp and
 // level the finished buildings give.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the colony stations' part of a player's state (issue 9): turrets
+// Stand-in for the game's servers: the colony stations' part of a player's state: turrets
 // installed on the bases, the defence layout, a running colonize-ship upgrade, refinery speed-ups
 // and collector-ship upgrades, turrets being built or upgraded, space hulks; the parts of the player
 // record (1001) and of the station record (ColonizeStation.bytesRead) they fill; and the rules the

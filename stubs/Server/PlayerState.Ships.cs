@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: what they keep for the ships (jobs F1-F11): each factory's build
+// Stand-in for the game's servers: what they keep for the ships: each factory's build
 // queue (the head ship builds from headStart on), the tech under research, each turret type's evolve
 // (advance and abilities raised), the rounds of ammo still in production and the flagship repairs; and
 // these parts as the player record and the replies write them.

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: what they keep for the chat, the seven-day login gift, the month
-// cards' daily award and the store (jobs P6-P9): the last lines of each chat channel, the player's
+// cards' daily award and the store: the last lines of each chat channel, the player's
 // login days and claims, the safe-time cool-downs and the coin packs bought.
 using System;
 using System.Collections.Generic;

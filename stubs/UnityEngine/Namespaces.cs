@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 15): namespaces the game imports without using a type
+// Plain stand-in for the Unity engine: namespaces the game imports without using a type
 // from them (UnityEngine.UI, UnityEditor), and the active scene's root objects.
 namespace UnityEngine.UI { internal static class NamespacePlaceholder { } }
 namespace UnityEngine.SceneManagement

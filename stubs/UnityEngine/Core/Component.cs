@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 5, components): Component, Behaviour and MonoBehaviour
+// Plain stand-in for the Unity engine (components): Component, Behaviour and MonoBehaviour
 // (coroutines and Invoke; the lifecycle calls themselves are made by UnityEngine.StandIn.Engine).
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 4, GameObject): name, tag, layer, active state,
+// Plain stand-in for the Unity engine (GameObject): name, tag, layer, active state,
 // components, SendMessage by reflection and the scene look-ups.
 using System;
 using System.Collections.Generic;

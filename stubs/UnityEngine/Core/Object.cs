@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 3, objects): UnityEngine.Object with Unity's null
+// Plain stand-in for the Unity engine (objects): UnityEngine.Object with Unity's null
 // semantics for destroyed objects, Instantiate, Destroy, Find; the attributes and small enums.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 6, Transform): the hierarchy with local and world
+// Plain stand-in for the Unity engine (Transform): the hierarchy with local and world
 // position, rotation and scale.
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 7, yield instructions): what a coroutine may yield.
+// Plain stand-in for the Unity engine (yield instructions): what a coroutine may yield.
 using System.Collections;
 using System.Collections.Generic;
 

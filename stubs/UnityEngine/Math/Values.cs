@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 2, values): Mathf, Random, Color, Rect, Bounds,
+// Plain stand-in for the Unity engine (values): Mathf, Random, Color, Rect, Bounds,
 // Ray, RaycastHit and LayerMask.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 1, maths): Vector2, Vector3 and Quaternion with Unity's
+// Plain stand-in for the Unity engine (maths): Vector2, Vector3 and Quaternion with Unity's
 // conventions (left-handed, Euler angles applied Z, then X, then Y, degrees).
 using System;
 

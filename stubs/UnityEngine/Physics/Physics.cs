@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 18, physics): bodies move under the forces added to them
+// Plain stand-in for the Unity engine (physics): bodies move under the forces added to them
 // (each fixed step: velocity with drag, then position; frozen and kinematic bodies stay put), there
 // are no contacts, OverlapSphere finds the colliders whose bounds the sphere touches, SphereCastAll the
 // ones whose bounds the swept sphere enters (the point where it touches them), and Raycast, Linecast and

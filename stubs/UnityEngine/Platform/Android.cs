@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 14, platform): AndroidJavaClass/AndroidJavaObject calls
+// Plain stand-in for the Unity engine (platform): AndroidJavaClass/AndroidJavaObject calls
 // go to Engine.AndroidHandler(java class, member, args); Social.localUser asks the same handler.
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 17, audio and animation): sources, clips, animators keep
+// Plain stand-in for the Unity engine (audio and animation): sources, clips, animators keep
 // their values and play nothing.
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 16, rendering): cameras with plain projections, renderers,
+// Plain stand-in for the Unity engine (rendering): cameras with plain projections, renderers,
 // materials and the other drawing classes keep their values and draw nothing.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 11, the player): Application, Time, Screen and Debug.
+// Plain stand-in for the Unity engine (the player): Application, Time, Screen and Debug.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 13, network): WWW (local paths read at once, http(s)
+// Plain stand-in for the Unity engine (network): WWW (local paths read at once, http(s)
 // fetched in the background), WWWForm and Ping.
 using System;
 using System.Collections.Generic;

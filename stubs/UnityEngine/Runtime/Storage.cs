@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 12, storage): PlayerPrefs kept in a file under
+// Plain stand-in for the Unity engine (storage): PlayerPrefs kept in a file under
 // persistentDataPath, Resources.Load (text files, the host's prefabs, blank assets) and TextAsset.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 8, the player loop): what the host and the tests drive,
+// Plain stand-in for the Unity engine (the player loop): what the host and the tests drive,
 // the clock and the frame; lifecycle, scenes and prefabs are in the other Engine files.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 9, lifecycle): the object registry, Awake/OnEnable/
+// Plain stand-in for the Unity engine (lifecycle): the object registry, Awake/OnEnable/
 // Start/Update/OnDisable/OnDestroy calls, Destroy, messages by reflection, coroutines and Invoke.
 using System;
 using System.Collections;

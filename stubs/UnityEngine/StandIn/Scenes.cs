@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (part 10, scenes and prefabs): scene loads through the host's
+// Plain stand-in for the Unity engine (scenes and prefabs): scene loads through the host's
 // SceneBuilder, inspector fields filled as a scene file would, prefab templates and Instantiate.
 using System;
 using System.Collections;
