@@ -1,4 +1,4 @@
-// Jobs W1-W7: the battle-mode picker, PvP and PvE battles fought in the client to their result, the
+// The battle-mode picker, PvP and PvE battles fought in the client to their result, the
 // military exercise and the tutorial war game, reinforcements and buffs, a report's replay and the GM
 // tool's PvE level, played as a player would against the server stand-in started in this process.
 using System;
@@ -94,7 +94,7 @@ namespace Game.Tests
             Screens.Press("rightButton");
         }
 
-        // W1: the picker asks for the corps war's clock; a commander outside a corps may not enter.
+        // The picker asks for the corps war's clock; a commander outside a corps may not enter.
         [Fact]
         public void BattleModePickerShowsTheCorpsWarClock()
         {
@@ -109,7 +109,7 @@ namespace Game.Tests
             Assert.Equal("Join a corps to take part in the corps war.", Popped("POP_Warning"));
         }
 
-        // W2: a PvP battle is fought in the client to its result: the undefended station falls, the
+        // A PvP battle is fought in the client to its result: the undefended station falls, the
         // server reports the win with the loot, the record is uploaded and both report lists get it.
         [Fact]
         public void PvpBattleIsFoughtToTheResultAndItsRecordUploaded()
@@ -130,7 +130,7 @@ namespace Game.Tests
             Assert.Single(Player.player.Reports);
         }
 
-        // W2: a search the server refuses (the player's metal is gone) closes the battle screen.
+        // A search the server refuses (the player's metal is gone) closes the battle screen.
         [Fact]
         public void SearchWithoutTheMetalIsRefusedAndTheBattleScreenCloses()
         {
@@ -143,7 +143,7 @@ namespace Game.Tests
             Assert.Equal(BattleScene.BattleState.BATTLE_END, BattleScene.sceneState);
         }
 
-        // W2: quitting a battle the server no longer has gets 1009: the result screen opens with no
+        // Quitting a battle the server no longer has gets 1009: the result screen opens with no
         // report and no record is uploaded.
         [Fact]
         public void QuitFromABattleTheServerDroppedEndsWithoutAReport()
@@ -160,7 +160,7 @@ namespace Game.Tests
             Assert.Empty(server.world.battles);
         }
 
-        // W3: a star picked on the star map is attacked (3006/6, 3006/7); the flagship jumps in and
+        // A star picked on the star map is attacked (3006/6, 3006/7); the flagship jumps in and
         // fires its special ammo; the outpost falls and the star keeps its score.
         [Fact]
         public void PveStarIsConqueredWithTheFlagshipsHelp()
@@ -185,7 +185,7 @@ namespace Game.Tests
             Assert.Equal(90, me.energy);
         }
 
-        // W4: with a ship on guard, the colony station runs the tutorial war game until its raiders
+        // With a ship on guard, the colony station runs the tutorial war game until its raiders
         // are down (3016/3); the military exercise then costs no energy and loses no ships.
         [Fact]
         public void WarGameEndsOnTheServerAndTheExerciseCostsNothing()
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(10, me.ships[3].count);
         }
 
-        // W5: reinforcements pushed (1130) jump in beside the player's fleet; a buff the server finds
+        // Reinforcements pushed (1130) jump in beside the player's fleet; a buff the server finds
         // no merit for is refused and the client takes the server's merit.
         [Fact]
         public void ReinforcementsJoinAndABuffWithoutMeritIsRefused()
@@ -225,7 +225,7 @@ namespace Game.Tests
             Assert.Equal("Icon_buff_01", Harness.Shown("BattleBuff_A"));
         }
 
-        // W6: a report's replay (3005/2 -> 1099) rebuilds the battle and plays its record: the fleet
+        // A report's replay (3005/2 -> 1099) rebuilds the battle and plays its record: the fleet
         // jumps, a defender falls where the record says, the end returns to the reports; a report
         // without a record is refused.
         [Fact]
@@ -261,7 +261,7 @@ namespace Game.Tests
             Assert.False(BattleSceneBehaviour.inReplayMode);
         }
 
-        // W7: the GM tool saves the player's station and its defence as the PvE level of a star,
+        // The GM tool saves the player's station and its defence as the PvE level of a star,
         // which that star's battle then meets; an unknown star is named in the answer.
         [Fact]
         public void GmToolSavesTheStationAsAPveLevel()

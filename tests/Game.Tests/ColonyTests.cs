@@ -1,4 +1,4 @@
-// Jobs C1-C8 (issue 9): the colony station screen, the colonize-ship editor, skins, turrets, the
+// The colony station screen, the colonize-ship editor, skins, turrets, the
 // defence layout and the refinery, played as a player would against the server stand-in started in
 // this process on free ports.
 using System;
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.StartsWith("pressed", Screens.Press("rightButton"));
         }
 
-        // C1: the colony station shows the defending ship; switching makes the new player's other
+        // The colony station shows the defending ship; switching makes the new player's other
         // colony ship (the second type) defend and the screen shows it, and switching back the first.
         [Fact]
         public void SwitchingTheDefendingColonyShip()
@@ -95,7 +95,7 @@ namespace Game.Tests
             Assert.Equal("Colony Ship", Harness.Shown("ColonizeShipName"));
         }
 
-        // C2: the colonize-ship editor upgrades the ship, cancels (the crystal comes back and no timer
+        // The colonize-ship editor upgrades the ship, cancels (the crystal comes back and no timer
         // is left to end it), upgrades again and finishes it now for coins.
         [Fact]
         public void ColonizeShipUpgradeCancelAndFinishNow()
@@ -131,7 +131,7 @@ namespace Game.Tests
             Assert.DoesNotContain("upgrade", Banner());
         }
 
-        // C2: the upgrade's timer runs out on the client, which tells the server (3009/21 -> 1077).
+        // The upgrade's timer runs out on the client, which tells the server (3009/21 -> 1077).
         [Fact]
         public void ColonizeShipUpgradeEndsOnItsTimer()
         {
@@ -164,7 +164,7 @@ namespace Game.Tests
             Screens.Press("ShipEdit");
             Assert.Equal("False", Harness.Shown("InUpgrade"));
         }
-        // C3: the skins: the sale list (3018/17), buying one for coins (3018/16), which then is put on
+        // The skins: the sale list (3018/17), buying one for coins (3018/16), which then is put on
         // the ship (3012/21), and putting the standard hull back on.
         [Fact]
         public void SkinsAreListedBoughtAndApplied()
@@ -192,7 +192,7 @@ namespace Game.Tests
             return (ShipEdit_Model)UnityEngine.Object.FindObjectOfType<ShipEdit_View>().GetComponent<NguiRootContext>().Context;
         }
 
-        // C4: in the turret factory's setup mode the turret held is dragged onto base 1 (3012/1 ->
+        // In the turret factory's setup mode the turret held is dragged onto base 1 (3012/1 ->
         // 1037), then the base is tapped to take it back (3012/2 -> 1036); the editor lists what the
         // ship carries and which bases are locked.
         [Fact]
@@ -222,7 +222,7 @@ namespace Game.Tests
             Assert.Equal(turret, Player.player.FortList[0].uid);
         }
 
-        // C4: a turret being built and one being upgraded come with the player; their timers end on
+        // A turret being built and one being upgraded come with the player; their timers end on
         // the client, which asks the server for the turrets (3009/12 -> 1039, 3009/13 -> 1043).
         [Fact]
         public void TurretBuildAndUpgradeTimersEnd()
@@ -250,7 +250,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => !ColonizeShipBehaviour.inLerp && Mathf.Abs(TBOrbit.mainOrbit.Distance - TBOrbit.mainOrbit.IdealDistance) < 0.1f));
         }
 
-        // C5: the defence layout: a ship placed (3012/5) leaves the hangar, is moved (3012/12) and
+        // The defence layout: a ship placed (3012/5) leaves the hangar, is moved (3012/12) and
         // taken back (3012/6); the refinery not yet placed is put down (3012/11); a ship placed, then,
         // still selected, places a second; both cleared go back to the hangar with the layout saved on
         // leaving (3012/3). Each -> 1067.
@@ -305,7 +305,7 @@ namespace Game.Tests
             return GameObject.Find(path + "(Clone)").GetComponent<RefineBehaviour>();
         }
 
-        // C6: a refinery holding an hour's output shows its collect bar; a tap collects (3010/12 ->
+        // A refinery holding an hour's output shows its collect bar; a tap collects (3010/12 ->
         // 1101): the metal is stored, the refinery is empty and the bar goes away.
         [Fact]
         public void RefineryOutputIsCollected()
@@ -334,7 +334,7 @@ namespace Game.Tests
             Assert.True(On(UiTag.RefineBuilding));
         }
 
-        // C7: the refinery screen speeds the refinery up for coins (3010/7 -> 1054) and upgrades its
+        // The refinery screen speeds the refinery up for coins (3010/7 -> 1054) and upgrades its
         // collector ship (3012/15 -> 1131); asked twice, the server refuses and the builder robot comes
         // back; the upgrade is finished now (3009/29 -> 1134) and its timer no longer ends it.
         [Fact]
@@ -365,7 +365,7 @@ namespace Game.Tests
             Assert.DoesNotContain("No upgrade", Banner());
         }
 
-        // C7: the collector ship's upgrade timer (3009/28 -> 1134) and the crystal refinery's upgrade
+        // The collector ship's upgrade timer (3009/28 -> 1134) and the crystal refinery's upgrade
         // timer (3009/27 -> 1086) end on the client; the upgraded refinery's output is shown again.
         [Fact]
         public void CollectorShipAndRefineryUpgradesEndOnTheirTimers()
@@ -392,7 +392,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => rb.refine.ResCount >= 59 && rb.refinebar.IsVisiable));
         }
 
-        // C8: collecting starts the dredgers on the space hulks; their lasers wear each hulk down and
+        // Collecting starts the dredgers on the space hulks; their lasers wear each hulk down and
         // they bring it in (3012/13 -> 1111) until none is left, the reward shown on the status bar.
         [Fact]
         public void DredgersCollectTheSpaceHulks()

@@ -1,4 +1,4 @@
-// Jobs P1-P5 on the commander screen (settings, mail, achievements, support) and the leaderboards,
+// The commander screen (settings, mail, achievements, support) and the leaderboards,
 // played as a player would from the main screen against the server stand-in started in this process.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs G1-G9: the corps screen, the PvE star map and the SLG map of the corps, played from the main
+// The corps screen, the PvE star map and the SLG map of the corps, played from the main
 // screen as a player would against the server stand-in started in this process.
 using System;
 using System.Linq;
@@ -41,7 +41,7 @@ namespace Game.Tests
             return c;
         }
 
-        // G1: the donation sliders preview the merit, red past the stock; a donation takes the resources
+        // The donation sliders preview the merit, red past the stock; a donation takes the resources
         // and feeds the tech; a typed notice offers to publish; a name another corps has is refused; an
         // applicant let in becomes deputy.
         [Fact]
@@ -81,7 +81,7 @@ namespace Game.Tests
             Assert.Equal(2, c.Member(altair).position);
         }
 
-        // G1: a newcomer's application to a corps that reviews applicants is sent; the corps they found
+        // A newcomer's application to a corps that reviews applicants is sent; the corps they found
         // takes the location, join condition and colour chosen on the form; leaving it is asked first.
         [Fact]
         public void NewcomerAppliesThenFoundsACorpsWithTheChosenLook()
@@ -108,7 +108,7 @@ namespace Game.Tests
             Assert.Equal("Leave the corps?", Seen("Msg"));
         }
 
-        // G2: the star map opens from the battle modes, a tapped star shows its rewards, and a refresh
+        // The star map opens from the battle modes, a tapped star shows its rewards, and a refresh
         // of that star (held, an hour until it refreshes) shows its hourly output.
         [Fact]
         public void StarMapShowsTheTappedStarAndItsRefresh()
@@ -156,7 +156,7 @@ namespace Game.Tests
             return Slg_View.instance.mapBehaviour.getMapUnit(c.uid).isVisiable;
         }
 
-        // G3: the map shows every corps sector; the player's is found, its neighbours are out of the fog and
+        // The map shows every corps sector; the player's is found, its neighbours are out of the fog and
         // the far sector of Solar Wind is not.
         [Fact]
         public void SlgMapLoadsTheSectorsAndTheFog()
@@ -168,7 +168,7 @@ namespace Game.Tests
             Assert.False(Seen(Named("Solar Wind")));
         }
 
-        // G4: a tapped enemy sector opens the attack box with its hp; once Iron Star aims at the player's
+        // A tapped enemy sector opens the attack box with its hp; once Iron Star aims at the player's
         // corps, its string shows and the player's own sector has it in the under-attack box, until the
         // string is given up.
         [Fact]
@@ -191,7 +191,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => GameObject.Find(line) == null));
         }
 
-        // G5: a string toward the far Solar Wind lifts its fog and turns into the attack line when its
+        // A string toward the far Solar Wind lifts its fog and turns into the attack line when its
         // timer ends; a plain member may not aim the corps.
         [Fact]
         public void StarStringIsBuiltOnItsTimerAndNotByAPlainMember()
@@ -214,7 +214,7 @@ namespace Game.Tests
             Assert.Equal(Named("Solar Wind").uid, c.target);
         }
 
-        // G6: in the planet view of the corps its string has reached, a station locked by another attacker
+        // In the planet view of the corps its string has reached, a station locked by another attacker
         // shows its lock and hp; attacking a free one locks it on the server and readies the battle.
         [Fact]
         public void PlanetViewShowsLocksAndAttackReadiesTheBattle()
@@ -244,7 +244,7 @@ namespace Game.Tests
             Assert.True(music.isPlaying);
         }
 
-        // G7: an invitation into Blue Halo's alliance declined with the dialog's cancel stays declined;
+        // An invitation into Blue Halo's alliance declined with the dialog's cancel stays declined;
         // a second one accepted brings the corps into the alliance, on the map too (1213), whose master
         // is then the one to ask others.
         [Fact]
@@ -272,7 +272,7 @@ namespace Game.Tests
             Assert.False(slg.ShowLeague);
         }
 
-        // G8: an alliance chat line comes back to the sender, as do lines said on each other channel chosen;
+        // An alliance chat line comes back to the sender, as do lines said on each other channel chosen;
         // a shared battle in it replays, a system message shows last, and the energy bar stands full.
         [Fact]
         public void SlgChatReplaysASharedBattleAndShowsSystemMessages()
@@ -307,7 +307,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => UIManager.current.currentTag == UiTag.BattleReplay));
         }
 
-        // G9: the season's end opens the result on the SLG map; its award is claimed once, and again in
+        // The season's end opens the result on the SLG map; its award is claimed once, and again in
         // the next season.
         [Fact]
         public void SeasonEndAwardIsClaimedOnceASeason()

@@ -1,4 +1,4 @@
-// Jobs S5-S8 and M1: entering the game, the login screen's language list and tips, naming the
+// Entering the game, the login screen's language list and tips, naming the
 // commander, staying connected, and the main screen, played as a player would against the server
 // stand-in started in this process on free ports.
 using System;

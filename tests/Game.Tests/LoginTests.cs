@@ -1,4 +1,4 @@
-// Jobs S2-S4: the platform hand-shake, the guest login and the account login, pressed on the login
+// The platform hand-shake, the guest login and the account login, pressed on the login
 // screen as a player would, against the server stand-in started in this process on free ports.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs F1-F11 (issue 8): the shipyard, ship tech, evolve, the flagship factory and the formations,
+// The shipyard, ship tech, evolve, the flagship factory and the formations,
 // played as a player would against the server stand-in started in this process on free ports.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs P6-P9: chat, the seven-day gift and the month cards, the store with coins and the real-money
+// Chat, the seven-day gift and the month cards, the store with coins and the real-money
 // purchase, from the main screen as a player would, against the server stand-in started in this process.
 using System;
 using System.Linq;
@@ -23,7 +23,7 @@ namespace Game.Tests
             get { return (MainScreen_Model)UnityEngine.Object.FindObjectOfType<MainScreen_View>().GetComponent<NguiRootContext>().Context; }
         }
 
-        // P6: the first global message asks for its cost; once sent, every player hears it and pays for it.
+        // The first global message asks for its cost; once sent, every player hears it and pays for it.
         [Fact]
         public void GlobalChatConfirmsItsCostOnceAndIsHeardBack()
         {
@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.Equal(980, me.coin);
         }
 
-        // P7: today's gift of the seven is claimed once; a bought month card gives its daily award once.
+        // Today's gift of the seven is claimed once; a bought month card gives its daily award once.
         [Fact]
         public void SevenDayGiftAndMonthCardAwardAreClaimed()
         {
@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.Equal(29, me.monthCards[61]);
         }
 
-        // P7: a new commander hears of the gift before the main screen is first shown, and can claim it there.
+        // A new commander hears of the gift before the main screen is first shown, and can claim it there.
         [Fact]
         public void NewCommanderCanClaimTheFirstDaysGift()
         {
@@ -82,7 +82,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => Player.player.Coin == 1005));
         }
 
-        // P8: the energy shortcut opens the resource tab; energy and metal are bought with coins, and
+        // The energy shortcut opens the resource tab; energy and metal are bought with coins, and
         // the coin pack not yet bought shows its double reward.
         [Fact]
         public void StoreSellsEnergyAndMetalForCoins()
@@ -109,7 +109,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => Store_View.model.ItemList.GetItem(0).IsDouble));
         }
 
-        // P9: a real-money purchase ends unpaid and unlocks the store; an order cached on the phone is sent
+        // A real-money purchase ends unpaid and unlocks the store; an order cached on the phone is sent
         // again after login, refused by the server's receipt check, and dropped from the cache.
         [Fact]
         public void PurchaseEndsUnpaidAndACachedOrderIsRefused()

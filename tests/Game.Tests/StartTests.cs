@@ -1,4 +1,4 @@
-// Job S1: scene 0 picks the language and loads the login scene; every data table and the texts load.
+// Scene 0 picks the language and loads the login scene; every data table and the texts load.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

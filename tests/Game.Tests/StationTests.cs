@@ -1,4 +1,4 @@
-// Jobs M1-M6, B1-B7 and C9: the missions, the status and side bars, the builder robots, the colony
+// The missions, the status and side bars, the builder robots, the colony
 // ship's launch, and building, upgrading, finishing and cancelling the station's buildings, played from
 // the main screen against the server stand-in started in this process.
 using System;

@@ -1,4 +1,4 @@
-// Jobs E1-E6: time events, tutorial triggers, orbit camera, music settings, error log upload and the
+// Time events, tutorial triggers, orbit camera, music settings, error log upload and the
 // scene helpers, each from the start (scene 0, login, the universe) against the server stand-in.
 using System;
 using System.IO;
@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EngineJobsTests : IDisposable
+    public class EngineTests : IDisposable
     {
         ServerHost server;
 
@@ -43,7 +43,7 @@ namespace Game.Tests
             return s;
         }
 
-        // E2: the timer Client starts in scene 0 runs a time event's end action once its time is over.
+        // The timer Client starts in scene 0 runs a time event's end action once its time is over.
         [Fact]
         public void TimeEventEndsOnTheTimerStartedWithTheGame()
         {
@@ -58,7 +58,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => over, 1f));
         }
 
-        // E1: entering the main screen shows the welcome captions and enables the shipyard group, which
+        // Entering the main screen shows the welcome captions and enables the shipyard group, which
         // then hears the shipyard being selected: the officer talks, answered by a tap, and a hand points
         // at it; in the shipyard the first ship ordered brings the build caption.
         [Fact]
@@ -79,7 +79,7 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => help.Caption == Localization.Get("Tutorial4"), 3));
         }
 
-        // E3: a tapped building takes its preset from `locations`; a drag turns and a pinch zooms.
+        // A tapped building takes its preset from `locations`; a drag turns and a pinch zooms.
         [Fact]
         public void TappedBuildingGetsItsPresetViewThenDragAndPinchMoveTheCamera()
         {
@@ -98,7 +98,7 @@ namespace Game.Tests
             Assert.Equal(preset.idealDistance - 2f * orbit.pinchZoomSensitivity, orbit.IdealDistance, 3);
         }
 
-        // E4: turning the music off on the settings screen silences it at once and is saved, turning it on
+        // Turning the music off on the settings screen silences it at once and is saved, turning it on
         // brings it back; after a restart with the music off the main screen's music stays muted and silent.
         [Fact]
         public void MusicSettingIsSavedAndReadBackAfterARestart()
@@ -122,15 +122,15 @@ namespace Game.Tests
             Assert.False(music.isPlaying);
         }
 
-        // E5: an error line goes to the log file; at the next start the file is posted to the settings'
+        // An error line goes to the log file; at the next start the file is posted to the settings'
         // url, where the server stand-in prints it, and removed.
         [Fact]
         public void ErrorLineIsWrittenThenPostedToTheServerAtTheNextStart()
         {
             Settings s = Home();
-            Debug.LogError("E5 fault in the engine room");
+            Debug.LogError("fault in the engine room");
             string file = Path.Combine(Engine.PersistentDataPath, "AMG1_" + PlayerPrefs.GetString(Tag.USER_ID));
-            Assert.True(Harness.RunUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("E5 fault")));
+            Assert.True(Harness.RunUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("fault in the engine room")));
 
             TextWriter console = Console.Out;
             StringWriter printed = new StringWriter();
@@ -138,14 +138,14 @@ namespace Game.Tests
             try
             {
                 Home(s);
-                Assert.True(Harness.RunUntil(() => printed.ToString().Contains("E5 fault in the engine room")));
+                Assert.True(Harness.RunUntil(() => printed.ToString().Contains("fault in the engine room")));
             }
             finally { Console.SetOut(console); }
             Assert.Contains("fileName: AMG1_", printed.ToString());
-            Assert.True(Harness.RunUntil(() => !File.Exists(file) || !File.ReadAllText(file).Contains("E5 fault")));
+            Assert.True(Harness.RunUntil(() => !File.Exists(file) || !File.ReadAllText(file).Contains("fault in the engine room")));
         }
 
-        // E6: SceneLoader switches its parts on and calls back; SceneBehaviour builds the stars of `scene`; the shipyard's
+        // SceneLoader switches its parts on and calls back; SceneBehaviour builds the stars of `scene`; the shipyard's
         // HUD panel is bound and placed; a dialog raises the UI camera and puts it back; the test scene runs.
         [Fact]
         public void SceneHelpersDoTheirWorkAndCallBack()
