@@ -16,13 +16,22 @@ namespace Game.Tests
     {
         ServerHost server;
 
+        // A free port below the range the system gives outgoing connections, so that no client socket of
+        // the test processes running beside this one takes it before the server binds it.
         public static int FreePort()
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
+            while (true)
+            {
+                int port = System.Random.Shared.Next(20000, 32000);
+                try
+                {
+                    TcpListener l = new TcpListener(IPAddress.Loopback, port);
+                    l.Start();
+                    l.Stop();
+                    return port;
+                }
+                catch (SocketException) { }
+            }
         }
 
         // Starts the game, then the server on the centre port the game's settings name (after the
