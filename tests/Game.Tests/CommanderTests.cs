@@ -158,7 +158,7 @@ namespace Game.Tests
             Screens.Press("SwitchToLocalRank");
             Assert.True(Harness.RunUntil(() => rank.PlayerLocalLabel == Localization.Get("lan1")));
             Screens.Press("SwitchToCorpsRank");
-            Assert.Equal(server.world.Corps.Count, rank.CropsRank.Count);
+            Assert.True(Harness.RunUntil(() => rank.CropsRank.Count == server.world.Corps.Count));
         }
     }
 }

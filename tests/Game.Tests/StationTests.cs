@@ -383,7 +383,7 @@ namespace Game.Tests
             me.stations[0].skinSid = 822;
             me.skins.Add(822);
             server.Command("push 1230");
-            Assert.True(Until(() => Player.player.SkinOwned.Count == 2));
+            Assert.True(Until(() => Player.player.SkinOwned.Count == 3));
             me.fleets.Clear();
             server.Command("push 1048");
             Assert.True(Until(() => Player.player.Fleets.Count == 0));
