@@ -50,7 +50,7 @@ public class ShipFactory_View : UIInterface
 
     void OnEnable()
     {
-        StartCoroutine(refreshShipUpEvent());
+        // Starts refreshShipUpEvent too.
         startAllPipelines(Player.player.Pipelines);
     }
 

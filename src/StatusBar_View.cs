@@ -29,8 +29,6 @@ public class StatusBar_View : UIInterface
 
     public static float nextEnergyIncrTime;
 
-    private float sec = 0;
-
     private Coroutine scvRefreshRoutine;
     
 
@@ -136,14 +134,11 @@ public class StatusBar_View : UIInterface
                       // minutes passed while the bar was disabled, the next three ticks each grant
                       // one refill until the deadline catches up.
                       nextEnergyIncrTime = nextEnergyIncrTime + 60f; 
-                      sec = 0;
                   }
                   
               }else{
                   model.EnergyIncrPercent = 0;
               }
-			 // This still counts while energy is at the cap, and it resets only on a refill.
-			 sec++;
 		}
       }
     }
