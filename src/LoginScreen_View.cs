@@ -91,6 +91,8 @@ public class LoginScreen_View : MonoBehaviour {
     void Awake() {
         context = new LoginScreen_Model(this);
         context.typeerEffect = tipsEffect;
+        // A login scene loaded again asks the centre server for the server list again.
+        getServer = false;
         View.SetContext(context);
 
         GameTcpClient.onReciveData += OnReciveData;
@@ -504,9 +506,8 @@ public class LoginScreen_View : MonoBehaviour {
     /// </summary>
     /// <returns>The center connect.</returns>
     private IEnumerator holdCenterConnect() {
-        // getServer is static and is set only once the 1026 reply succeeds, so this reconnect loop
-        // and the request retries both stop on that reply. Because it is static, it also stays
-        // true when the scene is loaded again.
+        // getServer is set only once the 1026 reply succeeds, so this reconnect loop and the
+        // request retries both stop on that reply. Awake clears it when the scene is loaded again.
         while (!getServer) {
             //连接中心服务器维持链接
             Debug.Log("check Client.isConnected ?=" + Client.isConnected());
