@@ -59,6 +59,7 @@ public class SlgChatMsg : EZData.Context, IComparable<SlgChatMsg> {
         this.replayCode = 0;
         this.replayCode = checkHaveReplayCode(Msg);
         this.CanReplay = replayCode != 0;
+        this.leftTime = leftTime;
         if (leftTime <= 0)
         {
             this.Time = Localization.Get("MainScreen_justNow");
