@@ -702,8 +702,8 @@ public class BattleSceneBehaviour : MonoBehaviour
             groupBehaviour.transform.position = supporter.jumpPoints[round];
             groupBehaviour.initFleet(supporter.fleet, true, true);
             // Turns the group 180° around the world up axis before its ships are detached and
-            // aimed one by one.
-            groupBehaviour.transform.RotateAround(Vector3.up, -180);
+            // aimed one by one. This form of RotateAround takes radians.
+            groupBehaviour.transform.RotateAround(Vector3.up, -180 * Mathf.Deg2Rad);
 
             foreach (ShipBehaviour shipb in groupBehaviour.ships)
             {

@@ -100,6 +100,12 @@ public class SlgMapBehaviour : MonoBehaviour
     TBOrbit.tapEvent += OnTap;
   }
 
+  void OnDestroy()
+  {
+    GameTcpClient.onReciveData -= OnReciveData;
+    TBOrbit.tapEvent -= OnTap;
+  }
+
   public CorpsPlanetBehaviour
   setCorpsTag
     (
@@ -577,8 +583,13 @@ public class SlgMapBehaviour : MonoBehaviour
           oldStar = getMapUnitBehaviour(oldStarCorpsID),
           newStar = getMapUnitBehaviour(newStarCorpsID);
         // The old star is reparented before both alliance lines are refreshed, so the refresh sees
-        // the new parent.
+        // the new parent; a line it still has to its former parent is drawn again.
         oldStar.unit.parentCorpsID = newStarCorpsID;
+        if (oldStar.allianceLine != null)
+        {
+          Destroy(oldStar.allianceLine.gameObject);
+          oldStar.allianceLine = null;
+        }
         refreshAllianceLine(oldStar);
         refreshAllianceLine(newStar);
 
@@ -862,10 +873,10 @@ public class SlgMapBehaviour : MonoBehaviour
     {
       for (int j = 0; j < y; j++)
       {
-        if (mapUnits[i, j] != null)
+        // A unit in a cell that was empty at the first load has no instance until the map is
+        // loaded again.
+        if (mapUnits[i, j] != null && mapObjects[i, j] != null)
         {
-          // This assumes mapObjects has an instance at every cell that has a unit, which holds
-          // once initMap has run on the same grid.
           mapObjects[i, j].unit = mapUnits[i, j];
           mapObjects[i, j].refreshCorpsBase();
         }

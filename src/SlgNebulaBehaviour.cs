@@ -66,6 +66,7 @@ public class SlgNebulaBehaviour : MonoBehaviour
       renders[i].material.SetColor("_TintColor", getColor(cb.type)[nebIDs[i]]);
     }
     //旋转值
-    transform.RotateAround(Vector3.up, 90 * float.Parse(nebulaTypeID[4].ToString()));
+    // A quarter turn a step; this form of RotateAround takes radians.
+    transform.RotateAround(Vector3.up, 90 * float.Parse(nebulaTypeID[4].ToString()) * Mathf.Deg2Rad);
   }
 }

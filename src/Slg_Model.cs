@@ -1567,10 +1567,9 @@ public class Slg_Model : UIModel
         else if (id == (short)NetTag.SLG_UNDERATTACK_CORPS_LIST_UPDATE)
         {
             string corpsID = data.readUTF(false);
-            // The corps ID is read before the check. When it does not match, the rest of the
-            // payload is left unread and the list keeps its previous contents. selectMapUnit is
-            // dereferenced without a null check.
-            if (Slg_View.selectMapUnit.unit.corpsID.Equals(corpsID))
+            // The corps ID is read before the check. When no unit is selected or it does not match,
+            // the rest of the payload is left unread and the list keeps its previous contents.
+            if (Slg_View.selectMapUnit != null && Slg_View.selectMapUnit.unit.corpsID.Equals(corpsID))
             {
                 UnderAttackList.Clear();
                 byte icount = data.readByte_();
@@ -1578,17 +1577,16 @@ public class Slg_Model : UIModel
                 {
                     UnderAttackListButton button = new UnderAttackListButton();
                     button.corpsID = data.readUTF(false);
+                    // count and max are read for every entry, so an unknown corps leaves the next
+                    // entry in step.
+                    button.count = data.readByte();
+                    button.max = data.readByte();
                     MapUnit mu = Slg_View.instance.mapBehaviour.getMapUnit(button.corpsID);
                     if (mu != null)
                     {
                         button.CorpsName = mu.masterCorpsName;
                         button.CorpsIcon = mu.corpsIcon;
                         button.ColorType = NGUIMath.DecimalToHex32(mu.corpsColor);
-                        // count and max are read only when the map unit is found. When mu is null
-                        // these bytes stay unread, and the next iteration reads them as the start
-                        // of the next corpsID. Any field order change here must keep that in mind.
-                        button.count = data.readByte();
-                        button.max = data.readByte();
                         button.Count = button.count + "/" + button.max;
                         // With max of 0 the float division gives NaN or Infinity, not an
                         // exception. For example, count 3 and max 4 show "3/4" and 0.75.

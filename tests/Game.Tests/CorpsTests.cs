@@ -157,7 +157,8 @@ namespace Game.Tests
         }
 
         // The map shows every corps sector; the player's is found, its neighbours are out of the fog and
-        // the far sector of Solar Wind is not.
+        // the far sector of Solar Wind is not; Blue Halo's nebula takes its quarter turn. A corps founded
+        // since, in a cell that was empty, doesn't break the map loaded again.
         [Fact]
         public void SlgMapLoadsTheSectorsAndTheFog()
         {
@@ -166,11 +167,22 @@ namespace Game.Tests
             Assert.Equal(4, Slg_View.instance.mapBehaviour.units.Count);
             Assert.True(Seen(Named("Blue Halo")));
             Assert.False(Seen(Named("Solar Wind")));
+            Assert.Contains(Slg_View.instance.mapBehaviour.NebulaRoot.GetComponentsInChildren<SlgNebulaBehaviour>(true),
+                n => Mathf.Abs(n.transform.rotation.eulerAngles.y - 90f) < 0.1f);
+
+            server.world.NewCorps(server.world.Player("npc-dawn"), "Nova Dawn");
+            Screens.Press("back");
+            Assert.True(Harness.RunUntil(() => UIManager.current.currentTag != UiTag.SLG && !DynGalaxy_Model.InSlgReq));
+            Screens.Press("slgMode");
+            Assert.True(Harness.RunUntil(() => UIManager.current.currentTag == UiTag.SLG));
+            Assert.True(Harness.RunUntil(() => Slg_View.instance.mapBehaviour.units.Count == 5));
+            Harness.RunUntil(() => false, 0.5f);
+            Assert.False(Harness.Logged("NullReferenceException"));
         }
 
         // A tapped enemy sector opens the attack box with its hp; once Iron Star aims at the player's
-        // corps, its string shows and the player's own sector has it in the under-attack box, until the
-        // string is given up.
+        // corps, its string shows and the player's own sector has it in the under-attack box, with its
+        // count read past a corps not on this map, until the string is given up.
         [Fact]
         public void TappedSectorsOpenTheAttackAndUnderAttackBoxes()
         {
@@ -180,11 +192,17 @@ namespace Game.Tests
             Assert.True(Harness.RunUntil(() => slg.CorpsHP == "2000/2000"));
             Assert.True(slg.ShowAttackBox);
             Assert.Equal(Slg_Model.STATUS_READY, slg.StarStatus);
+            // A corps founded since the map was loaded aims too; the server lists it first.
+            CorpsState iron = Named("Iron Star");
+            server.world.Corps.Remove(iron.uid);
+            server.world.NewCorps(server.world.Player("npc-dawn"), "Nova Dawn").target = SlgMapBehaviour.MyCorpsBase.unit.corpsID;
+            server.world.Corps[iron.uid] = iron;
             server.Command("push 1217 Iron Star|Orion Guard");
             Screens.Tap("MyBase/4");
             Assert.True(Harness.RunUntil(() => slg.UnderAttackList.Count == 1));
             Assert.True(slg.ShowUnderAttackBox);
             Assert.Equal("Iron Star", slg.UnderAttackList.GetItem(0).CorpsName);
+            Assert.Equal("2/1", slg.UnderAttackList.GetItem(0).Count);
             string line = "0_" + Named("Iron Star").uid + "-" + SlgMapBehaviour.MyCorpsBase.unit.corpsID;
             Assert.NotNull(GameObject.Find(line));
             server.Command("push 1217 Iron Star|-");
