@@ -1,9 +1,9 @@
 /*
  * Manages one static TCP socket: it resolves IP and port into an endpoint, starts an asynchronous
- * connect, and sends a ByteBuffer's bytes once connected. Conect replaces the shared socket before
- * each attempt. OnConnectResult acts only on the socket that is still current, so a late result
- * from an older attempt is dropped. ReConnect starts a new attempt only when there is no socket or
- * it is not connected.
+ * connect, and sends a ByteBuffer's bytes once connected. Conect closes and replaces the shared
+ * socket before each attempt. OnConnectResult acts only on the socket that is still current, so a
+ * late result from an older attempt is dropped. ReConnect starts a new attempt only when there is
+ * no socket or it is not connected.
  */
 using System;
 using System.Net;
@@ -141,10 +141,19 @@ namespace TorleVan.Net
             try
             {
                 tcpEndPoint = ResolveEndPoint(IP, port);
+                if (tcpEndPoint == null)
+                {
+                    Debug.LogWarning("Cannot resolve " + IP);
+                    return false;
+                }
 
-                // Creates an IPv4 TCP socket and stores it as the current one before the connect
-                // starts.
-                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                // An attempt still pending is closed. A TCP socket of the endpoint's address family
+                // is stored as the current one before the connect starts.
+                if (socket != null)
+                {
+                    socket.Close();
+                }
+                socket = new Socket(tcpEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
                 //异步连接
                 socket.BeginConnect(tcpEndPoint, new AsyncCallback(OnConnectResult), socket);
@@ -199,7 +208,10 @@ namespace TorleVan.Net
         /// </summary>
         public static void DisConect()
         {
-            socket.Close();
+            if (socket != null)
+            {
+                socket.Close();
+            }
             socket = null;
         }
 
