@@ -25,7 +25,7 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
     [HideInInspector]
     public Vector3 lastPosition = Vector3.zero;
 
-    private Material srcMaterial = null;
+    private Dictionary<Renderer, Material[]> srcMaterials = new Dictionary<Renderer, Material[]>();
     private Renderer[] renders = null;
 
     public Building building;
@@ -66,7 +66,6 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
         {
             level = animator.GetInteger("level");
         }
-        srcMaterial = gameObject.GetComponentInChildren<MeshRenderer>().material;
         renders = gameObject.GetComponentsInChildren<MeshRenderer>();
     }
     
@@ -206,6 +205,11 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
         for (int i = 0; i < renders.Length; i++)
         {
             Material[] mats = renders[i].materials;
+            // Each renderer's real materials are kept the first time it turns into a hologram.
+            if (!srcMaterials.ContainsKey(renders[i]))
+            {
+                srcMaterials[renders[i]] = renders[i].materials;
+            }
             for (int j = 0; j < mats.Length; j++)
             {
                 // Materials whose name starts with "noholo" keep their look; all others are
@@ -470,15 +474,20 @@ public class BuildingBehaviour : MonoBehaviour, IComparable<BuildingBehaviour>
             for (int i = 0; i < renders.Length; i++)
             {
                 Material[] mats = renders[i].materials;
+                // A renderer that was never a hologram keeps its materials.
+                if (!srcMaterials.ContainsKey(renders[i]))
+                {
+                    continue;
+                }
                 for (int j = 0; j < mats.Length; j++)
                 {
                     if (mats[j].name.StartsWith("noholo"))
                     {
                         continue;
                     }
-                    // Real materials are restored from the material captured in Awake; "noholo"
+                    // Real materials are restored from the ones kept in getHolo; "noholo"
                     // materials are left alone.
-                    mats[j] = srcMaterial;
+                    mats[j] = srcMaterials[renders[i]][j];
                 }
                 renders[i].materials = mats;
             }
