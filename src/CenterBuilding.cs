@@ -29,8 +29,10 @@ public class CenterBuilding:Building
     {
         buildLocation = 1;
         sortIndex = 0;
-        // Runs before any attribute is assigned, so unlockType is still at its default here;
-        // unlockBlds reflects that, not the loaded value.
+    }
+    // Runs when the loaded sample is added to its table, after its attributes are assigned.
+    public override void init()
+    {
         unlockBlds = ToolKit.SplitStringToInts(unlockType);
     }
     public override List<BuildingInfo> getInfo()
