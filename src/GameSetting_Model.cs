@@ -478,10 +478,9 @@ public class GameSetting_Model : UIModel
 		PlayerPrefs.SetInt( GameSetting.SOUND_OPEN, SoundToggle ? 1 : 0 );
 		PlayerPrefs.SetFloat( GameSetting.MUSIC_PERCENT, MusicPercent );
 		PlayerPrefs.SetFloat( GameSetting.SOUND_PERCENT, SoundPercent );
-		// Only the sound toggle mutes the background music here, so music stays muted at start
-		// whenever sound is off, whatever MusicToggle holds.
+		// The background music is muted whenever sound is off, and also while the music is off.
 		NGUITools.soundVolume = AudioListener.volume = SoundToggle ? 1f : 0;
-		BGMManager.IsMute = !SoundToggle;
+		BGMManager.IsMute = !SoundToggle || !MusicToggle;
 	}
 
 	public void HandleMusicToggle()
@@ -514,9 +513,9 @@ public class GameSetting_Model : UIModel
 			SoundKit.playSound( "button_toggle_off" );
 		}
 		// Volume is set after the click sound, so turning sound off still plays the "off" click
-		// before muting.
+		// before muting. Turning sound on leaves the music muted while the music is off.
 		NGUITools.soundVolume = AudioListener.volume = SoundToggle ? 1f : 0;
-		BGMManager.IsMute = !SoundToggle;
+		BGMManager.IsMute = !SoundToggle || !MusicToggle;
 	}
 
 	private void HandleOnReciveData( short id, ByteBuffer data )

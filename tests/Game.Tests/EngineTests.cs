@@ -98,8 +98,9 @@ namespace Game.Tests
             Assert.Equal(preset.idealDistance - 2f * orbit.pinchZoomSensitivity, orbit.IdealDistance, 3);
         }
 
-        // Turning the music off on the settings screen silences it at once and is saved, turning it on
-        // brings it back; after a restart with the music off the main screen's music stays muted and silent.
+        // Turning the music off on the settings screen silences it at once and is saved, and the sound
+        // turned off and on again leaves it so; turning it on brings it back; after a restart with the
+        // music off the main screen's music stays muted and silent.
         [Fact]
         public void MusicSettingIsSavedAndReadBackAfterARestart()
         {
@@ -109,6 +110,9 @@ namespace Game.Tests
             Assert.False(playing.mute);
             Screens.Press("PlayerInfo");
             Screens.Press("HandleMusicToggle");
+            Assert.True(playing.mute);
+            Screens.Press("HandleSoundToggle");
+            Screens.Press("HandleSoundToggle");
             Assert.True(playing.mute);
             Screens.Press("HandleMusicToggle");
             Assert.False(playing.mute);
