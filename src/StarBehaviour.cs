@@ -123,7 +123,7 @@ public class StarBehaviour : SGT_MonoBehaviour
             }
             initLink();
             //更新内容
-            if (starContext != null)
+            if (starContext != null && level != null)
             {
                 level.value = starContext.score / 3.0f;
             }
