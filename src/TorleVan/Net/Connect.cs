@@ -149,10 +149,7 @@ namespace TorleVan.Net
 
                 // An attempt still pending is closed. A TCP socket of the endpoint's address family
                 // is stored as the current one before the connect starts.
-                if (socket != null)
-                {
-                    socket.Close();
-                }
+                DisConect();
                 socket = new Socket(tcpEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
                 //异步连接
